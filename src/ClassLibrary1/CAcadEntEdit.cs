@@ -120,7 +120,7 @@ namespace AcEdPublicDll
                 }
                
                
-                if (ECADPubDll.StrOpreate.IsNUmber(ppr.StringResult.ToString()))
+                if (CWinFun.IsNUmber(ppr.StringResult.ToString()))
                 {
                     if (!string.IsNullOrEmpty(ppr.StringResult))
                     {
@@ -157,7 +157,7 @@ namespace AcEdPublicDll
                 }
 
 
-                if (ECADPubDll.StrOpreate.IsNUmber(ppr.StringResult.ToString()))
+                if (CWinFun.IsNUmber(ppr.StringResult.ToString()))
                 {
                     if (!string.IsNullOrEmpty(ppr.StringResult))
                     {
@@ -188,7 +188,7 @@ namespace AcEdPublicDll
             PromptResult ppr = ed.GetString(pr);
             if (ppr.Status.ToString() == "OK")
             {
-                if (ECADPubDll.StrOpreate.IsNUmber(ppr.StringResult.ToString()))
+                if (CWinFun.IsNUmber(ppr.StringResult.ToString()))
                 {
                     if (!string.IsNullOrEmpty(ppr.StringResult))
                     {

@@ -320,7 +320,7 @@ namespace AcEdPublicDll
             for (int i = 0; i < bodyrows.Count; i++)
             {
                 
-                if (StrOpreate.IsNUmber(bodyrows[i]))
+                if (CWinFun.IsNUmber(bodyrows[i]))
                 {
                     if (bodyrows[i].Length > 3)
                     {

@@ -9,7 +9,7 @@ using TransactionManager = Autodesk.AutoCAD.DatabaseServices.TransactionManager;
 
 namespace AcEdPublicDll
 {
-    public class CAcadEntity
+    public partial class CAcadEntity
     {
         /// <summary>
         /// 模型空间添加实体

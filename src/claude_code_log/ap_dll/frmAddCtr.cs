@@ -989,9 +989,9 @@ namespace AcEdPublicDll
                         if (item2.Tag.ToString() == sTag)
                         {
                             string strVal = "";
-                            if (ECADPubDll.StrOpreate.ISSBC(item2.Text.Trim()))
+                            if (CWinFun.ISSBC(item2.Text.Trim()))
                             {
-                                strVal = ECADPubDll.StrOpreate.ToDBC(item2.Text.Trim());
+                                strVal = CWinFun.ToDBC(item2.Text.Trim());
                             }
                             else
                             {
@@ -1023,9 +1023,9 @@ namespace AcEdPublicDll
                 {
                     string sTag = item.Tag.ToString();
                     string sVal = "";
-                    if (ECADPubDll.StrOpreate.ISSBC(item.Text.Trim()))
+                    if (CWinFun.ISSBC(item.Text.Trim()))
                     {
-                        sVal = ECADPubDll.StrOpreate.ToDBC(item.Text.Trim());
+                        sVal = CWinFun.ToDBC(item.Text.Trim());
                     }
                     else
                     {
@@ -1175,7 +1175,7 @@ namespace AcEdPublicDll
                             xs = arrIfValid[key].ToString();
                             string value2 = arrValue[key].Trim().Replace('-', '0');
                             //判断是否是数字
-                            if (!StrOpreate.IsNUmber(value2))
+                            if (!CWinFun.IsNUmber(value2))
                             {
                                 MessageBox.Show(key + "属性为数字！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                 flag = false;

@@ -598,19 +598,19 @@ namespace AcEdPublicDll
                     string strStrJudge = strStart.Replace('-', '0');
                     string strEndJudge = strEnd.Replace('-', '0');
                     //两者都不是数值，按照强弱电层优先规则，强层优先
-                    if (!StrOpreate.IsNUmber(strStrJudge) || !StrOpreate.IsNUmber(strEndJudge))
+                    if (!CWinFun.IsNUmber(strStrJudge) || !CWinFun.IsNUmber(strEndJudge))
                     {
-                        if (!StrOpreate.IsNUmber(strStart))
+                        if (!CWinFun.IsNUmber(strStart))
                         {
                             strCs = strStart + "";
                         }
-                        if (!StrOpreate.IsNUmber(strEnd))
+                        if (!CWinFun.IsNUmber(strEnd))
                         {
                             strCs = strEnd + "";
                         }
                     }
                     //都是数值若相同取一值，若不同取混合
-                    if (StrOpreate.IsNUmber(strStrJudge) && StrOpreate.IsNUmber(strEndJudge))
+                    if (CWinFun.IsNUmber(strStrJudge) && CWinFun.IsNUmber(strEndJudge))
                     {
                         if (strStart == strEnd)
                         {
@@ -688,19 +688,19 @@ namespace AcEdPublicDll
                     string strStrJudge = strStart.Replace('-', '0');
                     string strEndJudge = strEnd.Replace('-', '0');
                     //两者都不是数值，按照强弱电层优先规则，强层优先
-                    if (!StrOpreate.IsNUmber(strStrJudge) || !StrOpreate.IsNUmber(strEndJudge))
+                    if (!CWinFun.IsNUmber(strStrJudge) || !CWinFun.IsNUmber(strEndJudge))
                     {
-                        if (!StrOpreate.IsNUmber(strStart))
+                        if (!CWinFun.IsNUmber(strStart))
                         {
                             strCs = strStart + "";
                         }
-                        if (!StrOpreate.IsNUmber(strEnd))
+                        if (!CWinFun.IsNUmber(strEnd))
                         {
                             strCs = strEnd + "";
                         }
                     }
                     //都是数值若相同取一值，若不同取混合
-                    if (StrOpreate.IsNUmber(strStrJudge) && StrOpreate.IsNUmber(strEndJudge))
+                    if (CWinFun.IsNUmber(strStrJudge) && CWinFun.IsNUmber(strEndJudge))
                     {
                         if (strStart == strEnd)
                         {

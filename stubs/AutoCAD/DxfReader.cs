@@ -1,0 +1,446 @@
+// Stand-in for AutoCAD's .NET API (Autodesk.AutoCAD.DatabaseServices): binary DWG can't be read here,
+// so drawings are read from ASCII DXF, whatever the file's extension (layers, styles, blocks, entities, XData).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    internal static class DxfReader
+    {
+        // 一条记录：0 组的类型名与其后的组码/值
+        internal class Record
+        {
+            internal string Type;
+            internal List<KeyValuePair<int, string>> Pairs = new List<KeyValuePair<int, string>>();
+
+            internal string Str(int code, string fallback)
+            {
+                foreach (KeyValuePair<int, string> p in Pairs)
+                {
+                    if (p.Key == code)
+                    {
+                        return p.Value;
+                    }
+                    if (p.Key == 1001)
+                    {
+                        break;
+                    }
+                }
+                return fallback;
+            }
+
+            internal double Num(int code, double fallback)
+            {
+                string s = Str(code, null);
+                return s == null ? fallback : double.Parse(s.Trim(), CultureInfo.InvariantCulture);
+            }
+
+            internal Point3d Point(int code)
+            {
+                return new Point3d(Num(code, 0), Num(code + 10, 0), Num(code + 20, 0));
+            }
+
+            // 出现多次的组码依次取值（多段线顶点等）
+            internal List<string> All(int code)
+            {
+                return Pairs.TakeWhile(p => p.Key != 1001).Where(p => p.Key == code).Select(p => p.Value).ToList();
+            }
+        }
+
+        internal static void Read(Database db, string fileName)
+        {
+            if (!File.Exists(fileName))
+            {
+                throw new FileNotFoundException("eFileNotFound: " + fileName, fileName);
+            }
+            db.FileName = fileName;
+            List<Record> records = Parse(fileName);
+            if (!((BlockTable)Database.Open(db.BlockTableId, false)).Has(BlockTableRecord.ModelSpace))
+            {
+                db.BuildDefaults();
+            }
+            string section = null;
+            BlockTableRecord block = null;
+            Entity lastOwner = null;
+            for (int i = 0; i < records.Count; i++)
+            {
+                Record r = records[i];
+                switch (r.Type)
+                {
+                    case "SECTION":
+                        section = r.Str(2, "");
+                        continue;
+                    case "ENDSEC":
+                        section = null;
+                        continue;
+                }
+                if (section == "HEADER")
+                {
+                    continue;
+                }
+                if (section == "TABLES")
+                {
+                    ReadTableRecord(db, r);
+                    continue;
+                }
+                if (section == "BLOCKS" && r.Type == "BLOCK")
+                {
+                    block = BlockFor(db, r.Str(2, ""));
+                    block.Origin = r.Point(10);
+                    continue;
+                }
+                if (r.Type == "ENDBLK")
+                {
+                    block = null;
+                    continue;
+                }
+                if (section != "ENTITIES" && section != "BLOCKS")
+                {
+                    continue;
+                }
+                BlockTableRecord owner = section == "ENTITIES" ? Space(db, r.Str(67, "0") == "1") : block;
+                if (owner == null)
+                {
+                    continue;
+                }
+                if (r.Type == "ATTRIB" && lastOwner is BlockReference)
+                {
+                    AttributeReference att = new AttributeReference();
+                    ReadText(r, att);
+                    att.Tag = r.Str(2, "");
+                    Common(db, r, att);
+                    ((BlockReference)lastOwner).AttributeCollection.AppendAttribute(att);
+                    continue;
+                }
+                if (r.Type == "VERTEX" && lastOwner != null)
+                {
+                    ReadVertex(db, r, lastOwner);
+                    continue;
+                }
+                if (r.Type == "SEQEND")
+                {
+                    lastOwner = null;
+                    continue;
+                }
+                Entity ent = MakeEntity(db, r);
+                if (ent == null)
+                {
+                    continue;
+                }
+                Common(db, r, ent);
+                long handle = ParseHandle(r.Str(5, null));
+                db.AddWithHandle(ent, handle);
+                ent.OwnerId = owner.ObjectId;
+                owner.EntityIds.Add(ent.ObjectId);
+                lastOwner = ent;
+            }
+        }
+
+        private static long ParseHandle(string text)
+        {
+            long handle;
+            return text != null && long.TryParse(text.Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out handle) ? handle : 0;
+        }
+
+        private static List<Record> Parse(string fileName)
+        {
+            string[] lines = File.ReadAllLines(fileName, Encoding.UTF8);
+            List<Record> records = new List<Record>();
+            Record current = null;
+            for (int i = 0; i + 1 < lines.Length; i += 2)
+            {
+                int code;
+                if (!int.TryParse(lines[i].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out code))
+                {
+                    throw new InvalidDataException("eBadDwgHeader: " + fileName + " is not an ASCII DXF drawing (line " + (i + 1) + ")");
+                }
+                string value = lines[i + 1];
+                if (code == 0)
+                {
+                    current = new Record { Type = value.Trim() };
+                    records.Add(current);
+                }
+                else if (current != null)
+                {
+                    current.Pairs.Add(new KeyValuePair<int, string>(code, code == 1 || code == 3 ? value : value.Trim()));
+                }
+            }
+            return records;
+        }
+
+        private static BlockTableRecord Space(Database db, bool paper)
+        {
+            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
+            return (BlockTableRecord)Database.Open(blocks[paper ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace], false);
+        }
+
+        private static BlockTableRecord BlockFor(Database db, string name)
+        {
+            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
+            if (name.Equals(BlockTableRecord.ModelSpace, StringComparison.OrdinalIgnoreCase) || name.Equals(BlockTableRecord.PaperSpace, StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            if (blocks.Has(name))
+            {
+                return (BlockTableRecord)Database.Open(blocks[name], false);
+            }
+            BlockTableRecord btr = new BlockTableRecord { Name = name };
+            blocks.Add(btr);
+            return btr;
+        }
+
+        private static void ReadTableRecord(Database db, Record r)
+        {
+            string name = r.Str(2, null);
+            if (string.IsNullOrEmpty(name))
+            {
+                return;
+            }
+            switch (r.Type)
+            {
+                case "LAYER":
+                    LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
+                    LayerTableRecord layer = layers.Has(name) ? (LayerTableRecord)Database.Open(layers[name], false) : null;
+                    if (layer == null)
+                    {
+                        layer = new LayerTableRecord { Name = name };
+                        layers.Add(layer);
+                    }
+                    int color = (int)r.Num(62, 7);
+                    layer.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)Math.Abs(color));
+                    layer.IsOff = color < 0;
+                    int flags = (int)r.Num(70, 0);
+                    layer.IsFrozen = (flags & 1) != 0;
+                    layer.IsLocked = (flags & 4) != 0;
+                    layer.LineWeight = (LineWeight)(int)r.Num(370, -3);
+                    LinetypeTable linetypes = (LinetypeTable)Database.Open(db.LinetypeTableId, false);
+                    string lt = r.Str(6, "Continuous");
+                    if (linetypes.Has(lt))
+                    {
+                        layer.LinetypeObjectId = linetypes[lt];
+                    }
+                    break;
+                case "LTYPE":
+                    LinetypeTable ltypes = (LinetypeTable)Database.Open(db.LinetypeTableId, false);
+                    if (!ltypes.Has(name))
+                    {
+                        ltypes.Add(new LinetypeTableRecord { Name = name, Comments = r.Str(3, ""), Dashes = r.All(49).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToList() });
+                    }
+                    break;
+                case "STYLE":
+                    TextStyleTable styles = (TextStyleTable)Database.Open(db.TextStyleTableId, false);
+                    TextStyleTableRecord style = styles.Has(name) ? (TextStyleTableRecord)Database.Open(styles[name], false) : null;
+                    if (style == null)
+                    {
+                        style = new TextStyleTableRecord { Name = name };
+                        styles.Add(style);
+                    }
+                    style.FileName = r.Str(3, "");
+                    style.BigFontFileName = r.Str(4, "");
+                    style.TextSize = r.Num(40, 0);
+                    style.XScale = r.Num(41, 1);
+                    break;
+                case "APPID":
+                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
+                    if (!apps.Has(name))
+                    {
+                        apps.Add(new RegAppTableRecord { Name = name });
+                    }
+                    break;
+            }
+        }
+
+        // 图层、颜色、线型、线宽与扩展数据
+        private static void Common(Database db, Record r, Entity ent)
+        {
+            string layerName = r.Str(8, "0");
+            LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
+            if (!layers.Has(layerName))
+            {
+                layers.Add(new LayerTableRecord { Name = layerName });
+            }
+            ent.SetLayerName(layerName);
+            ent.ColorIndex = (int)r.Num(62, 256);
+            ent.Linetype = r.Str(6, "ByLayer");
+            ent.LineWeight = (LineWeight)(int)r.Num(370, -1);
+            ent.Visible = r.Str(60, "0") != "1";
+            ResultBuffer xdata = ReadXData(db, r);
+            if (xdata != null)
+            {
+                ent.XData = xdata;
+            }
+        }
+
+        private static ResultBuffer ReadXData(Database db, Record r)
+        {
+            int start = r.Pairs.FindIndex(p => p.Key == 1001);
+            if (start < 0)
+            {
+                return null;
+            }
+            ResultBuffer rb = new ResultBuffer();
+            List<KeyValuePair<int, string>> pairs = r.Pairs.Skip(start).ToList();
+            for (int i = 0; i < pairs.Count; i++)
+            {
+                int code = pairs[i].Key;
+                string value = pairs[i].Value;
+                if (code == 1001)
+                {
+                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
+                    if (!apps.Has(value))
+                    {
+                        apps.Add(new RegAppTableRecord { Name = value });
+                    }
+                    rb.Add(new TypedValue(code, value));
+                }
+                else if (code >= 1010 && code <= 1013)
+                {
+                    double x = double.Parse(value, CultureInfo.InvariantCulture);
+                    double y = i + 1 < pairs.Count && pairs[i + 1].Key == code + 10 ? double.Parse(pairs[++i].Value, CultureInfo.InvariantCulture) : 0;
+                    double z = i + 1 < pairs.Count && pairs[i + 1].Key == code + 20 ? double.Parse(pairs[++i].Value, CultureInfo.InvariantCulture) : 0;
+                    rb.Add(new TypedValue(code, new Point3d(x, y, z)));
+                }
+                else if (code >= 1040 && code <= 1042)
+                {
+                    rb.Add(new TypedValue(code, double.Parse(value, CultureInfo.InvariantCulture)));
+                }
+                else if (code == 1070)
+                {
+                    rb.Add(new TypedValue(code, short.Parse(value, CultureInfo.InvariantCulture)));
+                }
+                else if (code == 1071)
+                {
+                    rb.Add(new TypedValue(code, int.Parse(value, CultureInfo.InvariantCulture)));
+                }
+                else
+                {
+                    rb.Add(new TypedValue(code, value));
+                }
+            }
+            return rb;
+        }
+
+        private static void ReadText(Record r, DBText text)
+        {
+            text.Position = r.Point(10);
+            text.AlignmentPoint = r.Str(11, null) == null ? r.Point(10) : r.Point(11);
+            text.Height = r.Num(40, 2.5);
+            text.TextString = r.Str(1, "");
+            text.Rotation = r.Num(50, 0) * Math.PI / 180;
+            text.WidthFactor = r.Num(41, 1);
+            text.HorizontalMode = (TextHorizontalMode)(int)r.Num(72, 0);
+            text.VerticalMode = (TextVerticalMode)(int)r.Num(r.Type == "TEXT" ? 73 : 74, 0);
+        }
+
+        private static Entity MakeEntity(Database db, Record r)
+        {
+            switch (r.Type)
+            {
+                case "LINE":
+                    return new Line(r.Point(10), r.Point(11));
+                case "CIRCLE":
+                    return new Circle(r.Point(10), Vector3d.ZAxis, r.Num(40, 0));
+                case "ARC":
+                    return new Arc(r.Point(10), r.Num(40, 0), r.Num(50, 0) * Math.PI / 180, r.Num(51, 0) * Math.PI / 180);
+                case "LWPOLYLINE":
+                    return ReadLwPolyline(r);
+                case "TEXT":
+                    DBText text = new DBText();
+                    ReadText(r, text);
+                    return text;
+                case "ATTDEF":
+                    AttributeDefinition def = new AttributeDefinition();
+                    ReadText(r, def);
+                    def.Tag = r.Str(2, "");
+                    def.Prompt = r.Str(3, "");
+                    def.Constant = ((int)r.Num(70, 0) & 2) != 0;
+                    return def;
+                case "MTEXT":
+                    MText mtext = new MText
+                    {
+                        Location = r.Point(10),
+                        TextHeight = r.Num(40, 2.5),
+                        Width = r.Num(41, 0),
+                        Contents = string.Concat(r.All(3)) + r.Str(1, ""),
+                        Attachment = (AttachmentPoint)(int)r.Num(71, 1)
+                    };
+                    mtext.Rotation = r.Num(50, 0) * Math.PI / 180;
+                    return mtext;
+                case "INSERT":
+                    BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
+                    string name = r.Str(2, "");
+                    if (!blocks.Has(name))
+                    {
+                        return null;
+                    }
+                    return new BlockReference(r.Point(10), blocks[name])
+                    {
+                        ScaleFactors = new Scale3d(r.Num(41, 1), r.Num(42, r.Num(41, 1)), r.Num(43, r.Num(41, 1))),
+                        Rotation = r.Num(50, 0) * Math.PI / 180
+                    };
+                default:
+                    return DxfReaderMore.MakeEntity(db, r);
+            }
+        }
+
+        private static Polyline ReadLwPolyline(Record r)
+        {
+            Polyline pl = new Polyline();
+            List<KeyValuePair<int, string>> pairs = r.Pairs.TakeWhile(p => p.Key != 1001).ToList();
+            double constant = r.Num(43, 0);
+            int index = -1;
+            double x = 0;
+            foreach (KeyValuePair<int, string> p in pairs)
+            {
+                double v;
+                double.TryParse(p.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
+                switch (p.Key)
+                {
+                    case 10:
+                        x = v;
+                        break;
+                    case 20:
+                        index++;
+                        pl.AddVertexAt(index, new Point2d(x, v), 0, constant, constant);
+                        break;
+                    case 40:
+                        pl.SetWidths(index, v, pl.GetEndWidthAt(index));
+                        break;
+                    case 41:
+                        pl.SetWidths(index, pl.GetStartWidthAt(index), v);
+                        break;
+                    case 42:
+                        pl.SetBulgeAt(index, v);
+                        break;
+                }
+            }
+            pl.Closed = ((int)r.Num(70, 0) & 1) != 0;
+            pl.Elevation = r.Num(38, 0);
+            return pl;
+        }
+
+        private static void ReadVertex(Database db, Record r, Entity owner)
+        {
+            DxfReaderMore.ReadVertex(db, r, owner);
+        }
+    }
+
+    // 其余实体种类（POLYLINE、SPLINE、HATCH 等）由后续补充
+    internal static class DxfReaderMore
+    {
+        internal static Entity MakeEntity(Database db, DxfReader.Record r)
+        {
+            return null;
+        }
+
+        internal static void ReadVertex(Database db, DxfReader.Record r, Entity owner)
+        {
+        }
+    }
+}

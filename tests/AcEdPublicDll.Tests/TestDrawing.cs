@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using AcEdPublicDll;
+using Autodesk.AutoCAD.ApplicationServices;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AcEdPublicDll.Tests
+{
+    /// <summary>
+    /// 测试用图纸：按组码写成 ASCII DXF 文件，经 CAcadDb.OpenDWG 打开为当前图纸；提示的回答从标准输入读
+    /// </summary>
+    public static class TestDrawing
+    {
+        public static string Folder
+        {
+            get
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "AcEdPublicDll.Tests");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        // entities: 每个实体写成 "LINE|8|0|10|0|20|0|11|10|21|0" 的组码、值序列
+        public static string WriteDxf(string name, string tables, params string[] entities)
+        {
+            string body = "0|SECTION|2|TABLES|" + (tables ?? "") + "0|ENDSEC|0|SECTION|2|ENTITIES|"
+                + string.Concat(entities.Select(e => "0|" + e + "|")) + "0|ENDSEC|0|EOF";
+            string path = Path.Combine(Folder, name);
+            File.WriteAllText(path, string.Join("\n", body.Split('|')) + "\n");
+            return path;
+        }
+
+        public static Document Open(params string[] entities)
+        {
+            Application.DocumentManager.Reset();
+            return CAcadDb.OpenDWG(WriteDxf("drawing.dxf", null, entities));
+        }
+
+        public static void Input(params string[] lines)
+        {
+            Console.SetIn(new StringReader(string.Join("\n", lines) + "\n"));
+        }
+
+        public static StringWriter CaptureOutput()
+        {
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            return output;
+        }
+
+        public const string Line = "LINE|5|1F|8|0|10|0|20|0|11|10|21|0";
+        public const string Circle = "CIRCLE|8|0|10|20|20|5|40|3";
+    }
+}
