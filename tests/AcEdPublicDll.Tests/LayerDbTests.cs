@@ -116,6 +116,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(layers, CAcadLayer.getAllLayName(null).Count);
 
             SQLHelper.DbPath = Path.Combine(TestDrawing.Folder, "NoSuch.db");
+            File.Delete(SQLHelper.DbPath);
             Assert.Null(SQLHelper.ExecuteDataTable("select 1"));
             Assert.False(File.Exists(SQLHelper.DbPath));
         }
