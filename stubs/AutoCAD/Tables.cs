@@ -51,8 +51,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return record.ObjectId;
         }
 
+        // 改名：名称不能为空，也不能与表中另一记录同名，如 AutoCAD
         internal void Rename(string oldName, string newName, ObjectId id)
         {
+            if (string.IsNullOrEmpty(newName))
+            {
+                throw new InvalidOperationException("eInvalidInput: record has no name");
+            }
+            if (!string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase) && Has(newName))
+            {
+                throw new InvalidOperationException("eDuplicateRecordName: " + newName);
+            }
             byName.Remove(oldName);
             byName[newName] = id;
         }

@@ -140,6 +140,7 @@ namespace AcEdPublicDll.Tests
             Near(564, 48, line.EndPoint);
 
             int count = ModelSpace().Count;
+            File.Delete(ECADPubDll.WriteLog.LogPath);
             TestDrawing.Input("*Cancel*");
             Assert.True(CAcadJig.InsertBlock_TK(path, "A3图框", Point3d.Origin, 1, "", new double[] { 420, 297 }, new double[] { 25, 5, 5, 5 }).IsNull);
             Assert.True(CAcadJig.InsertBlock_TK(Missing, "A3图框", Point3d.Origin, 1, "", new double[] { 420, 297 }, new double[] { 25, 5, 5, 5 }).IsNull);
