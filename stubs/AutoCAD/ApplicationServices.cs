@@ -133,6 +133,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 {
                     throw new ArgumentException("eInvalidInput: not an open document");
                 }
+                if (value == active)
+                {
+                    return;
+                }
                 active = value;
                 if (DocumentActivated != null)
                 {

@@ -469,7 +469,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return true;
         }
 
-        // 读一个点：空行为 None（回车），关键字为 Keyword，输入结束或 *Cancel* 为 Cancel
+        // 读一个点：允许空回答时空行为 None（回车），否则再问；关键字为 Keyword，输入结束或 *Cancel* 为 Cancel
         internal PromptPointResult ReadPoint(string message, KeywordCollection keywords, bool allowNone)
         {
             while (true)
@@ -481,7 +481,7 @@ namespace Autodesk.AutoCAD.EditorInput
                     return new PromptPointResult(PromptStatus.Cancel, null, new Point3d());
                 }
                 line = line.Trim();
-                if (line.Length == 0)
+                if (line.Length == 0 && allowNone)
                 {
                     return new PromptPointResult(PromptStatus.None, "", new Point3d());
                 }
@@ -731,10 +731,12 @@ namespace Autodesk.AutoCAD.EditorInput
             return JigRunner.Drag(this, jig);
         }
 
+        // 设为当前视图：视图的宽和高都要显示下，故视图高度取 Height 与按屏幕宽高比换算的 Width 中大者
         public void SetCurrentView(ViewTableRecord value)
         {
+            Point2d screen = (Point2d)document.GetVariable("SCREENSIZE");
             document.SetVariable("VIEWCTR", new Point3d(value.CenterPoint.X, value.CenterPoint.Y, 0));
-            document.SetVariable("VIEWSIZE", value.Height);
+            document.SetVariable("VIEWSIZE", Math.Max(value.Height, value.Width * screen.Y / screen.X));
         }
     }
 }
