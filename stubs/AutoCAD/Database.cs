@@ -19,8 +19,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum DwgVersion
     {
+        AC1009 = 16,
         AC1015 = 23,
-        AC1018 = 25,
+        AC1800 = 25,
         AC1021 = 27,
         AC1024 = 29,
         AC1027 = 31,
@@ -823,9 +824,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return (DwgVersion[])Enum.GetValues(typeof(DwgVersion));
         }
 
+        // R12（AC1009）只能输出为 DXF，不能保存为 DWG
         public IEnumerable<DwgVersion> GetSupportedSaveVersions()
         {
-            return (DwgVersion[])Enum.GetValues(typeof(DwgVersion));
+            return ((DwgVersion[])Enum.GetValues(typeof(DwgVersion))).Where(v => v != DwgVersion.AC1009);
         }
 
         // 去掉集合中仍被引用的对象，只留下可以清理的
