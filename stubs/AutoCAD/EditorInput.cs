@@ -669,7 +669,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult SelectAll(SelectionFilter filter)
         {
-            return Selector.Result(Selector.Visible(document.Database).Select(e => e.ObjectId), filter);
+            return Selector.Result(Selector.All(document.Database), filter);
         }
 
         public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2)

@@ -97,7 +97,11 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new long[] { 0xF10, 0xF20, 0xF30 }, Handles(CAcadGet.getDbObjCollection(doc.Editor, orGroup)));
             Assert.Empty(Handles(CAcadGet.getDbObjCollection(doc, new SelectionFilter(new[] { new TypedValue(0, "TEXT") }))));
 
+            // 全选也取关闭图层上的实体
+            CAcadLayer.setLayOff("门");
             Assert.Equal(0xF30, CAcadEntity.GetEntByXdataID("", "B2").ObjectId.Handle.Value);
+            Assert.Empty(Handles(CAcadGet.getDbObjCollectionByWindow(doc, new Point3d(39, 39, 0), new Point3d(51, 51, 0), null)));
+            CAcadLayer.setLayOn("门");
             Assert.Equal(0xF00, CAcadEntity.GetEntByXdataID("墙", "A1").ObjectId.Handle.Value);
             Assert.Null(CAcadEntity.GetEntByXdataID("门", "A1"));
 
