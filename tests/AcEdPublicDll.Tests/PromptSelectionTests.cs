@@ -110,6 +110,13 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
             TestDrawing.Input("C -1,-1 60,60", "");
             Assert.Equal(new long[] { 0xF10, 0xF30 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, null, "选择", new ArrayList { "门" })));
+            // ALL 也取关闭图层上的，锁定图层上的不取
+            CAcadLayer.setLayOff("墙");
+            CAcadLayer.setLayLock("门");
+            TestDrawing.Input("ALL", "");
+            Assert.Equal(new long[] { 0xF00, 0xF20 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
+            CAcadLayer.setLayOn("墙");
+            CAcadLayer.setLayUnLock("门");
             TestDrawing.Input("*Cancel*");
             Assert.Empty(Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, onWall, "选择")));
 
@@ -140,6 +147,13 @@ namespace AcEdPublicDll.Tests
 
             TestDrawing.Input("", "2.5,3,1");
             Assert.Equal(new Point3d(2.5, 3, 1), CAcadEntity.GetPoint("点"));
+            // ALL 也取关闭图层上的，锁定图层上的不取
+            CAcadLayer.setLayOff("墙");
+            CAcadLayer.setLayLock("门");
+            TestDrawing.Input("ALL", "");
+            Assert.Equal(new long[] { 0xF00, 0xF20 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
+            CAcadLayer.setLayOn("墙");
+            CAcadLayer.setLayUnLock("门");
             TestDrawing.Input("*Cancel*");
             Assert.Equal(Point3d.Origin, CAcadEntity.GetPoint("点"));
             Assert.Contains("选择点失败", output.ToString());
