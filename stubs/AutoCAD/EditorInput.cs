@@ -554,7 +554,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return GetEntity(new PromptEntityOptions(message));
         }
 
-        // 以点选实体：点下无实体时再问一次，如 AutoCAD
+        // 以点选实体：点下无实体或实体在锁定图层上时再问一次，如 AutoCAD
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
             while (true)
@@ -578,6 +578,11 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
                 RaisePointMonitor(point);
                 List<ObjectId> hits = EntitiesAt(point);
+                if (hits.Count > 0 && Selector.LayerOf(document.Database, hits[0]).IsLocked)
+                {
+                    WriteMessage("\nThe object is on a locked layer.");
+                    continue;
+                }
                 if (hits.Count > 0)
                 {
                     return new PromptEntityResult(PromptStatus.OK, hits[0], point);

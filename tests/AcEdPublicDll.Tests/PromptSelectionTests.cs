@@ -140,6 +140,11 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Input("50,50", "4,0.05");
             Assert.Equal(0xF00, CAcadGet.getEnt((Document)null, ref picked, "选择").Handle.Value);
             Assert.Equal(new Point3d(4, 0.05, 0), picked);
+            // 锁定图层上的圆点不中，再问
+            CAcadLayer.setLayLock("墙");
+            TestDrawing.Input("7,5", "*Cancel*");
+            Assert.True(CAcadGet.getEnt(doc.Editor, ref picked, "选择").IsNull);
+            CAcadLayer.setLayUnLock("墙");
             TestDrawing.Input("7,5");
             Assert.Equal(0xF20, CAcadGet.getEnt(doc.Editor, ref picked, "选择").Handle.Value);
             TestDrawing.Input("");
@@ -351,6 +356,12 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new Point3d(25, 25, 0), Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWCTR"));
             CAcadEntity.ZoomWindow_B07(new Point3d(0, 0, 0), new Point3d(40, 10, 0));
             Assert.Equal(30, Convert.ToDouble(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWSIZE")), 9);
+
+            // 图纸空间里不缩放
+            doc.Database.TileMode = false;
+            CAcadEntity.ZoomWindow_B07(new Point3d(0, 0, 0), new Point3d(4, 4, 0));
+            Assert.Equal(30, Convert.ToDouble(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWSIZE")), 9);
+            doc.Database.TileMode = true;
 
             Assert.True(CAcadEntity.HighLightEntityEx(doc, Id(0xF00)));
             Assert.Equal(new long[] { 0xF00 }, Handles(CAcadGet.getSSetObject(doc.Editor.SelectImplied().Value)));
