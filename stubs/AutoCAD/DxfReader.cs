@@ -74,6 +74,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     case "SECTION":
                         section = r.Str(2, "");
+                        if (section == "HEADER")
+                        {
+                            ReadHeader(db, r);
+                        }
                         continue;
                     case "ENDSEC":
                         section = null;
@@ -138,6 +142,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 ent.OwnerId = owner.ObjectId;
                 owner.EntityIds.Add(ent.ObjectId);
                 lastOwner = ent;
+            }
+        }
+
+        // 文件头变量：$TILEMODE 为 0 时图纸存盘时在布局（图纸空间）中，打开后仍在布局中
+        private static void ReadHeader(Database db, Record r)
+        {
+            int at = r.Pairs.FindIndex(p => p.Key == 9 && p.Value == "$TILEMODE");
+            if (at >= 0 && at + 1 < r.Pairs.Count && r.Pairs[at + 1].Key == 70)
+            {
+                db.TileMode = r.Pairs[at + 1].Value.Trim() != "0";
             }
         }
 

@@ -133,6 +133,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new InvalidOperationException("eNoDatabase");
             }
+            if (entity.Database != null)
+            {
+                throw new InvalidOperationException("eAlreadyInDb");
+            }
             Database.Add(entity);
             entity.OwnerId = ObjectId;
             EntityIds.Add(entity.ObjectId);
