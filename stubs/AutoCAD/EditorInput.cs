@@ -667,9 +667,13 @@ namespace Autodesk.AutoCAD.EditorInput
             return SelectAll(null);
         }
 
+        // 如 (ssget "X")：模型与图纸空间中所有未删除的实体，含关闭、冻结图层上的和不可见的
         public PromptSelectionResult SelectAll(SelectionFilter filter)
         {
-            return Selector.Result(Selector.Visible(document.Database).Select(e => e.ObjectId), filter);
+            BlockTable blocks = (BlockTable)Database.Open(document.Database.BlockTableId, false);
+            IEnumerable<ObjectId> all = new[] { BlockTableRecord.ModelSpace, BlockTableRecord.PaperSpace }.Where(blocks.Has)
+                .SelectMany(name => ((BlockTableRecord)Database.Open(blocks[name], false)).EntityIds).Where(id => !id.IsErased);
+            return Selector.Result(all, filter);
         }
 
         public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2)

@@ -835,7 +835,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class RasterImage : Entity
     {
-        private CoordinateSystem3d orientation;
+        private CoordinateSystem3d orientation = new CoordinateSystem3d(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
 
         public ObjectId ImageDefId { get; set; }
 
@@ -845,7 +845,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { orientation = value; }
         }
 
-        public double Rotation { get; set; }
+        // 转角：图像 X 轴与 WCS X 轴的夹角；改变它即绕插入点在图像平面内旋转图像，如 AutoCAD
+        public double Rotation
+        {
+            get { return Math.Atan2(orientation.Xaxis.Y, orientation.Xaxis.X); }
+            set
+            {
+                double by = value - Rotation;
+                Vector3d normal = orientation.Zaxis;
+                orientation = new CoordinateSystem3d(orientation.Origin, orientation.Xaxis.RotateBy(by, normal), orientation.Yaxis.RotateBy(by, normal));
+            }
+        }
 
         internal override IEnumerable<Point3d> ExtentPoints()
         {

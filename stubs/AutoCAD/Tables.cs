@@ -80,9 +80,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return ids.Where(id => !id.IsErased); }
         }
 
+        // 如 AutoCAD，遍历时跳过已删除的记录
         public IEnumerator GetEnumerator()
         {
-            return ids.GetEnumerator();
+            return Ids.ToList().GetEnumerator();
         }
     }
 
