@@ -440,7 +440,7 @@ namespace AcEdPublicDll
                 TextStyleTable TxtStyleTbl = acTrans.GetObject(acCurDb.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;//打开文字样式表
                 if (TxtStyleTbl.Has(TextStyleName))
                 {
-                    TextStyleTableRecord acTxtStyleTblRec = new TextStyleTableRecord();
+                    TextStyleTableRecord acTxtStyleTblRec = acTrans.GetObject(TxtStyleTbl[TextStyleName], OpenMode.ForWrite) as TextStyleTableRecord;
                     acTxtStyleTblRec.Name = TextStyleName;
                     acTxtStyleTblRec.XScale = TextScale;
                     acTxtStyleTblRec.TextSize = TextSize;  //字体高度

@@ -461,7 +461,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // 读出图像的像素尺寸
         public void Load()
         {
-            using (System.Drawing.Image image = System.Drawing.Image.FromFile(SourceFileName))
+            using (System.IO.FileStream file = System.IO.File.OpenRead(SourceFileName))
+            using (System.Drawing.Image image = System.Drawing.Image.FromStream(file))
             {
                 PixelWidth = image.Width;
                 PixelHeight = image.Height;
