@@ -344,8 +344,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get
             {
                 BlockTableRecord btr = (BlockTableRecord)OwnerId.Object;
-                List<ObjectId> current = order.Where(id => btr.EntityIds.Contains(id)).ToList();
-                current.AddRange(btr.EntityIds.Where(id => !current.Contains(id)));
+                List<ObjectId> current = order.Where(id => btr.EntityIds.Contains(id) && !id.IsErased).ToList();
+                current.AddRange(btr.EntityIds.Where(id => !current.Contains(id) && !id.IsErased));
                 return current;
             }
         }
