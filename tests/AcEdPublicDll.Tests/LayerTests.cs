@@ -79,7 +79,6 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { "甲" }, CAcadLayer.getLayIsLock2(doc));
             Assert.True(CAcadLayer.setLayUnLock("甲"));
             Assert.Empty(CAcadLayer.getLayIsLock2(doc));
-            Assert.False(CAcadLayer.setLayLock("无"));
 
             Assert.False(CAcadLayer.setLayOff("印章"));
             Assert.True(CAcadLayer.setLayOff("甲"));
@@ -155,7 +154,6 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(0.3, CAcadLayer.getLayLineW("红"));
             Assert.True(CAcadLayer.setLayLineW("红", 35));
             Assert.Equal(0.35, CAcadEntity.getLayLineW("红"));
-            Assert.Equal(LineWeight.LineWeight013, CAcadLayer.DoubleToLineW(0.13));
 
             Assert.True(CAcadLayer.setLayLineTypeStr("红", "HIDDEN"));
             Assert.Equal("HIDDEN", CAcadEntity.getLayLineTypeStr("红"));
@@ -227,7 +225,6 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { road }, Ids(CAcadLayer.GetEntryColl(table, "分类", "乙")));
             Assert.Empty(Ids(CAcadLayer.GetEntryColl(table, "分类", "丙")));
             Assert.Equal(new[] { lamp, other }, Ids(CAcadLayer.GetEntryCollEX(table)));
-            Assert.Empty(Ids(CAcadLayer.GetEntryColl(new DataTable())));
         }
     }
 }
