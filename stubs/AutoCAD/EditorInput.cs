@@ -672,6 +672,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return SelectAll(null);
         }
 
+        // 如 (ssget "X")：模型与图纸空间中所有未删除的实体，含关闭、冻结图层上的和不可见的
         public PromptSelectionResult SelectAll(SelectionFilter filter)
         {
             return Selector.Result(Selector.All(document.Database), filter);

@@ -89,9 +89,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return ids.Where(id => !id.IsErased); }
         }
 
+        // 如 AutoCAD，遍历时跳过已删除的记录
         public IEnumerator GetEnumerator()
         {
-            return ids.GetEnumerator();
+            return Ids.ToList().GetEnumerator();
         }
     }
 
@@ -356,8 +357,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get
             {
                 BlockTableRecord btr = (BlockTableRecord)OwnerId.Object;
-                List<ObjectId> current = order.Where(id => btr.EntityIds.Contains(id)).ToList();
-                current.AddRange(btr.EntityIds.Where(id => !current.Contains(id)));
+                List<ObjectId> current = order.Where(id => btr.EntityIds.Contains(id) && !id.IsErased).ToList();
+                current.AddRange(btr.EntityIds.Where(id => !current.Contains(id) && !id.IsErased));
                 return current;
             }
         }
@@ -473,7 +474,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // 读出图像的像素尺寸
         public void Load()
         {
-            using (System.Drawing.Image image = System.Drawing.Image.FromFile(SourceFileName))
+            using (System.IO.FileStream file = System.IO.File.OpenRead(SourceFileName))
+            using (System.Drawing.Image image = System.Drawing.Image.FromStream(file))
             {
                 PixelWidth = image.Width;
                 PixelHeight = image.Height;
