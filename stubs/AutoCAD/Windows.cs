@@ -5,13 +5,10 @@ using System.Drawing;
 
 namespace Autodesk.AutoCAD.Windows
 {
+    // 只列出代码用到的值；AutoCAD 的其余停靠边（Left 0x1000、Right 0x2000、Top 0x4000）按数值传入时照样停靠
     [Flags]
     public enum DockSides
     {
-        None = 0,
-        Left = 0x1000,
-        Right = 0x2000,
-        Top = 0x4000,
         Bottom = 0x8000
     }
 
@@ -19,10 +16,7 @@ namespace Autodesk.AutoCAD.Windows
     {
         public enum State
         {
-            Normal = 0,
-            Minimized = 1,
-            Maximized = 2,
-            Hidden = 3
+            Normal = 1
         }
     }
 
@@ -66,7 +60,7 @@ namespace Autodesk.AutoCAD.Windows
 
         public bool Visible
         {
-            get { return form.Visible; }
+            internal get { return form.Visible; }
             set { form.Visible = value; }
         }
 
@@ -86,11 +80,11 @@ namespace Autodesk.AutoCAD.Windows
                 {
                     form.Location = new Point(area.Left, area.Bottom - form.Height);
                 }
-                else if ((value & DockSides.Right) != 0)
+                else if (((int)value & 0x2000) != 0)
                 {
                     form.Location = new Point(area.Right - form.Width, area.Top);
                 }
-                else if ((value & (DockSides.Left | DockSides.Top)) != 0)
+                else if (value != 0)
                 {
                     form.Location = new Point(area.Left, area.Top);
                 }
@@ -99,13 +93,13 @@ namespace Autodesk.AutoCAD.Windows
 
         public Size Size
         {
-            get { return form.Size; }
+            internal get { return form.Size; }
             set { form.Size = value; }
         }
 
         public Size MinimumSize
         {
-            get { return form.MinimumSize; }
+            internal get { return form.MinimumSize; }
             set { form.MinimumSize = value; }
         }
 
@@ -113,9 +107,10 @@ namespace Autodesk.AutoCAD.Windows
         {
             set
             {
-                form.WindowState = value == Window.State.Minimized ? System.Windows.Forms.FormWindowState.Minimized
-                    : value == Window.State.Maximized ? System.Windows.Forms.FormWindowState.Maximized : System.Windows.Forms.FormWindowState.Normal;
-                form.Visible = value != Window.State.Hidden;
+                if (value == Window.State.Normal)
+                {
+                    form.WindowState = System.Windows.Forms.FormWindowState.Normal;
+                }
             }
         }
 

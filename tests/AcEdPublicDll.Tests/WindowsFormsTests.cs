@@ -223,7 +223,7 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Open();
             TreeView layers = new TreeView { Tag = "图层" };
             ListBox props = new ListBox { Tag = new Dictionary<string, string> { { "TEXT", "属性" } } };
-            CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Left, new Size(300, 400));
+            CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Bottom, new Size(300, 400));
             PaletteSet first = CADPalette.ShowPaletteSetDic["工具"];
             Assert.Same(first, CADPalette.Palette);
             Assert.True(first.Visible);
@@ -232,7 +232,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal("属性", props.Parent.Text);
             Assert.Same(layers.Parent.Parent, props.Parent.Parent);
 
-            CADPalette.ShowPaletteSet("工具", new List<Control> { new Label() }, DockSides.Left, new Size(400, 200));
+            CADPalette.ShowPaletteSet("工具", new List<Control> { new Label() }, DockSides.Bottom, new Size(400, 200));
             PaletteSet second = CADPalette.ShowPaletteSetDic["工具"];
             Assert.NotSame(first, second);
             Assert.Equal(0, first.Handle.ToInt32());
