@@ -223,24 +223,31 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Open();
             TreeView layers = new TreeView { Tag = "图层" };
             ListBox props = new ListBox { Tag = new Dictionary<string, string> { { "TEXT", "属性" } } };
-            CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Bottom, new Size(300, 400));
-            PaletteSet first = CADPalette.ShowPaletteSetDic["工具"];
-            Assert.Same(first, CADPalette.Palette);
-            Assert.True(first.Visible);
-            Assert.Equal(new Size(300, 400), first.Size);
-            Assert.Equal("图层", layers.Parent.Text);
-            Assert.Equal("属性", props.Parent.Text);
-            Assert.Same(layers.Parent.Parent, props.Parent.Parent);
+            try
+            {
+                CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Bottom, new Size(300, 400));
+                PaletteSet first = CADPalette.ShowPaletteSetDic["工具"];
+                Assert.Same(first, CADPalette.Palette);
+                Assert.True(first.Visible);
+                Assert.Equal(new Size(300, 400), first.Size);
+                Assert.Equal("图层", layers.Parent.Text);
+                Assert.Equal("属性", props.Parent.Text);
+                Assert.Same(layers.Parent.Parent, props.Parent.Parent);
 
-            CADPalette.ShowPaletteSet("工具", new List<Control> { new Label() }, DockSides.Bottom, new Size(400, 200));
-            PaletteSet second = CADPalette.ShowPaletteSetDic["工具"];
-            Assert.NotSame(first, second);
-            Assert.Equal(0, first.Handle.ToInt32());
-            Assert.True(second.Visible);
+                CADPalette.ShowPaletteSet("工具", new List<Control> { new Label() }, DockSides.Bottom, new Size(400, 200));
+                PaletteSet second = CADPalette.ShowPaletteSetDic["工具"];
+                Assert.NotSame(first, second);
+                Assert.Equal(0, first.Handle.ToInt32());
+                Assert.True(second.Visible);
 
-            CADPalette.ClosePaletteSet("工具");
-            Assert.False(CADPalette.ShowPaletteSetDic.ContainsKey("工具"));
-            Assert.Equal(0, second.Handle.ToInt32());
+                CADPalette.ClosePaletteSet("工具");
+                Assert.False(CADPalette.ShowPaletteSetDic.ContainsKey("工具"));
+                Assert.Equal(0, second.Handle.ToInt32());
+            }
+            finally
+            {
+                CADPalette.ClosePaletteSet("工具");
+            }
         }
 
         private static string Tree()
