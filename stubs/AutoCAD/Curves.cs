@@ -672,6 +672,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 elevation = new Point3d(0, 0, elevation).TransformBy(transform).Z;
             }
         }
+
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            VertexList.Explode(this, entitySet);
+        }
     }
 
     public enum Poly2dType
@@ -774,7 +779,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal static IList<Seg> Segs(List<ObjectId> ids, bool closed)
         {
+            // 样条拟合的多段线经过其拟合顶点，控制点只是框架
             List<Entity> vs = ids.Select(id => (Entity)id.Object).ToList();
+            if (vs.Any(v => !Frame(v)))
+            {
+                vs = vs.Where(v => !Frame(v)).ToList();
+            }
             List<Seg> segs = new List<Seg>();
             int n = closed ? vs.Count : vs.Count - 1;
             for (int i = 0; i < n; i++)
@@ -787,6 +797,34 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 throw new InvalidOperationException("eDegenerateGeometry: polyline has too few vertices");
             }
             return segs;
+        }
+
+        private static bool Frame(Entity vertex)
+        {
+            Vertex2d v2 = vertex as Vertex2d;
+            return v2 != null ? v2.VertexType == Vertex2dType.SplineCtlVertex : ((PolylineVertex3d)vertex).VertexType == Vertex3dType.ControlVertex;
+        }
+
+        // 炸开为直线与圆弧
+        internal static void Explode(Curve curve, DBObjectCollection entitySet)
+        {
+            foreach (Seg s in curve.Segs())
+            {
+                Entity piece;
+                if (s.IsArc)
+                {
+                    Point3d c = s.Center;
+                    double a0 = s.StartAngle;
+                    double a1 = a0 + s.Sweep;
+                    piece = s.Sweep > 0 ? new Arc(c, s.Radius, a0, a1) : new Arc(c, s.Radius, a1, a0);
+                }
+                else
+                {
+                    piece = new Line(s.Start, s.End);
+                }
+                piece.SetPropertiesFrom(curve);
+                entitySet.Add(piece);
+            }
         }
 
         private static Point3d Position(Entity vertex)
@@ -808,6 +846,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<ObjectId> VertexIds = new List<ObjectId>();
         internal bool IsClosed;
+        internal double Elevation;
         internal Poly2dType polyType;
 
         public Poly2dType PolyType
@@ -828,6 +867,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d transform)
         {
             VertexList.TransformBy(VertexIds, transform);
+        }
+
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            VertexList.Explode(this, entitySet);
         }
 
         public IEnumerator GetEnumerator()
@@ -860,6 +904,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d transform)
         {
             VertexList.TransformBy(VertexIds, transform);
+        }
+
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            VertexList.Explode(this, entitySet);
         }
 
         public IEnumerator GetEnumerator()

@@ -430,17 +430,4 @@ namespace Autodesk.AutoCAD.DatabaseServices
             DxfReaderMore.ReadVertex(db, r, owner);
         }
     }
-
-    // 其余实体种类（POLYLINE、SPLINE、HATCH 等）由后续补充
-    internal static class DxfReaderMore
-    {
-        internal static Entity MakeEntity(Database db, DxfReader.Record r)
-        {
-            return null;
-        }
-
-        internal static void ReadVertex(Database db, DxfReader.Record r, Entity owner)
-        {
-        }
-    }
 }

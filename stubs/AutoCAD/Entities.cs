@@ -758,19 +758,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
             PatternName = patternName;
         }
 
-        // 以闭合曲线的 id 追加边界环：多段线取其顶点与凸度，其他曲线取其段
+        // 以闭合曲线的 id 追加边界环：多段线取其顶点与凸度，其他曲线取其段；环的末点重复首点
         public void AppendLoop(HatchLoopTypes loopType, ObjectIdCollection dbObjIds)
         {
             BulgeVertexCollection vertices = new BulgeVertexCollection();
+            Point3d last = Point3d.Origin;
             foreach (ObjectId id in dbObjIds)
             {
                 Curve curve = (Curve)Database.Open(id, false);
                 foreach (Seg s in curve.Segs())
                 {
                     vertices.Add(new BulgeVertex(new Point2d(s.Start.X, s.Start.Y), s.Bulge));
+                    last = s.End;
                 }
                 Boundary.Add(id);
             }
+            if (vertices.Count == 0)
+            {
+                throw new ArgumentException("eInvalidInput: hatch loop has no boundary");
+            }
+            vertices.Add(new BulgeVertex(new Point2d(last.X, last.Y), 0));
             Loops.Add(new HatchLoop(loopType | HatchLoopTypes.Polyline, vertices, null));
         }
 
@@ -787,9 +794,68 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return Loops[loopIndex].LoopType;
         }
 
+        // 如 AutoCAD，取得的是环的副本：改动它不改变填充
         public HatchLoop GetLoopAt(int loopIndex)
         {
-            return Loops[loopIndex];
+            HatchLoop loop = Loops[loopIndex];
+            return new HatchLoop(loop.LoopType, loop.Polyline, loop.Curves == null ? null : new Curve2dCollection(loop.Curves));
+        }
+
+        public override void TransformBy(Matrix3d transform)
+        {
+            bool mirror = Curve.Mirrors(transform);
+            double f = transform.ScaleFactor;
+            Func<Point2d, Point2d> move = p => { Point3d q = new Point3d(p.X, p.Y, Elevation).TransformBy(transform); return new Point2d(q.X, q.Y); };
+            List<HatchLoop> moved = new List<HatchLoop>();
+            foreach (HatchLoop loop in Loops)
+            {
+                BulgeVertexCollection vertices = null;
+                if (loop.Polyline != null)
+                {
+                    vertices = new BulgeVertexCollection();
+                    foreach (BulgeVertex v in loop.Polyline)
+                    {
+                        vertices.Add(new BulgeVertex(move(v.Vertex), mirror ? -v.Bulge : v.Bulge));
+                    }
+                }
+                Curve2dCollection curves = null;
+                if (loop.Curves != null)
+                {
+                    curves = new Curve2dCollection();
+                    foreach (Curve2d c in loop.Curves)
+                    {
+                        LineSegment2d l = c as LineSegment2d;
+                        CircularArc2d a = c as CircularArc2d;
+                        NurbCurve2d n = c as NurbCurve2d;
+                        if (l != null)
+                        {
+                            curves.Add(new LineSegment2d(move(l.StartPoint), move(l.EndPoint)));
+                        }
+                        else if (a != null)
+                        {
+                            // 起止角按弧的方向量取：逆时针弧取起点的新方向角，顺时针弧取其相反数
+                            bool cw = a.IsClockWise != mirror;
+                            Point2d c0 = move(a.Center);
+                            Point2d s0 = move(a.StartPoint);
+                            double start = Math.Atan2(s0.Y - c0.Y, s0.X - c0.X) * (cw ? -1 : 1);
+                            curves.Add(new CircularArc2d(c0, a.Radius * f, start, start + a.EndAngle - a.StartAngle, cw));
+                        }
+                        else if (n != null)
+                        {
+                            NurbCurve2dData d = n.DefinitionData;
+                            Point2dCollection points = new Point2dCollection();
+                            foreach (Point2d p in d.ControlPoints)
+                            {
+                                points.Add(move(p));
+                            }
+                            curves.Add(new NurbCurve2d(d.Degree, d.Knots, points, d.Weights, d.Periodic));
+                        }
+                    }
+                }
+                moved.Add(new HatchLoop(loop.LoopType, vertices, curves));
+            }
+            Loops = moved;
+            Elevation = new Point3d(0, 0, Elevation).TransformBy(transform).Z;
         }
 
         internal override IEnumerable<Point3d> ExtentPoints()

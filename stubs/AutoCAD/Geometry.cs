@@ -917,11 +917,9 @@ namespace Autodesk.AutoCAD.Geometry
         }
     }
 
-    // A circular arc in the plane. StartAngle and EndAngle are measured counter-clockwise
-    // from the X axis. The arc is traced from StartAngle to EndAngle: counter-clockwise when
-    // IsClockWise is false, clockwise when it is true. In both cases
-    // StartPoint = Center + Radius * (cos StartAngle, sin StartAngle) and
-    // EndPoint = Center + Radius * (cos EndAngle, sin EndAngle).
+    // A circular arc in the plane, traced from StartAngle to EndAngle (EndAngle - StartAngle is the
+    // sweep). Angles are measured from the X axis in the arc's own direction, as AutoCAD (and the
+    // DXF HATCH arc edge) does: counter-clockwise when IsClockWise is false, clockwise when it is true.
     public class CircularArc2d : Curve2d
     {
         private readonly Point2d center;
@@ -966,12 +964,12 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Point2d StartPoint
         {
-            get { return new Point2d(center.X + radius * Math.Cos(startAngle), center.Y + radius * Math.Sin(startAngle)); }
+            get { return new Point2d(center.X + radius * Math.Cos(startAngle), center.Y + (isClockWise ? -radius : radius) * Math.Sin(startAngle)); }
         }
 
         public Point2d EndPoint
         {
-            get { return new Point2d(center.X + radius * Math.Cos(endAngle), center.Y + radius * Math.Sin(endAngle)); }
+            get { return new Point2d(center.X + radius * Math.Cos(endAngle), center.Y + (isClockWise ? -radius : radius) * Math.Sin(endAngle)); }
         }
     }
 

@@ -281,7 +281,7 @@ namespace AcEdPublicDll
             ptArr.Add(pSpl.StartPoint);
             while (dist < SplLen)
             {
-                if (dist + distStep >= SplLen)
+                if (dist + 2 * distStep >= SplLen)
                 {
 
                     break;

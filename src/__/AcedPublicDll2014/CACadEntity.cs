@@ -163,7 +163,7 @@ namespace AcEdPublicDll
                 pts.Add(spl.StartPoint);
                 while (d1 < dl)
                 {
-                    if (d1 + d >= dl) break;
+                    if (d1 + d * 2 >= dl) break;
                     Point3d pt1 = spl.GetPointAtDist(d1);
                     Point3d pt2 = spl.GetPointAtDist(d1 + d);
                     Point3d pt3 = spl.GetPointAtDist(d1 + d * 2);
