@@ -833,6 +833,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return v2 != null ? v2.Position : ((PolylineVertex3d)vertex).Position;
         }
 
+        // 复制多段线时顶点也复制（放入同一图纸，尚无拥有者），变换副本不动原顶点
+        internal static List<ObjectId> Copy(List<ObjectId> ids)
+        {
+            return ids.Select(id =>
+            {
+                Entity v = (Entity)((Entity)id.Object).Clone();
+                return id.Database.Add(v);
+            }).ToList();
+        }
+
         internal static void TransformBy(List<ObjectId> ids, Matrix3d transform)
         {
             foreach (ObjectId id in ids)
@@ -874,6 +884,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             VertexList.Explode(this, entitySet);
         }
 
+        public override object Clone()
+        {
+            Polyline2d copy = (Polyline2d)base.Clone();
+            copy.VertexIds = VertexList.Copy(VertexIds);
+            return copy;
+        }
+
         public IEnumerator GetEnumerator()
         {
             return VertexIds.GetEnumerator();
@@ -909,6 +926,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void Explode(DBObjectCollection entitySet)
         {
             VertexList.Explode(this, entitySet);
+        }
+
+        public override object Clone()
+        {
+            Polyline3d copy = (Polyline3d)base.Clone();
+            copy.VertexIds = VertexList.Copy(VertexIds);
+            return copy;
         }
 
         public IEnumerator GetEnumerator()

@@ -92,6 +92,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal static void ReadVertex(Database db, DxfReader.Record r, Entity owner)
         {
             int flags = (int)r.Num(70, 0);
+            long handle;
+            long.TryParse(r.Str(5, "0").Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out handle);
             Polyline2d pl2 = owner as Polyline2d;
             Polyline3d pl3 = owner as Polyline3d;
             if (pl2 != null)
@@ -102,6 +104,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 v.vertexType = (flags & 16) != 0 ? Vertex2dType.SplineCtlVertex : (flags & 8) != 0 ? Vertex2dType.SplineFitVertex
                     : (flags & 1) != 0 ? Vertex2dType.CurveFitVertex : Vertex2dType.Vertex;
                 v.SetPropertiesFrom(owner);
+                db.AddWithHandle(v, handle);
                 VertexList.Append(pl2, pl2.VertexIds, v);
             }
             else if (pl3 != null)
@@ -109,6 +112,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 PolylineVertex3d v = new PolylineVertex3d { position = r.Point(10) };
                 v.vertexType = (flags & 16) != 0 ? Vertex3dType.ControlVertex : (flags & 8) != 0 ? Vertex3dType.FitVertex : Vertex3dType.SimpleVertex;
                 v.SetPropertiesFrom(owner);
+                db.AddWithHandle(v, handle);
                 VertexList.Append(pl3, pl3.VertexIds, v);
             }
         }

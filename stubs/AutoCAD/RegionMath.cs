@@ -105,7 +105,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return region;
         }
 
-        // 直线段取起点，弧段按弦高误差细分
+        // 直线段取起点，弧段按弦高误差细分；中间的细分点放在略大的半径 rr 上，使折线围成的扇形面积等于圆弧扇形面积
         internal static List<Point2d> Flatten(IList<Seg> segs)
         {
             List<Point2d> points = new List<Point2d>();
@@ -117,10 +117,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     double r = s.Radius;
                     double step = r <= Sagitta ? Math.PI / 2 : 2 * Math.Acos(1 - Sagitta / r);
                     int n = Math.Max(4, Math.Min(100000, (int)Math.Ceiling(Math.Abs(s.Sweep) / step)));
+                    double th = Math.Abs(s.Sweep) / n;
+                    double a = (n - 2) * Math.Sin(th);
+                    double b = 2 * r * Math.Sin(th);
+                    double rr = (-b + Math.Sqrt(b * b + 4 * a * r * r * n * th)) / (2 * a);
+                    Point3d c = s.Center;
                     for (int k = 1; k < n; k++)
                     {
                         Point3d p = s.PointAt((double)k / n);
-                        points.Add(new Point2d(p.X, p.Y));
+                        points.Add(new Point2d(c.X + (p.X - c.X) * rr / r, c.Y + (p.Y - c.Y) * rr / r));
                     }
                 }
             }

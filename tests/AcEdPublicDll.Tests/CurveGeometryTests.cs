@@ -41,9 +41,12 @@ namespace AcEdPublicDll.Tests
                 "CIRCLE|5|C1|8|0|10|0|20|0|40|2",
                 "POLYLINE|5|D1|8|0|66|1|70|1|0|VERTEX|8|0|10|0|20|0|42|1|0|VERTEX|8|0|10|4|20|0|0|VERTEX|8|0|10|4|20|4|0|SEQEND",
                 "SPLINE|5|E1|8|0|70|8|71|3|72|8|73|4|40|0|40|0|40|0|40|0|40|1|40|1|40|1|40|1|10|0|20|0|10|10|20|10|10|20|20|-10|10|30|20|0",
-                // 边界：两条直线、一段顺时针圆弧 (10,10)→(15,5)→(10,0)、一条直线；面积 100 + 12.5π
-                "HATCH|5|F1|8|0|2|SOLID|70|1|71|0|91|1|92|1|93|4|72|1|10|0|20|0|11|0|21|10|72|1|10|0|20|10|11|10|21|10"
-                + "|72|2|10|10|20|5|40|5|50|270|51|90|73|0|72|1|10|10|20|0|11|0|21|0|97|0|75|0|76|1|98|0");
+                // 边界：顺时针圆弧 (10,10)→(15,5)→(10,0) 与三条直线；面积 100 + 12.5π
+                // 第二个环：三次样条 (0,0)→(10,0) 加一条直线
+                "HATCH|5|F1|8|0|2|SOLID|70|1|71|0|91|2|92|1|93|4|72|2|10|10|20|5|40|5|50|270|51|90|73|0"
+                + "|72|1|10|10|20|0|11|0|21|0|72|1|10|0|20|0|11|0|21|10|72|1|10|0|20|10|11|10|21|10|97|0"
+                + "|92|16|93|2|72|4|94|3|73|0|74|0|95|8|96|4|40|0|40|0|40|0|40|0|40|1|40|1|40|1|40|1"
+                + "|10|0|20|0|10|0|20|10|10|10|20|10|10|10|20|0|72|1|10|10|20|0|11|0|21|0|97|0|75|0|76|1|98|0");
             Polyline arc = CAcadEntity.CrueToPl(doc, Id("A1"));
             Assert.Equal(2, arc.NumberOfVertices);
             Assert.Equal(new Point3d(10, 0, 0), arc.StartPoint);
@@ -80,11 +83,19 @@ namespace AcEdPublicDll.Tests
             Assert.True(arcPts[19].DistanceTo(new Point3d(0, 10, 0)) < 1e-9);
             Assert.True(CAcadEntity.CreatPline(pts, new DoubleCollection()).GetBulgeAt(0) == 0);
 
-            Entity hatch = CAcadEntity.OpenObject(doc, Id("F1"), OpenMode.ForRead);
+            Polyline major = CAcadEntity.CrueToPl(doc, new Arc(Point3d.Origin, 10, 0, 1.5 * Math.PI));
+            Assert.Equal(15 * Math.PI, major.GetDistanceAtParameter(major.EndParam), 6);
+
+            Hatch hatch = (Hatch)CAcadEntity.OpenObject(doc, Id("F1"), OpenMode.ForRead);
             List<Polyline> loops = CAcadEntity.hatchToPtArr(hatch);
-            Assert.Single(loops);
+            Assert.Equal(2, loops.Count);
             Assert.Equal(100 + 12.5 * Math.PI, loops[0].Area, 6);
-            Assert.Single(CAcadEntity.hatchToPtArr(hatch));
+            Assert.Equal(2, CAcadEntity.hatchToPtArr(hatch).Count);
+            Point3dCollection onSpline = new Point3dCollection();
+            Polyline edge = CAcadEntity.getSplineSamplePoints((SplineEntity2d)hatch.GetLoopAt(1).Curves[0], ref onSpline);
+            Assert.Equal(new Point3d(10, 0, 0), edge.EndPoint);
+            Assert.Equal(7.5, edge.GeometricExtents.MaxPoint.Y, 2);
+            Assert.Equal(onSpline.Count, edge.NumberOfVertices);
             Assert.Null(CAcadEntity.hatchToPtArr(spline));
         }
 
@@ -173,7 +184,7 @@ namespace AcEdPublicDll.Tests
             string blocks = "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|B|10|0|20|0"
                 + "|0|LINE|8|0|10|0|20|0|11|1|21|0"
                 + "|0|LWPOLYLINE|8|0|90|3|70|1|10|0|20|0|10|2|20|0|10|2|20|1"
-                + "|0|TEXT|8|0|10|0|20|2|40|1|1|note"
+                + "|0|TEXT|8|0|10|0|20|2|40|1|1|note|0|POLYLINE|8|0|66|1|70|0|0|VERTEX|8|0|10|0|20|0|0|VERTEX|8|0|10|0|20|-1|0|SEQEND"
                 + "|0|ATTDEF|8|0|10|0|20|3|40|1|1|x|2|NO|3|No"
                 + "|0|HATCH|8|0|2|SOLID|70|1|91|1|92|2|72|0|73|1|93|3|10|0|20|0|10|1|20|0|10|0|20|1|0|ENDBLK|";
             Application.DocumentManager.Reset();
@@ -185,13 +196,14 @@ namespace AcEdPublicDll.Tests
 
             DBObjectCollection all = new DBObjectCollection();
             CAcadEntity.getAll(ref all, br);
-            Assert.Equal(5, all.Count);
+            Assert.Equal(6, all.Count);
             Line line = all.OfType<Line>().Single();
             Assert.True(line.StartPoint.DistanceTo(new Point3d(100, 50, 0)) < 1e-9);
             Assert.True(line.EndPoint.DistanceTo(new Point3d(100, 52, 0)) < 1e-9);
 
             List<Entity> curves = CAcadEntity.getSubInEnt(br, "BLOCK:POLYLINE");
-            Assert.Equal(2, curves.Count);
+            Assert.Equal(3, curves.Count);
+            Assert.Equal(new Point3d(102, 50, 0), ((Curve)curves.Single(c => c is Polyline2d)).EndPoint);
             Assert.Equal(4, curves.OfType<Polyline>().Single().Area, 9);
             Assert.Equal("note", ((DBText)CAcadEntity.getSubInEnt(br, "ENTITY:TEXT").Single()).TextString);
             Polyline fill = (Polyline)CAcadEntity.getSubInEnt(br, "BLOCK:POLYGON").Single();
