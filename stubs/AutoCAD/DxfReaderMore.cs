@@ -235,9 +235,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     {
                         curves.Add(ReadSplineEdge(c));
                     }
-                    else
+                    else if (kind == 3)
                     {
-                        throw new NotSupportedException("HATCH edge type " + kind + " (elliptic arc) is not read by this stand-in");
+                        // 椭圆弧（此处的 API 中无对应的 2d 曲线）以 16 段直线近似
+                        Point2d center = c.Point(10);
+                        Point2d major = c.Point(11);
+                        double ratio = c.Next(40);
+                        double start = c.Next(50) * Math.PI / 180;
+                        double sweep = c.Next(51) * Math.PI / 180 - start;
+                        sweep = sweep <= 0 ? sweep + 2 * Math.PI : sweep;
+                        double sign = c.Next(73) == 0 ? -1 : 1;
+                        Func<double, Point2d> at = t => new Point2d(center.X + major.X * Math.Cos(t) - major.Y * ratio * Math.Sin(t) * sign,
+                            center.Y + major.Y * Math.Cos(t) + major.X * ratio * Math.Sin(t) * sign);
+                        for (int j = 0; j < 16; j++)
+                        {
+                            curves.Add(new LineSegment2d(at(start + sweep * j / 16), at(start + sweep * (j + 1) / 16)));
+                        }
                     }
                 }
                 hatch.Loops.Add(new HatchLoop(type, null, curves));
