@@ -42,7 +42,7 @@ namespace AcEdPublicDll
                 double stAngle = arc.StartAngle;
                 double endAngle = arc.EndAngle;
                 double s1 = CAcadMath.Dist2P(ptStart, ptEnd) / 2;
-                double s2 = Math.Sqrt(r * r - s1 * s1);
+                double s2 = arc.Length > Math.PI * r ? -Math.Sqrt(r * r - s1 * s1) : Math.Sqrt(r * r - s1 * s1);
                 double mid = (r - s2) / s1;
                 Point3d pm = arc.GetPointAtDist(arc.Length / 2);
                 if (CAcadMath.Clockwise(ptStart, pm, ptEnd) == -1)
@@ -163,7 +163,7 @@ namespace AcEdPublicDll
                 pts.Add(spl.StartPoint);
                 while (d1 < dl)
                 {
-                    if (d1 + d >= dl) break;
+                    if (d1 + d * 2 >= dl) break;
                     Point3d pt1 = spl.GetPointAtDist(d1);
                     Point3d pt2 = spl.GetPointAtDist(d1 + d);
                     Point3d pt3 = spl.GetPointAtDist(d1 + d * 2);
