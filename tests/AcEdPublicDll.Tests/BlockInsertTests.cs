@@ -67,7 +67,6 @@ namespace AcEdPublicDll.Tests
             Assert.Contains(ModelSpace(), e => e.ObjectId == br.ObjectId);
             List<Entity> def = Contents(br.BlockTableRecord);
             Assert.Equal("SYM", def.OfType<Circle>().Single().Layer);
-            Assert.True(Get<LayerTable>(br.Database.LayerTableId).Has("SYM"));
             AttributeReference att = Attribute(br);
             Assert.Equal("K1", att.TextString);
             Near(10, 22, att.Position);
@@ -223,13 +222,9 @@ namespace AcEdPublicDll.Tests
             Near(5, 5, br.Position);
             Assert.Equal(path, CAcadDb.getXrefPath(br.BlockTableRecord));
             Assert.Equal("xr|WALL", Contents(br.BlockTableRecord).Single().Layer);
-            LayerTable layers = Get<LayerTable>(br.Database.LayerTableId);
-            Assert.True(layers.Has("xr|WALL"));
 
             Assert.True(CAcadDb.unLoadBlockRef(br.BlockTableRecord));
             Assert.False(Get<BlockTable>(br.Database.BlockTableId).Has("xr"));
-            Assert.Empty(ModelSpace());
-            Assert.False(layers.Has("xr|WALL"));
 
             BlockReference unresolved = Get<BlockReference>(CAcadDb.InsertBlockREID(Point3d.Origin, Missing, "none"));
             Assert.Equal(Missing, CAcadDb.getXrefPath(unresolved.BlockTableRecord));

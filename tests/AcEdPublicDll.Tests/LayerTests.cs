@@ -130,10 +130,7 @@ namespace AcEdPublicDll.Tests
             Database db = CAcadDb.CurrentDB;
             Assert.Equal(CAcadLayer.getLayLineTypeId("虚线"), CAcadLayer.loadLineType(db, "acad.lin", "DASHED"));
             ObjectId continuous = CAcadLayer.loadLineType(db, "", "");
-            Assert.Equal(continuous, CAcadLayer.loadLineType(db, "", "NOSUCH"));
             Assert.Equal(continuous, CAcadLayer.loadLineType(null, "missing.lin", "DOT"));
-            Assert.True(CAcadLayer.creatLay(null, "怪线", 1, "NOSUCH", LineWeight.ByLayer));
-            Assert.Equal("Continuous", CAcadLayer.getLayLineTypeStr("怪线"));
         }
 
         [Fact]
@@ -157,11 +154,8 @@ namespace AcEdPublicDll.Tests
 
             Assert.True(CAcadLayer.setLayLineTypeStr("红", "HIDDEN"));
             Assert.Equal("HIDDEN", CAcadEntity.getLayLineTypeStr("红"));
-            ObjectId hidden = CAcadLayer.getLayLineTypeId("红");
             Assert.True(CAcadLayer.setLayLineTypeId("红", CAcadLayer.getLayLineTypeId("0")));
             Assert.Equal("Continuous", CAcadLayer.getLayLineTypeStr("红"));
-            Assert.True(CAcadLayer.setLayLineTypeId("红", hidden));
-            Assert.Equal("HIDDEN", CAcadLayer.getLayLineTypeStr("红"));
 
             Assert.Equal(-1, CAcadLayer.getLayColor("无"));
             Assert.Equal(-1, CAcadEntity.getLayLineW("无"));

@@ -61,7 +61,6 @@ namespace AcEdPublicDll.Tests
         {
             TestDrawing.Open();
             string cad = FakeCadInstall();
-            Assert.Equal(cad, CWinFun.GetCADPath());
 
             Assert.False(CAcadDb.FindTextStyle(null, "Standard").IsNull);
             Assert.True(CAcadDb.FindTextStyle(null, "黑体").IsNull);

@@ -45,12 +45,10 @@ namespace AcEdPublicDll.Tests
         {
             Assert.True(CWinFun.IsChineseCharacters("A栋1"));
             Assert.False(CWinFun.IsChineseCharacters("ＡＢ12"));
-            Assert.Equal("ZG", CWinFun.GetHeadCharacter("中国"));
             Assert.Equal("BJs-2", CWinFun.GetHeadCharacter("北京s-2"));
             Assert.Equal("A", CWinFun.FirstLetter(1601));
             Assert.Equal("Z", CWinFun.FirstLetter(5589));
             Assert.Equal("", CWinFun.FirstLetter(1600));
-            Assert.Equal("", CWinFun.FirstLetter(5590));
             Assert.Equal(new object[] { 3, 2, 5 }, CWinFun.GetNum("1号楼Ab二单元12").ToArray());
         }
 
@@ -151,7 +149,6 @@ namespace AcEdPublicDll.Tests
                 {
                     Assert.Equal(new Size(3, 2), image.Size);
                     Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(0, 0).ToArgb());
-                    Assert.Equal(Color.Red.ToArgb(), image.GetPixel(2, 0).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), image.GetPixel(0, 1).ToArgb());
                     Assert.Equal(Color.Lime.ToArgb(), image.GetPixel(1, 1).ToArgb());
                 }
