@@ -45,7 +45,7 @@ namespace AcEdPublicDll.Tests
         {
             Assert.True(CWinFun.IsChineseCharacters("A栋1"));
             Assert.False(CWinFun.IsChineseCharacters("ＡＢ12"));
-            Assert.Equal("BJs-2", CWinFun.GetHeadCharacter("北京s-2"));
+            Assert.Equal("ZGs-2", CWinFun.GetHeadCharacter("中国s-2"));
             Assert.Equal("A", CWinFun.FirstLetter(1601));
             Assert.Equal("Z", CWinFun.FirstLetter(5589));
             Assert.Equal("", CWinFun.FirstLetter(1600));
