@@ -19,6 +19,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentLock : IDisposable
     {
+        internal DocumentLock()
+        {
+        }
+
         public void Dispose()
         {
         }

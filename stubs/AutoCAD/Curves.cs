@@ -288,10 +288,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private double startAngle;
         private double endAngle;
 
-        public Arc()
-        {
-        }
-
         public Arc(Point3d center, double radius, double startAngle, double endAngle)
         {
             this.center = center;
@@ -385,10 +381,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d center;
         private double radius;
 
-        public Circle()
-        {
-        }
-
         public Circle(Point3d center, Vector3d normal, double radius)
         {
             this.center = center;
@@ -463,6 +455,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class BulgeVertexCollection : IEnumerable
     {
         private readonly List<BulgeVertex> items = new List<BulgeVertex>();
+
+        internal BulgeVertexCollection()
+        {
+        }
 
         internal void Add(BulgeVertex v)
         {
@@ -715,6 +711,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal double bulge;
         internal Vertex2dType vertexType;
 
+        internal Vertex2d()
+        {
+        }
+
         public Vertex2dType VertexType
         {
             get { return vertexType; }
@@ -745,6 +745,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Point3d position;
         internal Vertex3dType vertexType;
+
+        internal PolylineVertex3d()
+        {
+        }
 
         public Vertex3dType VertexType
         {
@@ -859,6 +863,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal double Elevation;
         internal Poly2dType polyType;
 
+        internal Polyline2d()
+        {
+        }
+
         public Poly2dType PolyType
         {
             get { return polyType; }
@@ -902,6 +910,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> VertexIds = new List<ObjectId>();
         internal bool IsClosed;
         internal Poly3dType polyType;
+
+        internal Polyline3d()
+        {
+        }
 
         public Poly3dType PolyType
         {

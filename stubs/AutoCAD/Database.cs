@@ -235,6 +235,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private ResultBuffer xdata;
 
+        internal DBObject()
+        {
+        }
+
         internal Database Database { get; set; }
         internal long HandleValue { get; set; }
         internal ObjectId OwnerId { get; set; }

@@ -54,6 +54,10 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly List<string[]> keywords = new List<string[]>();
 
+        internal KeywordCollection()
+        {
+        }
+
         public string Default { get; set; }
 
         public void Add(string globalName)

@@ -609,6 +609,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Point3d[] Corners = new Point3d[4];
 
+        internal Solid()
+        {
+        }
+
         internal override IEnumerable<Point3d> ExtentPoints()
         {
             return Corners;
@@ -624,6 +628,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Point3d Min;
         internal Point3d Max;
+
+        internal Solid3d()
+        {
+        }
 
         internal override IEnumerable<Point3d> ExtentPoints()
         {
@@ -649,6 +657,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Region : Entity
     {
         internal List<List<Point2d>> Loops = new List<List<Point2d>>();
+
+        internal Region()
+        {
+        }
 
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {

@@ -13,6 +13,10 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     {
         internal readonly List<Drawable> Drawn = new List<Drawable>();
 
+        internal WorldGeometry()
+        {
+        }
+
         public bool Draw(Drawable value)
         {
             Drawn.Add(value);
@@ -23,6 +27,10 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public class WorldDraw
     {
         private readonly WorldGeometry geometry = new WorldGeometry();
+
+        internal WorldDraw()
+        {
+        }
 
         public WorldGeometry Geometry
         {

@@ -98,6 +98,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class BlockTable : SymbolTable
     {
+        internal BlockTable()
+        {
+        }
+
         internal ObjectId Add(BlockTableRecord record)
         {
             return AddRecord(record);
@@ -136,6 +140,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal string XrefPath;
         internal bool IsUnloaded;
         private ObjectId drawOrderTableId;
+
+        internal BlockTableRecord()
+        {
+        }
 
         public ObjectId AppendEntity(Entity entity)
         {
@@ -183,6 +191,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LayerTable : SymbolTable
     {
+        internal LayerTable()
+        {
+        }
+
         public ObjectId Add(LayerTableRecord value)
         {
             return AddRecord(value);
@@ -236,6 +248,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LinetypeTable : SymbolTable
     {
+        internal LinetypeTable()
+        {
+        }
+
         internal ObjectId Add(LinetypeTableRecord value)
         {
             return AddRecord(value);
@@ -246,10 +262,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal string Comments = "";
         internal List<double> Dashes = new List<double>();
+
+        internal LinetypeTableRecord()
+        {
+        }
     }
 
     public class RegAppTable : SymbolTable
     {
+        internal RegAppTable()
+        {
+        }
+
         public ObjectId Add(RegAppTableRecord value)
         {
             return AddRecord(value);
@@ -262,6 +286,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class TextStyleTable : SymbolTable
     {
+        internal TextStyleTable()
+        {
+        }
+
         public ObjectId Add(TextStyleTableRecord value)
         {
             return AddRecord(value);
@@ -318,6 +346,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Dictionary<string, ObjectId> entries = new Dictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
 
+        internal DBDictionary()
+        {
+        }
+
         public bool Contains(string entryName)
         {
             ObjectId id;
@@ -352,6 +384,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private List<ObjectId> order = new List<ObjectId>();
 
+        internal DrawOrderTable()
+        {
+        }
+
         internal List<ObjectId> Order
         {
             get
@@ -382,12 +418,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal string LayoutName;
 
+        internal Layout()
+        {
+        }
+
         public ObjectId BlockTableRecordId { get; internal set; }
     }
 
     public class LayoutManager
     {
         private static readonly LayoutManager current = new LayoutManager();
+
+        internal LayoutManager()
+        {
+        }
 
         public static LayoutManager Current
         {

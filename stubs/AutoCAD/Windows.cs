@@ -14,6 +14,10 @@ namespace Autodesk.AutoCAD.Windows
 
     public class Window
     {
+        private Window()
+        {
+        }
+
         public enum State
         {
             Normal = 1
