@@ -330,28 +330,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
             t = (param - startAngle) / Sweep;
         }
 
-        public Point3d Center
+        internal Point3d Center
         {
             get { return center; }
-            set { center = value; }
         }
 
         public double Radius
         {
             get { return radius; }
-            set { radius = value; }
         }
 
         public double StartAngle
         {
             get { return startAngle; }
-            set { startAngle = Norm(value); }
         }
 
         public double EndAngle
         {
             get { return endAngle; }
-            set { endAngle = Norm(value); }
         }
 
         public double Length
@@ -414,13 +410,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Center
         {
             get { return center; }
-            set { center = value; }
         }
 
         public double Radius
         {
             get { return radius; }
-            set { radius = value; }
         }
 
         public override void TransformBy(Matrix3d transform)

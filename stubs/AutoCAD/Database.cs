@@ -170,7 +170,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(ObjectId id)

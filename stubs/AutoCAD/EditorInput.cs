@@ -58,7 +58,7 @@ namespace Autodesk.AutoCAD.EditorInput
         {
         }
 
-        public string Default { get; set; }
+        public string Default { internal get; set; }
 
         public void Add(string globalName)
         {
@@ -163,16 +163,16 @@ namespace Autodesk.AutoCAD.EditorInput
             Message = message;
         }
 
-        public string Message { get; set; }
+        public string Message { internal get; set; }
 
         public KeywordCollection Keywords
         {
             get { return keywords; }
         }
 
-        public bool AllowNone { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
+        public bool AllowNone { internal get; set; }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
     }
 
     public class PromptEntityOptions
@@ -211,12 +211,12 @@ namespace Autodesk.AutoCAD.EditorInput
             get { return keywords; }
         }
 
-        public bool AllowNone { get; set; }
+        public bool AllowNone { internal get; set; }
     }
 
     public class PromptSelectionOptions
     {
-        public string MessageForAdding { get; set; }
+        public string MessageForAdding { internal get; set; }
     }
 
     public class SelectedObject
@@ -323,11 +323,6 @@ namespace Autodesk.AutoCAD.EditorInput
             this.entity = entity;
         }
 
-        protected Entity Entity
-        {
-            get { return entity; }
-        }
-
         protected abstract SamplerStatus Sampler(JigPrompts prompts);
 
         protected abstract bool Update();
@@ -373,11 +368,11 @@ namespace Autodesk.AutoCAD.EditorInput
             Message = message;
         }
 
-        public string Message { get; set; }
-        public UserInputControls UserInputControls { get; set; }
-        public CursorType Cursor { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
+        public string Message { internal get; set; }
+        public UserInputControls UserInputControls { internal get; set; }
+        public CursorType Cursor { internal get; set; }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
 
         public KeywordCollection Keywords
         {

@@ -99,7 +99,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double WidthFactor
         {
-            get { return widthFactor; }
+            internal get { return widthFactor; }
             set { widthFactor = value; }
         }
 
@@ -117,7 +117,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public TextHorizontalMode HorizontalMode
         {
-            get { return horizontalMode; }
+            internal get { return horizontalMode; }
             set { horizontalMode = value; }
         }
 
@@ -139,7 +139,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId TextStyleId
         {
-            get { return textStyleId; }
+            internal get { return textStyleId; }
             set { textStyleId = value; }
         }
 
@@ -180,14 +180,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AttributeDefinition : DBText
     {
-        public bool Constant { get; set; }
+        public bool Constant { internal get; set; }
         public string Tag { get; set; }
-        public string Prompt { get; set; }
+        public string Prompt { internal get; set; }
     }
 
     public class AttributeReference : DBText
     {
-        public string Tag { get; set; }
+        public string Tag { get; internal set; }
 
         // 按块定义中的属性定义与块参照的变换设置属性
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
@@ -403,7 +403,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Location
         {
-            get { return location; }
+            internal get { return location; }
             set { location = value; }
         }
 
@@ -415,19 +415,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double Width
         {
-            get { return width; }
+            internal get { return width; }
             set { width = value; }
         }
 
         public double Height
         {
-            get { return height; }
             set { height = value; }
         }
 
         public string Contents
         {
-            get { return contents; }
+            internal get { return contents; }
             set { contents = value ?? ""; }
         }
 
@@ -445,13 +444,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public AttachmentPoint Attachment
         {
-            get { return attachment; }
             set { attachment = value; }
         }
 
         public ObjectId TextStyleId
         {
-            get { return textStyleId; }
             set { textStyleId = value; }
         }
 
@@ -514,8 +511,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<Point3d> vertices = new List<Point3d>();
 
-        public bool IsSplined { get; set; }
-        public double Dimasz { get; set; }
+        public bool IsSplined { internal get; set; }
+        public double Dimasz { internal get; set; }
 
         public void AppendVertex(Point3d vertex)
         {
@@ -754,11 +751,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal string PatternName = "";
         internal List<ObjectId> Boundary = new List<ObjectId>();
 
-        public double Elevation { get; set; }
-        public HatchStyle HatchStyle { get; set; }
-        public HatchObjectType HatchObjectType { get; set; }
-        public bool GradientOneColorMode { get; set; }
-        public bool Associative { get; set; }
+        public double Elevation { internal get; set; }
+        public HatchStyle HatchStyle { internal get; set; }
+        public HatchObjectType HatchObjectType { internal get; set; }
+        public bool GradientOneColorMode { internal get; set; }
+        public bool Associative { internal get; set; }
 
         public int NumberOfLoops
         {
@@ -915,18 +912,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private CoordinateSystem3d orientation = new CoordinateSystem3d(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
 
-        public ObjectId ImageDefId { get; set; }
+        public ObjectId ImageDefId { internal get; set; }
 
         public CoordinateSystem3d Orientation
         {
-            get { return orientation; }
             set { orientation = value; }
         }
 
         // 转角：图像 X 轴与 WCS X 轴的夹角；改变它即绕插入点在图像平面内旋转图像，如 AutoCAD
         public double Rotation
         {
-            get { return Math.Atan2(orientation.Xaxis.Y, orientation.Xaxis.X); }
+            internal get { return Math.Atan2(orientation.Xaxis.Y, orientation.Xaxis.X); }
             set
             {
                 double by = value - Rotation;

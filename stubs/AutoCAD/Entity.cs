@@ -229,7 +229,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool Visible
         {
-            get { return visible; }
+            internal get { return visible; }
             set { visible = value; }
         }
 

@@ -1313,7 +1313,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(Point3d value)
@@ -1391,7 +1390,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(Point2d value)
@@ -1452,7 +1450,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(double value)
@@ -1513,7 +1510,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         internal int Add(double value)
@@ -1574,7 +1570,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Curve2d this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         internal int Add(Curve2d value)

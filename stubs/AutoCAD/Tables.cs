@@ -220,7 +220,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // 冻结当前图层会失败，如 AutoCAD
         public bool IsFrozen
         {
-            get { return isFrozen; }
+            internal get { return isFrozen; }
             set
             {
                 if (value && Database != null && Database.Clayer == ObjectId)
@@ -298,9 +298,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class TextStyleTableRecord : SymbolTableRecord
     {
-        public double TextSize { get; set; }
-        public double XScale { get; set; }
-        public string FileName { get; set; }
+        public double TextSize { internal get; set; }
+        public double XScale { internal get; set; }
+        public string FileName { internal get; set; }
         public string BigFontFileName { get; set; }
 
         public TextStyleTableRecord()
@@ -313,11 +313,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class ViewTableRecord : SymbolTableRecord
     {
-        public bool IsPaperspaceView { get; set; }
-        public Point2d CenterPoint { get; set; }
-        public double Height { get; set; }
-        public double Width { get; set; }
-        public Vector3d ViewDirection { get; set; }
+        public bool IsPaperspaceView { internal get; set; }
+        public Point2d CenterPoint { internal get; set; }
+        public double Height { internal get; set; }
+        public double Width { internal get; set; }
+        public Vector3d ViewDirection { internal get; set; }
     }
 
     public struct DBDictionaryEntry
@@ -482,19 +482,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Material : DBObject
     {
         public string Name { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { internal get; set; }
     }
 
     public class RasterImageDef : DBObject
     {
         internal const string DictionaryKey = "ACAD_IMAGE_DICT";
 
-        public string SourceFileName { get; set; }
-        public bool ImageModified { get; set; }
-        public Unit ResolutionUnits { get; set; }
+        public string SourceFileName { internal get; set; }
+        public bool ImageModified { internal get; set; }
+        public Unit ResolutionUnits { internal get; set; }
         internal bool IsLoaded { get; private set; }
         internal int PixelWidth { get; private set; }
         internal int PixelHeight { get; private set; }
