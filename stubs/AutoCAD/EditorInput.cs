@@ -50,7 +50,7 @@ namespace Autodesk.AutoCAD.EditorInput
         Accept3dCoordinates = 128
     }
 
-    public class KeywordCollection : IEnumerable
+    public class KeywordCollection
     {
         private readonly List<string[]> keywords = new List<string[]>();
 
@@ -88,11 +88,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal int Count
         {
             get { return keywords.Count; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return keywords.Select(k => k[0]).GetEnumerator();
         }
     }
 
@@ -316,11 +311,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public abstract class EntityJig : Jig
     {
-        private readonly Entity entity;
-
         protected EntityJig(Entity entity)
         {
-            this.entity = entity;
         }
 
         protected abstract SamplerStatus Sampler(JigPrompts prompts);
