@@ -1489,7 +1489,7 @@ namespace Autodesk.AutoCAD.Geometry
         }
     }
 
-    public class KnotCollection : IEnumerable<double>
+    public class KnotCollection
     {
         private readonly List<double> items = new List<double>();
 
@@ -1538,15 +1538,6 @@ namespace Autodesk.AutoCAD.Geometry
             return items.ToArray();
         }
 
-        public IEnumerator<double> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     public class Curve2dCollection : IEnumerable<Curve2d>
