@@ -57,11 +57,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             variables["DIMSCALE"] = 1.0;
         }
 
-        internal string Name
-        {
-            get { return database.FileName ?? "Drawing1.dwg"; }
-        }
-
         public Database Database
         {
             get { return database; }

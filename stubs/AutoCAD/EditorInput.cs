@@ -84,11 +84,6 @@ namespace Autodesk.AutoCAD.EditorInput
             }
             return null;
         }
-
-        internal int Count
-        {
-            get { return keywords.Count; }
-        }
     }
 
     public class PromptResult
@@ -231,11 +226,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal SelectionSet(IEnumerable<ObjectId> ids)
         {
             this.ids = ids.Distinct().ToList();
-        }
-
-        internal int Count
-        {
-            get { return ids.Count; }
         }
 
         public ObjectId[] GetObjectIds()

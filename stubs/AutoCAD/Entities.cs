@@ -228,11 +228,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return attribute.ObjectId;
         }
 
-        internal int Count
-        {
-            get { return owner.AttributeIds.Count; }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return owner.AttributeIds.GetEnumerator();
@@ -522,11 +517,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetVertexAt(int index, Point3d vertex)
         {
             vertices[index] = vertex;
-        }
-
-        internal IList<Point3d> Vertices
-        {
-            get { return vertices; }
         }
 
         internal override IEnumerable<Point3d> ExtentPoints()

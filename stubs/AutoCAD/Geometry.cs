@@ -259,16 +259,6 @@ namespace Autodesk.AutoCAD.Geometry
             get { return new Vector2d(1.0, 0.0); }
         }
 
-        internal double X
-        {
-            get { return x; }
-        }
-
-        internal double Y
-        {
-            get { return y; }
-        }
-
         // Unsigned angle between the two vectors, in [0, pi].
         public double GetAngleTo(Vector2d vector)
         {
@@ -422,16 +412,6 @@ namespace Autodesk.AutoCAD.Geometry
             return x * v.x + y * v.y + z * v.z;
         }
 
-        internal Vector3d Add(Vector3d v)
-        {
-            return new Vector3d(x + v.x, y + v.y, z + v.z);
-        }
-
-        internal Vector3d Subtract(Vector3d v)
-        {
-            return new Vector3d(x - v.x, y - v.y, z - v.z);
-        }
-
         // Applies the linear part of the matrix (translation is ignored).
         internal Vector3d TransformBy(Matrix3d m)
         {
@@ -476,20 +456,6 @@ namespace Autodesk.AutoCAD.Geometry
                 throw new ArgumentException("A Matrix3d needs 16 elements.", "elements");
             }
             m = (double[])elements.Clone();
-        }
-
-        internal static Matrix3d Identity
-        {
-            get
-            {
-                return new Matrix3d(new double[]
-                {
-                    1, 0, 0, 0,
-                    0, 1, 0, 0,
-                    0, 0, 1, 0,
-                    0, 0, 0, 1
-                });
-            }
         }
 
         internal double this[int row, int col]
@@ -571,36 +537,10 @@ namespace Autodesk.AutoCAD.Geometry
             });
         }
 
-        // Maps the "from" coordinate system onto the "to" coordinate system.
-        internal static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
-            Point3d toOrigin, Vector3d toXAxis, Vector3d toYAxis, Vector3d toZAxis)
-        {
-            Matrix3d from = FromAxes(fromOrigin, fromXAxis, fromYAxis, fromZAxis);
-            Matrix3d to = FromAxes(toOrigin, toXAxis, toYAxis, toZAxis);
-            return to.PostMultiplyBy(from.Inverse());
-        }
-
-        private static Matrix3d FromAxes(Point3d o, Vector3d xa, Vector3d ya, Vector3d za)
-        {
-            return new Matrix3d(new double[]
-            {
-                xa.X, ya.X, za.X, o.X,
-                xa.Y, ya.Y, za.Y, o.Y,
-                xa.Z, ya.Z, za.Z, o.Z,
-                0, 0, 0, 1
-            });
-        }
-
         // Returns this * right (right is applied first, then this).
         internal Matrix3d PostMultiplyBy(Matrix3d right)
         {
             return Multiply(this, right);
-        }
-
-        // Returns left * this (this is applied first, then left).
-        internal Matrix3d PreMultiplyBy(Matrix3d left)
-        {
-            return Multiply(left, this);
         }
 
         private static Matrix3d Multiply(Matrix3d a, Matrix3d b)
@@ -752,31 +692,6 @@ namespace Autodesk.AutoCAD.Geometry
             normal = Vector3d.ZAxis;
             xAxis = Vector3d.XAxis;
             yAxis = Vector3d.YAxis;
-        }
-
-        // Plane through origin with the given normal; its X axis follows AutoCAD's
-        // arbitrary axis algorithm (as for an entity's OCS), Y = normal x X.
-        internal Plane(Point3d origin, Vector3d normal)
-        {
-            Vector3d n = normal.GetNormal();
-            if (n.Length <= GeomUtil.Tolerance)
-            {
-                throw new ArgumentException("Plane normal has zero length.", "normal");
-            }
-            Vector3d ax;
-            if (Math.Abs(n.X) < 1.0 / 64.0 && Math.Abs(n.Y) < 1.0 / 64.0)
-            {
-                ax = Vector3d.YAxis.CrossProduct(n);
-            }
-            else
-            {
-                ax = Vector3d.ZAxis.CrossProduct(n);
-            }
-            ax = ax.GetNormal();
-            this.origin = origin;
-            this.normal = n;
-            xAxis = ax;
-            yAxis = n.CrossProduct(ax).GetNormal();
         }
     }
 
@@ -1300,11 +1215,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
         }
 
-        internal Point3dCollection(IEnumerable<Point3d> points)
-        {
-            items.AddRange(points);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -1319,38 +1229,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             items.Add(value);
             return items.Count - 1;
-        }
-
-        internal void Insert(int index, Point3d value)
-        {
-            items.Insert(index, value);
-        }
-
-        internal void RemoveAt(int index)
-        {
-            items.RemoveAt(index);
-        }
-
-        internal void Clear()
-        {
-            items.Clear();
-        }
-
-        internal bool Contains(Point3d value)
-        {
-            return IndexOf(value) >= 0;
-        }
-
-        internal int IndexOf(Point3d value)
-        {
-            for (int i = 0; i < items.Count; i++)
-            {
-                if (items[i].Equals(value))
-                {
-                    return i;
-                }
-            }
-            return -1;
         }
 
         internal Point3d[] ToArray()
@@ -1377,11 +1255,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
         }
 
-        internal Point2dCollection(IEnumerable<Point2d> points)
-        {
-            items.AddRange(points);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -1396,26 +1269,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             items.Add(value);
             return items.Count - 1;
-        }
-
-        internal void Insert(int index, Point2d value)
-        {
-            items.Insert(index, value);
-        }
-
-        internal void RemoveAt(int index)
-        {
-            items.RemoveAt(index);
-        }
-
-        internal void Clear()
-        {
-            items.Clear();
-        }
-
-        internal Point2d[] ToArray()
-        {
-            return items.ToArray();
         }
 
         public IEnumerator<Point2d> GetEnumerator()
@@ -1437,11 +1290,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
         }
 
-        internal DoubleCollection(IEnumerable<double> values)
-        {
-            items.AddRange(values);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -1456,26 +1304,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             items.Add(value);
             return items.Count - 1;
-        }
-
-        internal void Insert(int index, double value)
-        {
-            items.Insert(index, value);
-        }
-
-        internal void RemoveAt(int index)
-        {
-            items.RemoveAt(index);
-        }
-
-        internal void Clear()
-        {
-            items.Clear();
-        }
-
-        internal double[] ToArray()
-        {
-            return items.ToArray();
         }
 
         public IEnumerator<double> GetEnumerator()
@@ -1497,11 +1325,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
         }
 
-        internal KnotCollection(IEnumerable<double> values)
-        {
-            items.AddRange(values);
-        }
-
         public int Count
         {
             get { return items.Count; }
@@ -1516,26 +1339,6 @@ namespace Autodesk.AutoCAD.Geometry
         {
             items.Add(value);
             return items.Count - 1;
-        }
-
-        internal void Insert(int index, double value)
-        {
-            items.Insert(index, value);
-        }
-
-        internal void RemoveAt(int index)
-        {
-            items.RemoveAt(index);
-        }
-
-        internal void Clear()
-        {
-            items.Clear();
-        }
-
-        internal double[] ToArray()
-        {
-            return items.ToArray();
         }
 
     }
@@ -1577,11 +1380,6 @@ namespace Autodesk.AutoCAD.Geometry
         public void RemoveAt(int index)
         {
             items.RemoveAt(index);
-        }
-
-        internal void Clear()
-        {
-            items.Clear();
         }
 
         public IEnumerator<Curve2d> GetEnumerator()

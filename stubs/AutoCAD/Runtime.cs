@@ -168,11 +168,6 @@ namespace Autodesk.AutoCAD.Colors
             get { return Rgb(index)[2]; }
         }
 
-        internal ColorMethod ColorMethod
-        {
-            get { return index == 256 ? ColorMethod.ByLayer : index == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci; }
-        }
-
         // AutoCAD 索引色（ACI）的 RGB：1-9 为基本色，10-249 按色相 15° 一组、
         // 偶数全饱和奇数半饱和、亮度五级，250-255 为灰阶；0 与 256 按白色给出
         internal static byte[] Rgb(int aci)

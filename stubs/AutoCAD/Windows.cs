@@ -36,16 +36,6 @@ namespace Autodesk.AutoCAD.Windows
             form.Controls.Add(tabs);
         }
 
-        internal System.Windows.Forms.Form Form
-        {
-            get { return form; }
-        }
-
-        internal System.Windows.Forms.TabControl Tabs
-        {
-            get { return tabs; }
-        }
-
         internal DockSides DockSide { get; private set; }
         internal bool KeepsFocus { get; private set; }
 
