@@ -313,11 +313,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class ViewTableRecord : SymbolTableRecord
     {
-        public bool IsPaperspaceView { internal get; set; }
         public Point2d CenterPoint { internal get; set; }
         public double Height { internal get; set; }
         public double Width { internal get; set; }
-        public Vector3d ViewDirection { internal get; set; }
+        // 以下赋值替身中无处读取，只接受不保存
+        public bool IsPaperspaceView { set { } }
+        public Vector3d ViewDirection { set { } }
     }
 
     public struct DBDictionaryEntry
@@ -483,9 +484,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string Name { get; set; }
         public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { internal get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { internal get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { internal get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { internal get; set; }
+        // 以下赋值替身中无处读取，只接受不保存
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { set { } }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { set { } }
+        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { set { } }
     }
 
     public class RasterImageDef : DBObject
@@ -493,8 +495,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal const string DictionaryKey = "ACAD_IMAGE_DICT";
 
         public string SourceFileName { internal get; set; }
-        public bool ImageModified { internal get; set; }
-        public Unit ResolutionUnits { internal get; set; }
+        // 以下赋值替身中无处读取，只接受不保存
+        public bool ImageModified { set { } }
+        public Unit ResolutionUnits { set { } }
         internal bool IsLoaded { get; private set; }
         internal int PixelWidth { get; private set; }
         internal int PixelHeight { get; private set; }

@@ -93,7 +93,6 @@ namespace Autodesk.AutoCAD.Windows
 
         public Size MinimumSize
         {
-            internal get { return form.MinimumSize; }
             set { form.MinimumSize = value; }
         }
 
