@@ -755,13 +755,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d Limmin
         {
             get { return limmin; }
-            internal set { limmin = value; }
         }
 
         public Point2d Limmax
         {
             get { return limmax; }
-            internal set { limmax = value; }
         }
 
         // 按当前空间实体的几何范围重算 Extmin/Extmax；无实体时恢复为空范围
