@@ -161,9 +161,8 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         public bool AllowNone { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public bool UseBasePoint { set { } }
-        public Point3d BasePoint { set { } }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
     }
 
     public class PromptEntityOptions
@@ -353,10 +352,9 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public string Message { internal get; set; }
         public UserInputControls UserInputControls { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public CursorType Cursor { set { } }
-        public bool UseBasePoint { set { } }
-        public Point3d BasePoint { set { } }
+        public CursorType Cursor { internal get; set; }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
 
         public KeywordCollection Keywords
         {

@@ -506,9 +506,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<Point3d> vertices = new List<Point3d>();
 
-        // 以下赋值替身中无处读取，只接受不保存
-        public bool IsSplined { set { } }
-        public double Dimasz { set { } }
+        public bool IsSplined { internal get; set; }
+        public double Dimasz { internal get; set; }
 
         public void AppendVertex(Point3d vertex)
         {
@@ -743,11 +742,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> Boundary = new List<ObjectId>();
 
         public double Elevation { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public HatchStyle HatchStyle { set { } }
-        public HatchObjectType HatchObjectType { set { } }
-        public bool GradientOneColorMode { set { } }
-        public bool Associative { set { } }
+        public HatchStyle HatchStyle { internal get; set; }
+        public HatchObjectType HatchObjectType { internal get; set; }
+        public bool GradientOneColorMode { internal get; set; }
+        public bool Associative { internal get; set; }
 
         public int NumberOfLoops
         {

@@ -316,9 +316,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CenterPoint { internal get; set; }
         public double Height { internal get; set; }
         public double Width { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public bool IsPaperspaceView { set { } }
-        public Vector3d ViewDirection { set { } }
+        public bool IsPaperspaceView { internal get; set; }
+        public Vector3d ViewDirection { internal get; set; }
     }
 
     public struct DBDictionaryEntry
@@ -484,10 +483,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string Name { get; set; }
         public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { set { } }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { set { } }
-        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { set { } }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { internal get; set; }
     }
 
     public class RasterImageDef : DBObject
@@ -495,9 +493,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal const string DictionaryKey = "ACAD_IMAGE_DICT";
 
         public string SourceFileName { internal get; set; }
-        // 以下赋值替身中无处读取，只接受不保存
-        public bool ImageModified { set { } }
-        public Unit ResolutionUnits { set { } }
+        public bool ImageModified { internal get; set; }
+        public Unit ResolutionUnits { internal get; set; }
         internal bool IsLoaded { get; private set; }
         internal int PixelWidth { get; private set; }
         internal int PixelHeight { get; private set; }
