@@ -19,6 +19,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentLock : IDisposable
     {
+        internal DocumentLock()
+        {
+        }
+
         public void Dispose()
         {
         }
@@ -51,11 +55,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             variables["VIEWSIZE"] = 9.0;
             variables["SCREENSIZE"] = new Point2d(1024, 768);
             variables["DIMSCALE"] = 1.0;
-        }
-
-        internal string Name
-        {
-            get { return database.FileName ?? "Drawing1.dwg"; }
         }
 
         public Database Database

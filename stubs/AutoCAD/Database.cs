@@ -170,7 +170,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId this[int index]
         {
             get { return items[index]; }
-            set { items[index] = value; }
         }
 
         public int Add(ObjectId id)
@@ -234,6 +233,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBObject : Autodesk.AutoCAD.GraphicsInterface.Drawable, IDisposable
     {
         private ResultBuffer xdata;
+
+        internal DBObject()
+        {
+        }
 
         internal Database Database { get; set; }
         internal long HandleValue { get; set; }
@@ -752,13 +755,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d Limmin
         {
             get { return limmin; }
-            internal set { limmin = value; }
         }
 
         public Point2d Limmax
         {
             get { return limmax; }
-            internal set { limmax = value; }
         }
 
         // 按当前空间实体的几何范围重算 Extmin/Extmax；无实体时恢复为空范围

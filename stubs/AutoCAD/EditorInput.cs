@@ -50,11 +50,15 @@ namespace Autodesk.AutoCAD.EditorInput
         Accept3dCoordinates = 128
     }
 
-    public class KeywordCollection : IEnumerable
+    public class KeywordCollection
     {
         private readonly List<string[]> keywords = new List<string[]>();
 
-        public string Default { get; set; }
+        internal KeywordCollection()
+        {
+        }
+
+        public string Default { internal get; set; }
 
         public void Add(string globalName)
         {
@@ -79,16 +83,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
             }
             return null;
-        }
-
-        internal int Count
-        {
-            get { return keywords.Count; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return keywords.Select(k => k[0]).GetEnumerator();
         }
     }
 
@@ -159,16 +153,16 @@ namespace Autodesk.AutoCAD.EditorInput
             Message = message;
         }
 
-        public string Message { get; set; }
+        public string Message { internal get; set; }
 
         public KeywordCollection Keywords
         {
             get { return keywords; }
         }
 
-        public bool AllowNone { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
+        public bool AllowNone { internal get; set; }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
     }
 
     public class PromptEntityOptions
@@ -207,12 +201,12 @@ namespace Autodesk.AutoCAD.EditorInput
             get { return keywords; }
         }
 
-        public bool AllowNone { get; set; }
+        public bool AllowNone { internal get; set; }
     }
 
     public class PromptSelectionOptions
     {
-        public string MessageForAdding { get; set; }
+        public string MessageForAdding { internal get; set; }
     }
 
     public class SelectedObject
@@ -232,11 +226,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal SelectionSet(IEnumerable<ObjectId> ids)
         {
             this.ids = ids.Distinct().ToList();
-        }
-
-        internal int Count
-        {
-            get { return ids.Count; }
         }
 
         public ObjectId[] GetObjectIds()
@@ -312,16 +301,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public abstract class EntityJig : Jig
     {
-        private readonly Entity entity;
-
         protected EntityJig(Entity entity)
         {
-            this.entity = entity;
-        }
-
-        protected Entity Entity
-        {
-            get { return entity; }
         }
 
         protected abstract SamplerStatus Sampler(JigPrompts prompts);
@@ -369,11 +350,11 @@ namespace Autodesk.AutoCAD.EditorInput
             Message = message;
         }
 
-        public string Message { get; set; }
-        public UserInputControls UserInputControls { get; set; }
-        public CursorType Cursor { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
+        public string Message { internal get; set; }
+        public UserInputControls UserInputControls { internal get; set; }
+        public CursorType Cursor { internal get; set; }
+        public bool UseBasePoint { internal get; set; }
+        public Point3d BasePoint { internal get; set; }
 
         public KeywordCollection Keywords
         {

@@ -98,6 +98,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class BlockTable : SymbolTable
     {
+        internal BlockTable()
+        {
+        }
+
         internal ObjectId Add(BlockTableRecord record)
         {
             return AddRecord(record);
@@ -136,6 +140,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal string XrefPath;
         internal bool IsUnloaded;
         private ObjectId drawOrderTableId;
+
+        internal BlockTableRecord()
+        {
+        }
 
         public ObjectId AppendEntity(Entity entity)
         {
@@ -183,6 +191,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LayerTable : SymbolTable
     {
+        internal LayerTable()
+        {
+        }
+
         public ObjectId Add(LayerTableRecord value)
         {
             return AddRecord(value);
@@ -208,7 +220,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // 冻结当前图层会失败，如 AutoCAD
         public bool IsFrozen
         {
-            get { return isFrozen; }
+            internal get { return isFrozen; }
             set
             {
                 if (value && Database != null && Database.Clayer == ObjectId)
@@ -236,6 +248,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LinetypeTable : SymbolTable
     {
+        internal LinetypeTable()
+        {
+        }
+
         internal ObjectId Add(LinetypeTableRecord value)
         {
             return AddRecord(value);
@@ -246,10 +262,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal string Comments = "";
         internal List<double> Dashes = new List<double>();
+
+        internal LinetypeTableRecord()
+        {
+        }
     }
 
     public class RegAppTable : SymbolTable
     {
+        internal RegAppTable()
+        {
+        }
+
         public ObjectId Add(RegAppTableRecord value)
         {
             return AddRecord(value);
@@ -262,6 +286,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class TextStyleTable : SymbolTable
     {
+        internal TextStyleTable()
+        {
+        }
+
         public ObjectId Add(TextStyleTableRecord value)
         {
             return AddRecord(value);
@@ -270,9 +298,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class TextStyleTableRecord : SymbolTableRecord
     {
-        public double TextSize { get; set; }
-        public double XScale { get; set; }
-        public string FileName { get; set; }
+        public double TextSize { internal get; set; }
+        public double XScale { internal get; set; }
+        public string FileName { internal get; set; }
         public string BigFontFileName { get; set; }
 
         public TextStyleTableRecord()
@@ -285,11 +313,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class ViewTableRecord : SymbolTableRecord
     {
-        public bool IsPaperspaceView { get; set; }
-        public Point2d CenterPoint { get; set; }
-        public double Height { get; set; }
-        public double Width { get; set; }
-        public Vector3d ViewDirection { get; set; }
+        public Point2d CenterPoint { internal get; set; }
+        public double Height { internal get; set; }
+        public double Width { internal get; set; }
+        public bool IsPaperspaceView { internal get; set; }
+        public Vector3d ViewDirection { internal get; set; }
     }
 
     public struct DBDictionaryEntry
@@ -317,6 +345,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBDictionary : DBObject, IEnumerable
     {
         private Dictionary<string, ObjectId> entries = new Dictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
+
+        internal DBDictionary()
+        {
+        }
 
         public bool Contains(string entryName)
         {
@@ -352,6 +384,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private List<ObjectId> order = new List<ObjectId>();
 
+        internal DrawOrderTable()
+        {
+        }
+
         internal List<ObjectId> Order
         {
             get
@@ -382,12 +418,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal string LayoutName;
 
+        internal Layout()
+        {
+        }
+
         public ObjectId BlockTableRecordId { get; internal set; }
     }
 
     public class LayoutManager
     {
         private static readonly LayoutManager current = new LayoutManager();
+
+        internal LayoutManager()
+        {
+        }
 
         public static LayoutManager Current
         {
@@ -438,19 +482,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Material : DBObject
     {
         public string Name { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { get; set; }
-        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialDiffuseComponent Diffuse { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialColor Ambient { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.MaterialSpecularComponent Specular { internal get; set; }
+        public Autodesk.AutoCAD.GraphicsInterface.Mode Mode { internal get; set; }
     }
 
     public class RasterImageDef : DBObject
     {
         internal const string DictionaryKey = "ACAD_IMAGE_DICT";
 
-        public string SourceFileName { get; set; }
-        public bool ImageModified { get; set; }
-        public Unit ResolutionUnits { get; set; }
+        public string SourceFileName { internal get; set; }
+        public bool ImageModified { internal get; set; }
+        public Unit ResolutionUnits { internal get; set; }
         internal bool IsLoaded { get; private set; }
         internal int PixelWidth { get; private set; }
         internal int PixelHeight { get; private set; }

@@ -14,6 +14,10 @@ namespace Autodesk.AutoCAD.Windows
 
     public class Window
     {
+        private Window()
+        {
+        }
+
         public enum State
         {
             Normal = 1
@@ -30,16 +34,6 @@ namespace Autodesk.AutoCAD.Windows
             form = new System.Windows.Forms.Form { Text = name, ShowInTaskbar = false };
             tabs = new System.Windows.Forms.TabControl { Dock = System.Windows.Forms.DockStyle.Fill };
             form.Controls.Add(tabs);
-        }
-
-        internal System.Windows.Forms.Form Form
-        {
-            get { return form; }
-        }
-
-        internal System.Windows.Forms.TabControl Tabs
-        {
-            get { return tabs; }
         }
 
         internal DockSides DockSide { get; private set; }
@@ -99,7 +93,6 @@ namespace Autodesk.AutoCAD.Windows
 
         public Size MinimumSize
         {
-            internal get { return form.MinimumSize; }
             set { form.MinimumSize = value; }
         }
 
