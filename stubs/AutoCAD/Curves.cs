@@ -19,9 +19,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return seg + t;
         }
 
+        // 段数；样条不必为此求出各段
+        internal virtual int SegCount
+        {
+            get { return Segs().Count; }
+        }
+
         internal virtual void SegAt(double param, out int seg, out double t)
         {
-            int n = Segs().Count;
+            int n = SegCount;
             seg = Math.Max(0, Math.Min(n - 1, (int)Math.Floor(param - StartParam)));
             t = param - ParamAt(seg, 0);
         }
@@ -63,7 +69,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double EndParam
         {
-            get { return ParamAt(Segs().Count - 1, 1); }
+            get { return ParamAt(SegCount - 1, 1); }
         }
 
         // 面积按首尾连线闭合后计算，如 AutoCAD
@@ -1024,10 +1030,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return knots[controlPoints.Count]; }
         }
 
+        internal override int SegCount
+        {
+            get { return Steps * Math.Max(1, controlPoints.Count - degree); }
+        }
+
         internal override IList<Seg> Segs()
         {
             List<Seg> segs = new List<Seg>();
-            int total = Steps * Math.Max(1, controlPoints.Count - degree);
+            int total = SegCount;
             Point3d prev = Evaluate(KnotStart);
             for (int i = 1; i <= total; i++)
             {
@@ -1040,13 +1051,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal override double ParamAt(int seg, double t)
         {
-            int total = Segs().Count;
+            int total = SegCount;
             return KnotStart + (KnotEnd - KnotStart) * (seg + t) / total;
         }
 
         internal override void SegAt(double param, out int seg, out double t)
         {
-            int total = Segs().Count;
+            int total = SegCount;
             double x = (param - KnotStart) / (KnotEnd - KnotStart) * total;
             seg = Math.Max(0, Math.Min(total - 1, (int)Math.Floor(x)));
             t = x - seg;
