@@ -420,21 +420,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return len2 < 1e-24 ? 0 : Math.Max(0, Math.Min(1, (p - Start).DotProduct(d) / len2));
             }
             Point3d c = Center;
-            double a = Math.Atan2(p.Y - c.Y, p.X - c.X) - StartAngle;
             double sweep = Sweep;
-            if (sweep > 0)
+            double a = Normalize(Math.Atan2(p.Y - c.Y, p.X - c.X) - StartAngle, sweep);
+            if (sweep > 0 && a > sweep)
             {
-                while (a < 0) a += 2 * Math.PI;
-                while (a >= 2 * Math.PI) a -= 2 * Math.PI;
-                if (a > sweep)
-                {
-                    return a - sweep < 2 * Math.PI - a ? 1 : 0;
-                }
-                return a / sweep;
+                return a - sweep < 2 * Math.PI - a ? 1 : 0;
             }
-            while (a > 0) a -= 2 * Math.PI;
-            while (a <= -2 * Math.PI) a += 2 * Math.PI;
-            if (a < sweep)
+            if (sweep < 0 && a < sweep)
             {
                 return sweep - a < 2 * Math.PI + a ? 1 : 0;
             }
