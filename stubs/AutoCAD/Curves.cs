@@ -1004,20 +1004,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 double w = weights.Count == n ? weights[span - k + j] : 1;
                 d[j] = new[] { p.X * w, p.Y * w, p.Z * w, w };
             }
-            for (int r = 1; r <= k; r++)
-            {
-                for (int j = k; j >= r; j--)
-                {
-                    int i = span - k + j;
-                    double den = knots[i + k - r + 1] - knots[i];
-                    double a = den == 0 ? 0 : (u - knots[i]) / den;
-                    for (int c = 0; c < 4; c++)
-                    {
-                        d[j][c] = (1 - a) * d[j - 1][c] + a * d[j][c];
-                    }
-                }
-            }
-            return new Point3d(d[k][0] / d[k][3], d[k][1] / d[k][3], d[k][2] / d[k][3]);
+            double[] h = GeomUtil.DeBoor(knots, k, span, d, u);
+            return new Point3d(h[0] / h[3], h[1] / h[3], h[2] / h[3]);
         }
 
         private double KnotStart

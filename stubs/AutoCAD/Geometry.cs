@@ -55,6 +55,27 @@ namespace Autodesk.AutoCAD.Geometry
             }
             return a;
         }
+
+        // de Boor's triangle for a rational B-spline: d holds the degree+1 control points of knot
+        // span `span` in homogeneous form (weighted coordinates, then the weight); it is reduced in
+        // place to the point at u, which is returned (still homogeneous).
+        internal static double[] DeBoor(IList<double> knots, int degree, int span, double[][] d, double u)
+        {
+            for (int r = 1; r <= degree; r++)
+            {
+                for (int j = degree; j >= r; j--)
+                {
+                    int i = j + span - degree;
+                    double denom = knots[i + degree - r + 1] - knots[i];
+                    double alpha = denom == 0.0 ? 0.0 : (u - knots[i]) / denom;
+                    for (int c = 0; c < d[j].Length; c++)
+                    {
+                        d[j][c] = (1.0 - alpha) * d[j - 1][c] + alpha * d[j][c];
+                    }
+                }
+            }
+            return d[degree];
+        }
     }
 
     public struct Point2d
@@ -1125,35 +1146,20 @@ namespace Autodesk.AutoCAD.Geometry
                 }
             }
 
-            double[] dx = new double[p + 1];
-            double[] dy = new double[p + 1];
-            double[] dw = new double[p + 1];
+            double[][] d = new double[p + 1][];
             for (int j = 0; j <= p; j++)
             {
                 int idx = j + k - p;
                 double wj = evalWeights[idx];
-                dx[j] = evalPoints[idx].X * wj;
-                dy[j] = evalPoints[idx].Y * wj;
-                dw[j] = wj;
+                d[j] = new[] { evalPoints[idx].X * wj, evalPoints[idx].Y * wj, wj };
             }
-            for (int r = 1; r <= p; r++)
-            {
-                for (int j = p; j >= r; j--)
-                {
-                    int i = j + k - p;
-                    double denom = u[i + p - r + 1] - u[i];
-                    double alpha = denom == 0.0 ? 0.0 : (t - u[i]) / denom;
-                    dx[j] = (1.0 - alpha) * dx[j - 1] + alpha * dx[j];
-                    dy[j] = (1.0 - alpha) * dy[j - 1] + alpha * dy[j];
-                    dw[j] = (1.0 - alpha) * dw[j - 1] + alpha * dw[j];
-                }
-            }
-            double wres = dw[p];
+            double[] h = GeomUtil.DeBoor(u, p, k, d, t);
+            double wres = h[2];
             if (wres == 0.0)
             {
-                return new Point2d(dx[p], dy[p]);
+                return new Point2d(h[0], h[1]);
             }
-            return new Point2d(dx[p] / wres, dy[p] / wres);
+            return new Point2d(h[0] / wres, h[1] / wres);
         }
 
         public override Point2d StartPoint
