@@ -298,14 +298,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             this.center = center;
             this.radius = radius;
-            this.startAngle = Norm(startAngle);
-            this.endAngle = Norm(endAngle);
-        }
-
-        internal static double Norm(double a)
-        {
-            a = a % (2 * Math.PI);
-            return a < 0 ? a + 2 * Math.PI : a;
+            this.startAngle = GeomUtil.NormalizeAngle(startAngle);
+            this.endAngle = GeomUtil.NormalizeAngle(endAngle);
         }
 
         private double Sweep
@@ -373,8 +367,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             center = center.TransformBy(transform);
             radius *= transform.ScaleFactor;
-            startAngle = Norm(s);
-            endAngle = Norm(e);
+            startAngle = GeomUtil.NormalizeAngle(s);
+            endAngle = GeomUtil.NormalizeAngle(e);
         }
     }
 

@@ -228,7 +228,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         double start = c.Next(50);
                         double sweep = c.Next(51) - start;
                         sweep = sweep <= 0 ? sweep + 360 : sweep;
-                        start = Arc.Norm(start * Math.PI / 180);
+                        start = GeomUtil.NormalizeAngle(start * Math.PI / 180);
                         curves.Add(new CircularArc2d(center, radius, start, start + sweep * Math.PI / 180, c.Next(73) == 0));
                     }
                     else if (kind == 4)
