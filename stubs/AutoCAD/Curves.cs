@@ -104,6 +104,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             int seg;
             double t;
             SegAtParam(value, out seg, out t);
+            return DistanceAt(seg, t);
+        }
+
+        // 第 seg 段上比例 t 处到起点的弧长
+        private double DistanceAt(int seg, double t)
+        {
             IList<Seg> segs = Segs();
             return segs.Take(seg).Sum(s => s.Length) + segs[seg].Length * t;
         }
@@ -152,8 +158,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             double t;
             int seg = Nearest(point, out t);
-            IList<Seg> segs = Segs();
-            return segs.Take(seg).Sum(s => s.Length) + segs[seg].Length * t;
+            return DistanceAt(seg, t);
         }
 
         public double GetParameterAtPoint(Point3d point)
