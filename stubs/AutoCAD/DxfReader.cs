@@ -155,7 +155,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        private static long ParseHandle(string text)
+        internal static long ParseHandle(string text)
         {
             long handle;
             return text != null && long.TryParse(text.Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out handle) ? handle : 0;

@@ -92,10 +92,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal static void ReadVertex(Database db, DxfReader.Record r, Entity owner)
         {
             int flags = (int)r.Num(70, 0);
-            long handle;
-            long.TryParse(r.Str(5, "0").Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out handle);
             Polyline2d pl2 = owner as Polyline2d;
             Polyline3d pl3 = owner as Polyline3d;
+            Entity vertex;
+            List<ObjectId> ids;
             if (pl2 != null)
             {
                 Vertex2d v = new Vertex2d { bulge = r.Num(42, 0) };
@@ -103,18 +103,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 v.position = new Point3d(p.X, p.Y, pl2.Elevation);
                 v.vertexType = (flags & 16) != 0 ? Vertex2dType.SplineCtlVertex : (flags & 8) != 0 ? Vertex2dType.SplineFitVertex
                     : (flags & 1) != 0 ? Vertex2dType.CurveFitVertex : Vertex2dType.Vertex;
-                v.SetPropertiesFrom(owner);
-                db.AddWithHandle(v, handle);
-                VertexList.Append(pl2, pl2.VertexIds, v);
+                vertex = v;
+                ids = pl2.VertexIds;
             }
             else if (pl3 != null)
             {
                 PolylineVertex3d v = new PolylineVertex3d { position = r.Point(10) };
                 v.vertexType = (flags & 16) != 0 ? Vertex3dType.ControlVertex : (flags & 8) != 0 ? Vertex3dType.FitVertex : Vertex3dType.SimpleVertex;
-                v.SetPropertiesFrom(owner);
-                db.AddWithHandle(v, handle);
-                VertexList.Append(pl3, pl3.VertexIds, v);
+                vertex = v;
+                ids = pl3.VertexIds;
             }
+            else
+            {
+                return;
+            }
+            vertex.SetPropertiesFrom(owner);
+            db.AddWithHandle(vertex, DxfReader.ParseHandle(r.Str(5, null)));
+            VertexList.Append((Curve)owner, ids, vertex);
         }
 
         // 70：1 闭合，2 周期，4 有理；71 阶数；40 节点，41 权值，10 控制点
