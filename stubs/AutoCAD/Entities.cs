@@ -300,17 +300,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        // 块定义中显示出来的实体（属性定义由块参照的属性代替）
+        private IEnumerable<Entity> ShownEntities()
+        {
+            return Block.EntityIds.Select(id => id.Object as Entity).Where(ent => ent != null && !ent.IsErased && !(ent is AttributeDefinition));
+        }
+
         internal override IEnumerable<Point3d> ExtentPoints()
         {
             Matrix3d m = BlockTransform;
             List<Point3d> points = new List<Point3d>();
-            foreach (ObjectId id in Block.EntityIds)
+            foreach (Entity ent in ShownEntities())
             {
-                Entity ent = id.Object as Entity;
-                if (ent == null || ent.IsErased || ent is AttributeDefinition)
-                {
-                    continue;
-                }
                 try
                 {
                     points.AddRange(ent.GeometricExtents.Corners().Select(p => p.TransformBy(m)));
@@ -335,13 +336,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Matrix3d inverse = BlockTransform.Inverse();
             Point3d local = point.TransformBy(inverse);
             double best = double.MaxValue;
-            foreach (ObjectId id in Block.EntityIds)
+            foreach (Entity ent in ShownEntities())
             {
-                Entity ent = id.Object as Entity;
-                if (ent == null || ent.IsErased || ent is AttributeDefinition)
-                {
-                    continue;
-                }
                 try
                 {
                     best = Math.Min(best, ent.DistanceTo(local) * Math.Abs(scale.X));
