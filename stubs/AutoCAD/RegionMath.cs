@@ -35,7 +35,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     throw new ArgumentException("eNotApplicable: " + obj.GetType().Name + " is not a curve");
                 }
                 List<Seg> segs = curve.Segs().ToList();
-                if (curve.Closed || segs[0].Start.DistanceTo(segs[segs.Count - 1].End) < Tolerance)
+                if (curve.Closed || IsLoop(segs))
                 {
                     regions.Add(Make(segs, curve));
                 }
@@ -49,7 +49,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 List<Seg> chain = open[0];
                 open.RemoveAt(0);
                 bool grown = true;
-                while (grown && chain[0].Start.DistanceTo(chain[chain.Count - 1].End) >= Tolerance)
+                while (grown && !IsLoop(chain))
                 {
                     grown = false;
                     for (int i = 0; i < open.Count && !grown; i++)
@@ -71,13 +71,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         }
                     }
                 }
-                if (chain[0].Start.DistanceTo(chain[chain.Count - 1].End) >= Tolerance)
+                if (!IsLoop(chain))
                 {
                     throw new InvalidOperationException("eInvalidInput: the curves do not form a closed loop");
                 }
                 regions.Add(Make(chain, (Curve)curves[0]));
             }
             return regions;
+        }
+
+        // 末段终点回到首段起点
+        private static bool IsLoop(List<Seg> segs)
+        {
+            return segs[0].Start.DistanceTo(segs[segs.Count - 1].End) < Tolerance;
         }
 
         private static IEnumerable<Seg> Reverse(List<Seg> segs)
@@ -91,11 +97,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static Region Make(List<Seg> segs, Curve from)
         {
             List<Point2d> loop = Flatten(segs);
-            if (loop.Count < 3 || Math.Abs(SignedArea(loop)) < Tolerance)
+            double area = SignedArea(loop);
+            if (loop.Count < 3 || Math.Abs(area) < Tolerance)
             {
                 throw new InvalidOperationException("eDegenerateGeometry: the loop encloses no area");
             }
-            if (SignedArea(loop) < 0)
+            if (area < 0)
             {
                 loop.Reverse();
             }
