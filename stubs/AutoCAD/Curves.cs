@@ -104,13 +104,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             int seg;
             double t;
             SegAtParam(value, out seg, out t);
-            return DistanceAt(seg, t);
+            return DistanceAt(Segs(), seg, t);
         }
 
         // 第 seg 段上比例 t 处到起点的弧长
-        private double DistanceAt(int seg, double t)
+        private static double DistanceAt(IList<Seg> segs, int seg, double t)
         {
-            IList<Seg> segs = Segs();
             return segs.Take(seg).Sum(s => s.Length) + segs[seg].Length * t;
         }
 
@@ -134,9 +133,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return EndPoint;
         }
 
-        private int Nearest(Point3d point, out double t)
+        // 离 point 最近的段及段上的比例；各段由调用者求出一次，供它接着使用
+        private static int Nearest(IList<Seg> segs, Point3d point, out double t)
         {
-            IList<Seg> segs = Segs();
             int best = 0;
             t = 0;
             double bestDist = double.MaxValue;
@@ -157,14 +156,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double GetDistAtPoint(Point3d point)
         {
             double t;
-            int seg = Nearest(point, out t);
-            return DistanceAt(seg, t);
+            IList<Seg> segs = Segs();
+            int seg = Nearest(segs, point, out t);
+            return DistanceAt(segs, seg, t);
         }
 
         public double GetParameterAtPoint(Point3d point)
         {
             double t;
-            int seg = Nearest(point, out t);
+            int seg = Nearest(Segs(), point, out t);
             return ParamAt(seg, t);
         }
 
@@ -179,8 +179,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d GetClosestPointTo(Point3d givenPoint, bool extend)
         {
             double t;
-            int seg = Nearest(givenPoint, out t);
-            return Segs()[seg].PointAt(t);
+            IList<Seg> segs = Segs();
+            int seg = Nearest(segs, givenPoint, out t);
+            return segs[seg].PointAt(t);
         }
 
         public DBObjectCollection GetOffsetCurves(double offsetDist)
@@ -200,9 +201,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal override double DistanceTo(Point3d point)
         {
-            double t;
-            int seg = Nearest(point, out t);
-            Point3d p = Segs()[seg].PointAt(t);
+            Point3d p = GetClosestPointTo(point, false);
             return Math.Sqrt((p.X - point.X) * (p.X - point.X) + (p.Y - point.Y) * (p.Y - point.Y));
         }
 
