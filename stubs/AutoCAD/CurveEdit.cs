@@ -262,10 +262,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             DBObjectCollection result = new DBObjectCollection();
-            if (ranges.Count == 0)
-            {
-                return result;
-            }
             foreach (double[] range in ranges)
             {
                 Entity piece = PieceOf(curve, range[0], range[1], end - start);
