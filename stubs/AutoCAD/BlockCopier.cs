@@ -191,19 +191,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
             private void Remap(DBObject copy)
             {
-                for (Type t = copy.GetType(); t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in Snapshots.Fields(copy.GetType()))
                 {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.FieldType == typeof(ObjectId))
                     {
-                        if (f.FieldType == typeof(ObjectId))
-                        {
-                            f.SetValue(copy, Map((ObjectId)f.GetValue(copy)));
-                        }
-                        else if (f.FieldType == typeof(List<ObjectId>) && f.GetValue(copy) != null)
-                        {
-                            List<ObjectId> list = (List<ObjectId>)f.GetValue(copy);
-                            f.SetValue(copy, list.Select(Map).Where(id => !id.IsNull).ToList());
-                        }
+                        f.SetValue(copy, Map((ObjectId)f.GetValue(copy)));
+                    }
+                    else if (f.FieldType == typeof(List<ObjectId>) && f.GetValue(copy) != null)
+                    {
+                        List<ObjectId> list = (List<ObjectId>)f.GetValue(copy);
+                        f.SetValue(copy, list.Select(Map).Where(id => !id.IsNull).ToList());
                     }
                 }
             }

@@ -363,7 +363,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     // 事务的还原点：打开对象时记下它各字段的副本，集合字段另行复制
     internal static class Snapshots
     {
-        private static IEnumerable<FieldInfo> Fields(Type type)
+        internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
