@@ -139,8 +139,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
             internal void Fill(BlockTableRecord block)
             {
-                BlockTable blocks = (BlockTable)source.BlockTableId.Object;
-                Fill((BlockTableRecord)blocks[BlockTableRecord.ModelSpace].Object, block);
+                Fill(source.Space(false), block);
                 for (int i = 0; i < copies.Count; i++)
                 {
                     Remap(copies[i]);

@@ -697,11 +697,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal BlockTableRecord CurrentSpace
         {
-            get
-            {
-                BlockTable blocks = (BlockTable)Open(BlockTableId, false);
-                return (BlockTableRecord)Open(blocks[TileMode ? BlockTableRecord.ModelSpace : BlockTableRecord.PaperSpace], false);
-            }
+            get { return Space(!TileMode); }
+        }
+
+        internal BlockTableRecord Space(bool paper)
+        {
+            BlockTable blocks = (BlockTable)Open(BlockTableId, false);
+            return (BlockTableRecord)Open(blocks[paper ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace], false);
         }
 
         public TransactionManager TransactionManager

@@ -107,7 +107,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     continue;
                 }
-                BlockTableRecord owner = section == "ENTITIES" ? Space(db, r.Str(67, "0") == "1") : block;
+                BlockTableRecord owner = section == "ENTITIES" ? db.Space(r.Str(67, "0") == "1") : block;
                 if (owner == null)
                 {
                     continue;
@@ -185,12 +185,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             return records;
-        }
-
-        private static BlockTableRecord Space(Database db, bool paper)
-        {
-            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
-            return (BlockTableRecord)Database.Open(blocks[paper ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace], false);
         }
 
         private static BlockTableRecord BlockFor(Database db, string name)
