@@ -189,18 +189,25 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private static BlockTableRecord BlockFor(Database db, string name)
         {
-            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
             if (name.Equals(BlockTableRecord.ModelSpace, StringComparison.OrdinalIgnoreCase) || name.Equals(BlockTableRecord.PaperSpace, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
-            if (blocks.Has(name))
+            return RecordFor(db.BlockTableId, name, () => new BlockTableRecord());
+        }
+
+        // 表中该名称的记录；没有时新建一个加入表中
+        private static T RecordFor<T>(ObjectId tableId, string name, Func<T> make) where T : SymbolTableRecord
+        {
+            SymbolTable table = (SymbolTable)Database.Open(tableId, false);
+            if (table.Has(name))
             {
-                return (BlockTableRecord)Database.Open(blocks[name], false);
+                return (T)Database.Open(table[name], false);
             }
-            BlockTableRecord btr = new BlockTableRecord { Name = name };
-            blocks.Add(btr);
-            return btr;
+            T record = make();
+            record.Name = name;
+            table.AddRecord(record);
+            return record;
         }
 
         private static void ReadTableRecord(Database db, Record r)
@@ -213,13 +220,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             switch (r.Type)
             {
                 case "LAYER":
-                    LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
-                    LayerTableRecord layer = layers.Has(name) ? (LayerTableRecord)Database.Open(layers[name], false) : null;
-                    if (layer == null)
-                    {
-                        layer = new LayerTableRecord { Name = name };
-                        layers.Add(layer);
-                    }
+                    LayerTableRecord layer = RecordFor(db.LayerTableId, name, () => new LayerTableRecord());
                     int color = (int)r.Num(62, 7);
                     layer.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)Math.Abs(color));
                     layer.IsOff = color < 0;
@@ -242,24 +243,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     }
                     break;
                 case "STYLE":
-                    TextStyleTable styles = (TextStyleTable)Database.Open(db.TextStyleTableId, false);
-                    TextStyleTableRecord style = styles.Has(name) ? (TextStyleTableRecord)Database.Open(styles[name], false) : null;
-                    if (style == null)
-                    {
-                        style = new TextStyleTableRecord { Name = name };
-                        styles.Add(style);
-                    }
+                    TextStyleTableRecord style = RecordFor(db.TextStyleTableId, name, () => new TextStyleTableRecord());
                     style.FileName = r.Str(3, "");
                     style.BigFontFileName = r.Str(4, "");
                     style.TextSize = r.Num(40, 0);
                     style.XScale = r.Num(41, 1);
                     break;
                 case "APPID":
-                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
-                    if (!apps.Has(name))
-                    {
-                        apps.Add(new RegAppTableRecord { Name = name });
-                    }
+                    RecordFor(db.RegAppTableId, name, () => new RegAppTableRecord());
                     break;
             }
         }
@@ -268,11 +259,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static void Common(Database db, Record r, Entity ent)
         {
             string layerName = r.Str(8, "0");
-            LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
-            if (!layers.Has(layerName))
-            {
-                layers.Add(new LayerTableRecord { Name = layerName });
-            }
+            RecordFor(db.LayerTableId, layerName, () => new LayerTableRecord());
             ent.SetLayerName(layerName);
             ent.ColorIndex = (int)r.Num(62, 256);
             ent.Linetype = r.Str(6, "ByLayer");
@@ -300,11 +287,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 string value = pairs[i].Value;
                 if (code == 1001)
                 {
-                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
-                    if (!apps.Has(value))
-                    {
-                        apps.Add(new RegAppTableRecord { Name = value });
-                    }
+                    RecordFor(db.RegAppTableId, value, () => new RegAppTableRecord());
                     rb.Add(new TypedValue(code, value));
                 }
                 else if (code >= 1010 && code <= 1013)
