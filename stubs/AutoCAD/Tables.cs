@@ -36,14 +36,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal ObjectId AddRecord(SymbolTableRecord record)
         {
-            if (string.IsNullOrEmpty(record.Name))
-            {
-                throw new InvalidOperationException("eInvalidInput: record has no name");
-            }
-            if (Has(record.Name))
-            {
-                throw new InvalidOperationException("eDuplicateRecordName: " + record.Name);
-            }
+            CheckName(null, record.Name);
             Database.Add(record);
             record.OwnerId = ObjectId;
             ids.Add(record.ObjectId);
@@ -51,8 +44,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return record.ObjectId;
         }
 
-        // 改名：名称不能为空，也不能与表中另一记录同名，如 AutoCAD
         internal void Rename(string oldName, string newName, ObjectId id)
+        {
+            CheckName(oldName, newName);
+            byName.Remove(oldName);
+            byName[newName] = id;
+        }
+
+        // 新加或改名的记录：名称不能为空，也不能与表中另一记录同名，如 AutoCAD
+        private void CheckName(string oldName, string newName)
         {
             if (string.IsNullOrEmpty(newName))
             {
@@ -62,8 +62,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new InvalidOperationException("eDuplicateRecordName: " + newName);
             }
-            byName.Remove(oldName);
-            byName[newName] = id;
         }
 
         public bool Has(string key)
