@@ -415,7 +415,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly TransactionManager manager;
         private readonly Dictionary<DBObject, object> snapshots = new Dictionary<DBObject, object>();
-        private readonly List<DBObject> created = new List<DBObject>();
+        private readonly HashSet<DBObject> created = new HashSet<DBObject>();
         private bool ended;
 
         internal Transaction(TransactionManager manager)
@@ -450,7 +450,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
-            if (add && !created.Contains(obj))
+            if (add)
             {
                 created.Add(obj);
             }
@@ -473,7 +473,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         outer.snapshots[pair.Key] = pair.Value;
                     }
                 }
-                outer.created.AddRange(created);
+                outer.created.UnionWith(created);
             }
         }
 
