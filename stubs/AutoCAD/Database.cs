@@ -403,7 +403,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal static void Restore(DBObject obj, object snapshot)
         {
-            DeepCopyCollections(snapshot);
             foreach (FieldInfo f in Fields(obj.GetType()))
             {
                 f.SetValue(obj, f.GetValue(snapshot));
