@@ -111,8 +111,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         internal DocumentCollection()
         {
-            active = new Document(new Database(true, false));
-            documents.Add(active);
+            Reset();
         }
 
         public event DocumentCollectionEventHandler DocumentActivated;
