@@ -244,15 +244,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 SymbolTable to = (SymbolTable)Touch(target, tables[sourceTable].Object);
                 string newName = Rename(name, sourceTable);
-                SymbolTable from = (SymbolTable)sourceTable.Object;
-                if (to.Has(newName) || !from.Has(name))
+                if (to.Has(newName))
                 {
-                    return to.Has(newName) ? to[newName] : ObjectId.Null;
+                    return to[newName];
                 }
-                SymbolTableRecord copy = (SymbolTableRecord)from[name].Object.Clone();
+                SymbolTable from = (SymbolTable)sourceTable.Object;
+                if (!from.Has(name))
+                {
+                    return ObjectId.Null;
+                }
+                ObjectId fromId = from[name];
+                SymbolTableRecord copy = (SymbolTableRecord)fromId.Object.Clone();
                 copy.Name = newName;
                 ObjectId id = to.AddRecord(copy);
-                map[from[name]] = id;
+                map[fromId] = id;
                 Remap(copy);
                 return id;
             }
