@@ -123,7 +123,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
                 if (r.Type == "VERTEX" && lastOwner != null)
                 {
-                    ReadVertex(db, r, lastOwner);
+                    DxfReaderMore.ReadVertex(db, r, lastOwner);
                     continue;
                 }
                 if (r.Type == "SEQEND")
@@ -414,11 +414,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             pl.Closed = ((int)r.Num(70, 0) & 1) != 0;
             pl.Elevation = r.Num(38, 0);
             return pl;
-        }
-
-        private static void ReadVertex(Database db, Record r, Entity owner)
-        {
-            DxfReaderMore.ReadVertex(db, r, owner);
         }
     }
 }
