@@ -18,17 +18,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
             internal string Type;
             internal List<KeyValuePair<int, string>> Pairs = new List<KeyValuePair<int, string>>();
 
+            // 实体自身的组码：扩展数据（1001 起）之前的部分
+            internal IEnumerable<KeyValuePair<int, string>> Own
+            {
+                get { return Pairs.TakeWhile(p => p.Key != 1001); }
+            }
+
             internal string Str(int code, string fallback)
             {
-                foreach (KeyValuePair<int, string> p in Pairs)
+                foreach (KeyValuePair<int, string> p in Own)
                 {
                     if (p.Key == code)
                     {
                         return p.Value;
-                    }
-                    if (p.Key == 1001)
-                    {
-                        break;
                     }
                 }
                 return fallback;
@@ -48,7 +50,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             // 出现多次的组码依次取值（多段线顶点等）
             internal List<string> All(int code)
             {
-                return Pairs.TakeWhile(p => p.Key != 1001).Where(p => p.Key == code).Select(p => p.Value).ToList();
+                return Own.Where(p => p.Key == code).Select(p => p.Value).ToList();
             }
         }
 
@@ -383,11 +385,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static Polyline ReadLwPolyline(Record r)
         {
             Polyline pl = new Polyline();
-            List<KeyValuePair<int, string>> pairs = r.Pairs.TakeWhile(p => p.Key != 1001).ToList();
             double constant = r.Num(43, 0);
             int index = -1;
             double x = 0;
-            foreach (KeyValuePair<int, string> p in pairs)
+            foreach (KeyValuePair<int, string> p in r.Own)
             {
                 double v;
                 double.TryParse(p.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);

@@ -143,7 +143,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
             internal Cursor(DxfReader.Record r)
             {
-                pairs = r.Pairs.TakeWhile(p => p.Key != 1001).ToList();
+                pairs = r.Own.ToList();
             }
 
             internal bool Seek(int code)
