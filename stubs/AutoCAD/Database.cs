@@ -345,13 +345,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual object Clone()
         {
-            DBObject copy = (DBObject)MemberwiseClone();
-            Snapshots.DeepCopyCollections(copy);
+            DBObject copy = Copy();
             copy.Database = null;
             copy.HandleValue = 0;
             copy.OwnerId = ObjectId.Null;
             copy.IsErased = false;
             copy.Reactors = new List<ObjectId>();
+            return copy;
+        }
+
+        // 各字段的副本，集合字段另行复制：Clone 与事务的还原点都由此而来
+        internal DBObject Copy()
+        {
+            DBObject copy = (DBObject)MemberwiseClone();
+            Snapshots.DeepCopyCollections(copy);
             return copy;
         }
 
@@ -392,13 +399,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     f.SetValue(obj, copy);
                 }
             }
-        }
-
-        internal static object Take(DBObject obj)
-        {
-            object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(obj, null);
-            DeepCopyCollections(copy);
-            return copy;
         }
 
         internal static void Restore(DBObject obj, object snapshot)
@@ -443,7 +443,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (!snapshots.ContainsKey(obj) && !created.Contains(obj))
             {
-                snapshots[obj] = Snapshots.Take(obj);
+                snapshots[obj] = obj.Copy();
             }
         }
 
