@@ -139,8 +139,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
             internal void Fill(BlockTableRecord block)
             {
-                BlockTable blocks = (BlockTable)source.BlockTableId.Object;
-                Fill((BlockTableRecord)blocks[BlockTableRecord.ModelSpace].Object, block);
+                Fill(source.Space(false), block);
                 for (int i = 0; i < copies.Count; i++)
                 {
                     Remap(copies[i]);
@@ -191,19 +190,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
             private void Remap(DBObject copy)
             {
-                for (Type t = copy.GetType(); t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in Snapshots.Fields(copy.GetType()))
                 {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.FieldType == typeof(ObjectId))
                     {
-                        if (f.FieldType == typeof(ObjectId))
-                        {
-                            f.SetValue(copy, Map((ObjectId)f.GetValue(copy)));
-                        }
-                        else if (f.FieldType == typeof(List<ObjectId>) && f.GetValue(copy) != null)
-                        {
-                            List<ObjectId> list = (List<ObjectId>)f.GetValue(copy);
-                            f.SetValue(copy, list.Select(Map).Where(id => !id.IsNull).ToList());
-                        }
+                        f.SetValue(copy, Map((ObjectId)f.GetValue(copy)));
+                    }
+                    else if (f.FieldType == typeof(List<ObjectId>) && f.GetValue(copy) != null)
+                    {
+                        List<ObjectId> list = (List<ObjectId>)f.GetValue(copy);
+                        f.SetValue(copy, list.Select(Map).Where(id => !id.IsNull).ToList());
                     }
                 }
             }
@@ -248,15 +244,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 SymbolTable to = (SymbolTable)Touch(target, tables[sourceTable].Object);
                 string newName = Rename(name, sourceTable);
-                SymbolTable from = (SymbolTable)sourceTable.Object;
-                if (to.Has(newName) || !from.Has(name))
+                if (to.Has(newName))
                 {
-                    return to.Has(newName) ? to[newName] : ObjectId.Null;
+                    return to[newName];
                 }
-                SymbolTableRecord copy = (SymbolTableRecord)from[name].Object.Clone();
+                SymbolTable from = (SymbolTable)sourceTable.Object;
+                if (!from.Has(name))
+                {
+                    return ObjectId.Null;
+                }
+                ObjectId fromId = from[name];
+                SymbolTableRecord copy = (SymbolTableRecord)fromId.Object.Clone();
                 copy.Name = newName;
                 ObjectId id = to.AddRecord(copy);
-                map[from[name]] = id;
+                map[fromId] = id;
                 Remap(copy);
                 return id;
             }

@@ -345,13 +345,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual object Clone()
         {
-            DBObject copy = (DBObject)MemberwiseClone();
-            Snapshots.DeepCopyCollections(copy);
+            DBObject copy = Copy();
             copy.Database = null;
             copy.HandleValue = 0;
             copy.OwnerId = ObjectId.Null;
             copy.IsErased = false;
             copy.Reactors = new List<ObjectId>();
+            return copy;
+        }
+
+        // 各字段的副本，集合字段另行复制：Clone 与事务的还原点都由此而来
+        internal DBObject Copy()
+        {
+            DBObject copy = (DBObject)MemberwiseClone();
+            Snapshots.DeepCopyCollections(copy);
             return copy;
         }
 
@@ -363,7 +370,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     // 事务的还原点：打开对象时记下它各字段的副本，集合字段另行复制
     internal static class Snapshots
     {
-        private static IEnumerable<FieldInfo> Fields(Type type)
+        internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
             {
@@ -394,16 +401,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        internal static object Take(DBObject obj)
-        {
-            object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(obj, null);
-            DeepCopyCollections(copy);
-            return copy;
-        }
-
         internal static void Restore(DBObject obj, object snapshot)
         {
-            DeepCopyCollections(snapshot);
             foreach (FieldInfo f in Fields(obj.GetType()))
             {
                 f.SetValue(obj, f.GetValue(snapshot));
@@ -415,7 +414,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly TransactionManager manager;
         private readonly Dictionary<DBObject, object> snapshots = new Dictionary<DBObject, object>();
-        private readonly List<DBObject> created = new List<DBObject>();
+        private readonly HashSet<DBObject> created = new HashSet<DBObject>();
         private bool ended;
 
         internal Transaction(TransactionManager manager)
@@ -444,13 +443,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (!snapshots.ContainsKey(obj) && !created.Contains(obj))
             {
-                snapshots[obj] = Snapshots.Take(obj);
+                snapshots[obj] = obj.Copy();
             }
         }
 
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
-            if (add && !created.Contains(obj))
+            if (add)
             {
                 created.Add(obj);
             }
@@ -473,7 +472,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         outer.snapshots[pair.Key] = pair.Value;
                     }
                 }
-                outer.created.AddRange(created);
+                outer.created.UnionWith(created);
             }
         }
 
@@ -697,11 +696,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal BlockTableRecord CurrentSpace
         {
-            get
-            {
-                BlockTable blocks = (BlockTable)Open(BlockTableId, false);
-                return (BlockTableRecord)Open(blocks[TileMode ? BlockTableRecord.ModelSpace : BlockTableRecord.PaperSpace], false);
-            }
+            get { return Space(!TileMode); }
+        }
+
+        internal BlockTableRecord Space(bool paper)
+        {
+            BlockTable blocks = (BlockTable)Open(BlockTableId, false);
+            return (BlockTableRecord)Open(blocks[paper ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace], false);
         }
 
         public TransactionManager TransactionManager

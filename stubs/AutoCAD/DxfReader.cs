@@ -18,17 +18,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
             internal string Type;
             internal List<KeyValuePair<int, string>> Pairs = new List<KeyValuePair<int, string>>();
 
+            // 实体自身的组码：扩展数据（1001 起）之前的部分
+            internal IEnumerable<KeyValuePair<int, string>> Own
+            {
+                get { return Pairs.TakeWhile(p => p.Key != 1001); }
+            }
+
             internal string Str(int code, string fallback)
             {
-                foreach (KeyValuePair<int, string> p in Pairs)
+                foreach (KeyValuePair<int, string> p in Own)
                 {
                     if (p.Key == code)
                     {
                         return p.Value;
-                    }
-                    if (p.Key == 1001)
-                    {
-                        break;
                     }
                 }
                 return fallback;
@@ -48,7 +50,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             // 出现多次的组码依次取值（多段线顶点等）
             internal List<string> All(int code)
             {
-                return Pairs.TakeWhile(p => p.Key != 1001).Where(p => p.Key == code).Select(p => p.Value).ToList();
+                return Own.Where(p => p.Key == code).Select(p => p.Value).ToList();
             }
         }
 
@@ -107,7 +109,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     continue;
                 }
-                BlockTableRecord owner = section == "ENTITIES" ? Space(db, r.Str(67, "0") == "1") : block;
+                BlockTableRecord owner = section == "ENTITIES" ? db.Space(r.Str(67, "0") == "1") : block;
                 if (owner == null)
                 {
                     continue;
@@ -123,7 +125,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
                 if (r.Type == "VERTEX" && lastOwner != null)
                 {
-                    ReadVertex(db, r, lastOwner);
+                    DxfReaderMore.ReadVertex(db, r, lastOwner);
                     continue;
                 }
                 if (r.Type == "SEQEND")
@@ -187,26 +189,27 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return records;
         }
 
-        private static BlockTableRecord Space(Database db, bool paper)
-        {
-            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
-            return (BlockTableRecord)Database.Open(blocks[paper ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace], false);
-        }
-
         private static BlockTableRecord BlockFor(Database db, string name)
         {
-            BlockTable blocks = (BlockTable)Database.Open(db.BlockTableId, false);
             if (name.Equals(BlockTableRecord.ModelSpace, StringComparison.OrdinalIgnoreCase) || name.Equals(BlockTableRecord.PaperSpace, StringComparison.OrdinalIgnoreCase))
             {
                 return null;
             }
-            if (blocks.Has(name))
+            return RecordFor(db.BlockTableId, name, () => new BlockTableRecord());
+        }
+
+        // 表中该名称的记录；没有时新建一个加入表中
+        private static T RecordFor<T>(ObjectId tableId, string name, Func<T> make) where T : SymbolTableRecord
+        {
+            SymbolTable table = (SymbolTable)Database.Open(tableId, false);
+            if (table.Has(name))
             {
-                return (BlockTableRecord)Database.Open(blocks[name], false);
+                return (T)Database.Open(table[name], false);
             }
-            BlockTableRecord btr = new BlockTableRecord { Name = name };
-            blocks.Add(btr);
-            return btr;
+            T record = make();
+            record.Name = name;
+            table.AddRecord(record);
+            return record;
         }
 
         private static void ReadTableRecord(Database db, Record r)
@@ -219,13 +222,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             switch (r.Type)
             {
                 case "LAYER":
-                    LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
-                    LayerTableRecord layer = layers.Has(name) ? (LayerTableRecord)Database.Open(layers[name], false) : null;
-                    if (layer == null)
-                    {
-                        layer = new LayerTableRecord { Name = name };
-                        layers.Add(layer);
-                    }
+                    LayerTableRecord layer = RecordFor(db.LayerTableId, name, () => new LayerTableRecord());
                     int color = (int)r.Num(62, 7);
                     layer.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)Math.Abs(color));
                     layer.IsOff = color < 0;
@@ -248,24 +245,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     }
                     break;
                 case "STYLE":
-                    TextStyleTable styles = (TextStyleTable)Database.Open(db.TextStyleTableId, false);
-                    TextStyleTableRecord style = styles.Has(name) ? (TextStyleTableRecord)Database.Open(styles[name], false) : null;
-                    if (style == null)
-                    {
-                        style = new TextStyleTableRecord { Name = name };
-                        styles.Add(style);
-                    }
+                    TextStyleTableRecord style = RecordFor(db.TextStyleTableId, name, () => new TextStyleTableRecord());
                     style.FileName = r.Str(3, "");
                     style.BigFontFileName = r.Str(4, "");
                     style.TextSize = r.Num(40, 0);
                     style.XScale = r.Num(41, 1);
                     break;
                 case "APPID":
-                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
-                    if (!apps.Has(name))
-                    {
-                        apps.Add(new RegAppTableRecord { Name = name });
-                    }
+                    RecordFor(db.RegAppTableId, name, () => new RegAppTableRecord());
                     break;
             }
         }
@@ -274,11 +261,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static void Common(Database db, Record r, Entity ent)
         {
             string layerName = r.Str(8, "0");
-            LayerTable layers = (LayerTable)Database.Open(db.LayerTableId, false);
-            if (!layers.Has(layerName))
-            {
-                layers.Add(new LayerTableRecord { Name = layerName });
-            }
+            RecordFor(db.LayerTableId, layerName, () => new LayerTableRecord());
             ent.SetLayerName(layerName);
             ent.ColorIndex = (int)r.Num(62, 256);
             ent.Linetype = r.Str(6, "ByLayer");
@@ -306,11 +289,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 string value = pairs[i].Value;
                 if (code == 1001)
                 {
-                    RegAppTable apps = (RegAppTable)Database.Open(db.RegAppTableId, false);
-                    if (!apps.Has(value))
-                    {
-                        apps.Add(new RegAppTableRecord { Name = value });
-                    }
+                    RecordFor(db.RegAppTableId, value, () => new RegAppTableRecord());
                     rb.Add(new TypedValue(code, value));
                 }
                 else if (code >= 1010 && code <= 1013)
@@ -406,11 +385,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static Polyline ReadLwPolyline(Record r)
         {
             Polyline pl = new Polyline();
-            List<KeyValuePair<int, string>> pairs = r.Pairs.TakeWhile(p => p.Key != 1001).ToList();
             double constant = r.Num(43, 0);
             int index = -1;
             double x = 0;
-            foreach (KeyValuePair<int, string> p in pairs)
+            foreach (KeyValuePair<int, string> p in r.Own)
             {
                 double v;
                 double.TryParse(p.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
@@ -437,11 +415,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             pl.Closed = ((int)r.Num(70, 0) & 1) != 0;
             pl.Elevation = r.Num(38, 0);
             return pl;
-        }
-
-        private static void ReadVertex(Database db, Record r, Entity owner)
-        {
-            DxfReaderMore.ReadVertex(db, r, owner);
         }
     }
 }
