@@ -421,6 +421,14 @@ namespace Autodesk.AutoCAD.EditorInput
             return line == null || line.Trim() == "*Cancel*";
         }
 
+        // 显示提示、读一行回答：输入结束或 *Cancel* 时为 null，否则为去掉首尾空白的回答
+        internal string Ask(string message)
+        {
+            WriteMessage("\n" + message);
+            string line = ReadLine();
+            return IsCancel(line) ? null : line.Trim();
+        }
+
         public void WriteMessage(string message)
         {
             Console.Out.Write(message);
@@ -455,13 +463,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(message);
+                if (line == null)
                 {
                     return new PromptPointResult(PromptStatus.Cancel, null, new Point3d());
                 }
-                line = line.Trim();
                 if (line.Length == 0 && allowNone)
                 {
                     return new PromptPointResult(PromptStatus.None, "", new Point3d());
@@ -540,13 +546,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + options.Message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(options.Message);
+                if (line == null)
                 {
                     return new PromptEntityResult(PromptStatus.Cancel, ObjectId.Null, new Point3d());
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     return new PromptEntityResult(PromptStatus.None, ObjectId.Null, new Point3d());
@@ -587,13 +591,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(message);
+                if (line == null)
                 {
                     return new PromptDoubleResult(PromptStatus.Cancel, 0);
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     return new PromptDoubleResult(PromptStatus.None, 0);
@@ -611,13 +613,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + options.Message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(options.Message);
+                if (line == null)
                 {
                     return new PromptResult(PromptStatus.Cancel, null);
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     if (!string.IsNullOrEmpty(options.Keywords.Default))
