@@ -701,10 +701,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult SelectImplied()
         {
-            ObjectId[] live = implied.Where(id => id.IsValid && !id.IsErased).ToArray();
-            return live.Length == 0
-                ? new PromptSelectionResult(PromptStatus.Error, null)
-                : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(live));
+            return Selector.Result(implied.Where(id => id.IsValid && !id.IsErased), null);
         }
 
         public void SetImpliedSelection(ObjectId[] selectedObjects)
