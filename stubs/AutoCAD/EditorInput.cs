@@ -502,6 +502,7 @@ namespace Autodesk.AutoCAD.EditorInput
         internal List<ObjectId> EntitiesAt(Point3d point)
         {
             List<KeyValuePair<double, ObjectId>> hits = new List<KeyValuePair<double, ObjectId>>();
+            double aperture = Aperture;
             foreach (Entity ent in Selector.Visible(document.Database))
             {
                 double d;
@@ -513,7 +514,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     continue;
                 }
-                if (d <= Aperture)
+                if (d <= aperture)
                 {
                     hits.Add(new KeyValuePair<double, ObjectId>(d, ent.ObjectId));
                 }
