@@ -140,15 +140,23 @@ static const char *const FILE16[16] = {
     "..ooooooooooooo.",
 };
 
+/* The extension of a file name (after its last '.'), or NULL when it has
+ * none: no '.', a leading '.' only, or a '.' at the end. */
+static const char *extension(const char *name)
+{
+    const char *dot = strrchr(name, '.');
+    return dot && dot != name && dot[1] ? dot + 1 : NULL;
+}
+
 /* Band colour of a file icon from its extension (case-insensitive): a hue
  * from a hash of the extension; files without extension get grey. */
 static unsigned int band_colour(const char *name)
 {
-    const char *dot = strrchr(name, '.');
-    if (!dot || dot == name || dot[1] == '\0')
+    const char *ext = extension(name);
+    if (!ext)
         return 0xFF909090u;
     unsigned int hsh = 2166136261u; /* FNV-1a */
-    for (const char *p = dot + 1; *p; p++) {
+    for (const char *p = ext; *p; p++) {
         hsh ^= (unsigned char)tolower((unsigned char)*p);
         hsh *= 16777619u;
     }
@@ -289,11 +297,11 @@ EXPORT void *SHGetFileInfo(const char *pszPath, unsigned int dwFileAttributes,
         if (is_dir) {
             copy_str(info->szTypeName, sizeof info->szTypeName, "File folder");
         } else {
-            const char *dot = strrchr(name, '.');
-            if (dot && dot != name && dot[1]) {
+            const char *ext = extension(name);
+            if (ext) {
                 char t[80];
                 size_t n = 0;
-                for (const char *c = dot + 1; *c && n < sizeof t - 6; c++)
+                for (const char *c = ext; *c && n < sizeof t - 6; c++)
                     t[n++] = (char)toupper((unsigned char)*c);
                 memcpy(t + n, " File", 6);
                 copy_str(info->szTypeName, sizeof info->szTypeName, t);
