@@ -175,11 +175,10 @@ namespace AcEdPublicDll.Tests
                 + "|0|TEXT|8|0|10|0|20|2|40|1|1|note|0|POLYLINE|8|0|66|1|70|0|0|VERTEX|8|0|10|0|20|0|0|VERTEX|8|0|10|0|20|-1|0|SEQEND"
                 + "|0|ATTDEF|8|0|10|0|20|3|40|1|1|x|2|NO|3|No"
                 + "|0|HATCH|8|0|2|SOLID|70|1|91|1|92|2|72|0|73|1|93|3|10|0|20|0|10|1|20|0|10|0|20|1|0|ENDBLK|";
-            Application.DocumentManager.Reset();
-            Document doc = CAcadDb.OpenDWG(TestDrawing.WriteDxf("block.dxf", blocks,
+            Document doc = TestDrawing.OpenWith(blocks,
                 "INSERT|5|B1|8|0|2|B|10|100|20|50|41|2|42|2|50|90|66|1",
                 "ATTRIB|8|0|10|100|20|56|40|2|1|A-7|2|NO",
-                "SEQEND"));
+                "SEQEND");
             BlockReference br = (BlockReference)CAcadEntity.OpenObject(doc, Id("B1"), OpenMode.ForRead);
 
             DBObjectCollection all = new DBObjectCollection();

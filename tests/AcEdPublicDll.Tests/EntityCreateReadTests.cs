@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -17,20 +15,10 @@ namespace AcEdPublicDll.Tests
     {
         private const string Layers = "0|LTYPE|2|DASHED|0|LAYER|2|红|62|1|6|DASHED|370|30|0|LAYER|2|蓝|62|5|0|STYLE|2|仿宋|3|fsdb.shx|";
 
-        private static void OpenWith(string tables, params string[] entities)
-        {
-            Application.DocumentManager.Reset();
-            CAcadDb.OpenDWG(TestDrawing.WriteDxf("entities.dxf", tables, entities));
-        }
-
         // 存盘时在布局中的图纸（$TILEMODE 0）：打开后当前布局是图纸空间
         private static void OpenInLayout(params string[] entities)
         {
-            string body = "0|SECTION|2|HEADER|9|$TILEMODE|70|0|0|ENDSEC|0|SECTION|2|ENTITIES|" + string.Concat(entities.Select(e => "0|" + e + "|")) + "0|ENDSEC|0|EOF";
-            string path = Path.Combine(TestDrawing.Folder, "layout.dxf");
-            File.WriteAllText(path, body.Replace('|', '\n') + "\n");
-            Application.DocumentManager.Reset();
-            CAcadDb.OpenDWG(path);
+            TestDrawing.OpenWith("0|ENDSEC|0|SECTION|2|HEADER|9|$TILEMODE|70|0|", entities);
         }
 
         private static List<Entity> Space(string name = BlockTableRecord.ModelSpace)
@@ -117,7 +105,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J46_CreatesGeometryAndOnlyTheLineAndPolylinesGoIntoTheDrawing()
         {
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             Line line = CAcadEntity.CreaLine(P(0, 0), P(3, 4), "红", 2);
             Assert.True(CAcadEntity.CreaLines(P(0, 0), P(3, 4)).ObjectId.IsNull);
             Assert.True(CAcadEntity.CreaLine(P(0, 0), P(3, 4), true).ObjectId.IsNull);
@@ -148,7 +136,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J48_SingleLineTextIsCentredOnOrStartsAtThePoint()
         {
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             ObjectId style = Style();
             Point3d p = P(100, 50);
             DBText[] centred =
@@ -203,7 +191,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J49_TablesAreDrawnAtTheTypedPoint()
         {
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             string[] rows = { "住宅", "A", "1234.5", "45%", "商业用房", "B", "12", "5%", "车库", "C", "3456", "50%" };
             int r = 0;
             DataTable dt = Table(new[] { "名称", "类型", "面积", "比例" }, c => rows[r++], c => rows[r++], c => rows[r++]);
@@ -223,7 +211,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(15, Texts());
 
             // 智能表格：去掉“户型面积类型”列，第一列相同的行合并，表右移 1620，注释写在表下
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             rows = new[] { "住宅", "A", "10", "1234.5", "住宅", "B", "12", "900", "商业", "C", "3", "500" };
             r = 0;
             DataTable smart = Table(new[] { "户型面积类型", "户型", "套数", "面积" }, c => rows[r++], c => rows[r++], c => rows[r++]);
@@ -251,7 +239,7 @@ namespace AcEdPublicDll.Tests
             DataTable floors = Table(floorColumns, c => c == "LayerCount" ? "1" : c == "UpCapacityArea" ? "0" : "1.5", c => c == "LayerCount" ? "合计" : c == "UpCapacityArea" ? "0" : "3");
             Point3d bp = P(1000, 50000);
 
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             Assert.True(CAcadEntity.JZ(bp, "红", roll, project, floors));
             Assert.Equal(18 + 26, Texts());
             Near(P(8458.42155, 46219.7753), Text("R001").AlignmentPoint);
@@ -260,7 +248,7 @@ namespace AcEdPublicDll.Tests
 
             for (int overload = 0; overload < 2; overload++)
             {
-                OpenWith(Layers);
+                TestDrawing.OpenWith(Layers);
                 Assert.True(overload == 0 ? CAcadEntity.JZJSDT(bp, "红", roll, project, floors, Style()) : CAcadEntity.JZ(bp, "红", roll, project, floors, Style()));
                 Assert.Equal((overload == 0 ? 21 : 23) + 26, Texts());
                 MText remark = Space().OfType<MText>().Single();
@@ -271,7 +259,7 @@ namespace AcEdPublicDll.Tests
             }
 
             var output = TestDrawing.CaptureOutput();
-            OpenWith(Layers);
+            TestDrawing.OpenWith(Layers);
             Assert.True(CAcadEntity.JZ(bp, "红", roll, project, floors.Clone()));
             Assert.Empty(Space());
             Assert.Contains("项目详细内容为空!", output.ToString());
@@ -281,7 +269,7 @@ namespace AcEdPublicDll.Tests
         public void J51_ColourLinetypeAndLineweightComeFromTheLayerWhenByLayer()
         {
             // 块 BOX 写在 TABLES 段之后的 BLOCKS 段里
-            OpenWith(Layers + "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|BOX|10|0|20|0|0|LINE|8|0|10|0|20|0|11|2|21|0|0|ENDBLK|",
+            TestDrawing.OpenWith(Layers + "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|BOX|10|0|20|0|0|LINE|8|0|10|0|20|0|11|2|21|0|0|ENDBLK|",
                 "LINE|5|30|8|红|10|0|20|0|11|10|21|0",
                 "LWPOLYLINE|5|31|8|蓝|62|3|6|Continuous|370|50|90|2|43|2|10|0|20|20|10|10|20|20",
                 "TEXT|5|32|8|蓝|10|30|20|0|40|5|50|90|1|ABC",

@@ -41,8 +41,7 @@ namespace AcEdPublicDll.Tests
 
         private static void OpenDrawingWithDashed()
         {
-            Application.DocumentManager.Reset();
-            CAcadDb.OpenDWG(TestDrawing.WriteDxf("layers.dxf", "0|TABLE|2|LTYPE|0|LTYPE|2|DASHED|3|__ __|49|0.5|49|-0.25|0|ENDTAB|"));
+            TestDrawing.OpenWith("0|TABLE|2|LTYPE|0|LTYPE|2|DASHED|3|__ __|49|0.5|49|-0.25|0|ENDTAB|");
         }
 
         // 图层的颜色、线型、线宽，如 "1 DASHED LineWeight030"；无此层时为 null

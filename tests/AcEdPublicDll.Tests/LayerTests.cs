@@ -13,9 +13,8 @@ namespace AcEdPublicDll.Tests
         // 图纸：layers 为 "名称:颜色:标志"（颜色为负即关闭，标志 1 冻结、4 锁定），实体写成组码序列
         private static Document Open(string[] layers, params string[] entities)
         {
-            Application.DocumentManager.Reset();
             string tables = string.Concat(layers.Select(l => l.Split(':')).Select(p => "0|LAYER|2|" + p[0] + "|62|" + p[1] + "|70|" + p[2] + "|"));
-            return CAcadDb.OpenDWG(TestDrawing.WriteDxf("layers.dxf", tables, entities));
+            return TestDrawing.OpenWith(tables, entities);
         }
 
         private static string Line(string layer, double y)

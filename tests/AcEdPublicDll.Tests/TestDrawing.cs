@@ -36,8 +36,14 @@ namespace AcEdPublicDll.Tests
 
         public static Document Open(params string[] entities)
         {
+            return OpenWith(null, entities);
+        }
+
+        // tables: TABLES 段的组码序列；其后可接 "0|ENDSEC|0|SECTION|2|BLOCKS|..." 等再写别的段
+        public static Document OpenWith(string tables, params string[] entities)
+        {
             Application.DocumentManager.Reset();
-            return CAcadDb.OpenDWG(WriteDxf("drawing.dxf", null, entities));
+            return CAcadDb.OpenDWG(WriteDxf("drawing.dxf", tables, entities));
         }
 
         public static void Input(params string[] lines)

@@ -179,9 +179,8 @@ namespace AcEdPublicDll.Tests
             File.WriteAllBytes(Path.Combine(fonts, "gbcbig.shx"), new byte[150 * 1024]);
             File.WriteAllBytes(Path.Combine(fonts, "txt.shx"), new byte[20 * 1024]);
             File.WriteAllBytes(Path.Combine(fonts, "notes.txt"), new byte[150 * 1024]);
-            TestDrawing.Open();
-            CAcadDb.OpenDWG(TestDrawing.WriteDxf("styles.dxf",
-                "0|TABLE|2|STYLE|0|STYLE|2|HZ|70|0|3|txt.shx|4|missing.shx|0|STYLE|2|HZ2|70|0|3|txt.shx|4|lost.shx|0|STYLE|2|OK|70|0|3|txt.shx|4|other.shx|0|ENDTAB|"));
+            TestDrawing.OpenWith(
+                "0|TABLE|2|STYLE|0|STYLE|2|HZ|70|0|3|txt.shx|4|missing.shx|0|STYLE|2|HZ2|70|0|3|txt.shx|4|lost.shx|0|STYLE|2|OK|70|0|3|txt.shx|4|other.shx|0|ENDTAB|");
 
             TextStyleForm form = new TextStyleForm(new List<string> { "lost.shx", "missing.shx" }, fonts);
             try
