@@ -17,11 +17,6 @@ namespace AcEdPublicDll.Tests
             return TestDrawing.OpenWith(tables, entities);
         }
 
-        private static string Line(string layer, double y)
-        {
-            return "LINE|8|" + layer + "|10|0|20|" + y + "|11|10|21|" + y;
-        }
-
         private static LayerTableRecord Layer(string name)
         {
             Database db = CAcadDb.CurrentDB;
@@ -41,7 +36,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J33_LayersAreQueriedByStateAndTheWatermarkLayerIsLeftOut()
         {
-            Document doc = Open(new[] { "墙:1:0", "关:-3:0", "锁:5:4", "水印加密:7:0" }, Line("墙", 0));
+            Document doc = Open(new[] { "墙:1:0", "关:-3:0", "锁:5:4", "水印加密:7:0" }, TestDrawing.LineOn("墙", 0));
             ObjectId line = CAcadDb.itorDb(doc)[0];
             Assert.True(CAcadLayer.hasLay(null, "墙"));
             Assert.False(CAcadLayer.hasLay(null, "无"));
@@ -62,7 +57,7 @@ namespace AcEdPublicDll.Tests
         public void J34_LayersAreSwitchedLockedFrozenAndMadeCurrentButProtectedOnesStayOn()
         {
             Document doc = Open(new[] { "甲:1:0", "冻:2:1", "HM-红:1:0", "HM-蓝:5:0", "印章:1:0", "水印:1:0" },
-                Line("甲", 0) + "|60|1", Line("冻", 5));
+                TestDrawing.LineOn("甲", 0) + "|60|1", TestDrawing.LineOn("冻", 5));
             ObjectId hidden = CAcadDb.itorDb(doc)[0];
 
             Assert.True(CAcadLayer.setCurLay("冻"));
@@ -166,7 +161,7 @@ namespace AcEdPublicDll.Tests
         public void J37_DeletingALayerErasesItsEntitiesInEverySpaceButNotTheCurrentLayer()
         {
             Document doc = Open(new[] { "墙:1:0", "墙线:2:0", "空:3:0" },
-                Line("墙", 0), Line("墙线", 5), Line("0", 10), Line("墙", 15) + "|67|1");
+                TestDrawing.LineOn("墙", 0), TestDrawing.LineOn("墙线", 5), TestDrawing.LineOn("0", 10), TestDrawing.LineOn("墙", 15) + "|67|1");
             var output = TestDrawing.CaptureOutput();
 
             // 只清模型空间里图层名含"墙"的实体
@@ -194,8 +189,8 @@ namespace AcEdPublicDll.Tests
         public void J38_EntitiesAreCollectedByLayerNameTypeListAndSortTable()
         {
             Document doc = Open(new[] { "路:1:0", "路灯:-2:0" },
-                Line("路", 0) + "|1001|分类|1000|甲,乙", Line("路灯", 5),
-                "TEXT|8|路|10|0|20|9|40|2|1|路名", Line("0", 12));
+                TestDrawing.LineOn("路", 0) + "|1001|分类|1000|甲,乙", TestDrawing.LineOn("路灯", 5),
+                "TEXT|8|路|10|0|20|9|40|2|1|路名", TestDrawing.LineOn("0", 12));
             Database db = doc.Database;
             long[] all = Ids(CAcadDb.itorDb(doc));
             long road = all[0], lamp = all[1], text = all[2], other = all[3];

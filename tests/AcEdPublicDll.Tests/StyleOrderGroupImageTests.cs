@@ -36,11 +36,6 @@ namespace AcEdPublicDll.Tests
             return c;
         }
 
-        private static string Line(string layer, double y)
-        {
-            return "LINE|8|" + layer + "|10|0|20|" + y + "|11|10|21|" + y;
-        }
-
         // AutoCAD 安装程序写的注册表键，指向一个带 Fonts\*.shx（空白占位文件）的文件夹
         private static string FakeCadInstall()
         {
@@ -92,7 +87,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J54_EntitiesMoveToTheTopOrBottomOfTheDrawOrder()
         {
-            Document doc = TestDrawing.Open(Line("0", 0), Line("0", 1), Line("0", 2));
+            Document doc = TestDrawing.Open(TestDrawing.LineOn("0", 0), TestDrawing.LineOn("0", 1), TestDrawing.LineOn("0", 2));
             ObjectId[] e = ModelSpace(doc);
             Func<ObjectId[]> order = () => Open<DrawOrderTable>(doc.Database.CurrentSpace.DrawOrderTableId).Order.ToArray();
 
@@ -115,7 +110,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J57_AGroupIsMadeFoundFromAMemberAndRecolouredTogether()
         {
-            Document doc = TestDrawing.Open(Line("0", 0), Line("0", 1), Line("0", 2), Line("组", 3));
+            Document doc = TestDrawing.Open(TestDrawing.LineOn("0", 0), TestDrawing.LineOn("0", 1), TestDrawing.LineOn("0", 2), TestDrawing.LineOn("组", 3));
             ObjectId[] e = ModelSpace(doc);
             CAcadEntEdit.CreateGroup(Collection(e[0], e[1]), "G1");
             Assert.Equal(new[] { e[0], e[1] }, CAcadEntEdit.GetGroupById("G1").Cast<ObjectId>());
@@ -164,7 +159,7 @@ namespace AcEdPublicDll.Tests
             {
                 bitmap.Save(jpg, ImageFormat.Jpeg);
             }
-            Document doc = TestDrawing.Open(Line("图片", 0));
+            Document doc = TestDrawing.Open(TestDrawing.LineOn("图片", 0));
 
             Assert.True(CAcadEntity.insertimage(jpg, "图一", new Point3d(10, 20, 0), 0, 400, 300, ""));
             Assert.True(CAcadEntity.insertimageS(jpg, "图一", new Point3d(0, 0, 0), 90, 40, 30, "图片", 3));

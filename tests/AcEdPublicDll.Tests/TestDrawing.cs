@@ -58,6 +58,12 @@ namespace AcEdPublicDll.Tests
             return output;
         }
 
+        // 图层 layer 上从 (0,y) 到 (10,y) 的直线
+        public static string LineOn(string layer, double y)
+        {
+            return "LINE|8|" + layer + "|10|0|20|" + y + "|11|10|21|" + y;
+        }
+
         public const string Line = "LINE|5|1F|8|0|10|0|20|0|11|10|21|0";
         public const string Circle = "CIRCLE|8|0|10|20|20|5|40|3";
     }
