@@ -371,12 +371,15 @@ namespace Autodesk.AutoCAD.EditorInput
             this.editor = editor;
         }
 
+        // 本次拖动最后读到的输入
+        internal PromptPointResult Last { get; private set; }
+
         // 拖动时读取一个点或关键字
         public PromptPointResult AcquirePoint(JigPromptPointOptions options)
         {
             bool allowNone = (options.UserInputControls & UserInputControls.NullResponseAccepted) != 0;
-            editor.LastJigResult = editor.ReadPoint(options.Message, options.Keywords, allowNone);
-            return editor.LastJigResult;
+            Last = editor.ReadPoint(options.Message, options.Keywords, allowNone);
+            return Last;
         }
     }
 
@@ -384,8 +387,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly Document document;
         private ObjectId[] implied = new ObjectId[0];
-
-        internal PromptPointResult LastJigResult;
 
         internal Editor(Document document)
         {
