@@ -28,11 +28,6 @@ namespace AcEdPublicDll.Tests
             return ids.Cast<ObjectId>().Select(id => ((Entity)id.GetObject(OpenMode.ForRead)).Layer).ToArray();
         }
 
-        private static long[] Ids(ObjectIdCollection ids)
-        {
-            return ids.Cast<ObjectId>().Select(id => id.OldId).OrderBy(h => h).ToArray();
-        }
-
         [Fact]
         public void J33_LayersAreQueriedByStateAndTheWatermarkLayerIsLeftOut()
         {
@@ -192,27 +187,27 @@ namespace AcEdPublicDll.Tests
                 TestDrawing.LineOn("路", 0) + "|1001|分类|1000|甲,乙", TestDrawing.LineOn("路灯", 5),
                 "TEXT|8|路|10|0|20|9|40|2|1|路名", TestDrawing.LineOn("0", 12));
             Database db = doc.Database;
-            long[] all = Ids(CAcadDb.itorDb(doc));
+            long[] all = TestDrawing.Handles(CAcadDb.itorDb(doc));
             long road = all[0], lamp = all[1], text = all[2], other = all[3];
 
             // 按图层名包含、按类型、按名称列表与按选择过滤器（含关闭图层上的实体）
-            Assert.Equal(new[] { road, lamp, text }, Ids(CAcadLayer.getLayEnt("路", (Document)null)));
-            Assert.Equal(new[] { text }, Ids(CAcadLayer.getLayEnt(db, "路", "Text")));
-            Assert.Equal(new[] { road, lamp }, Ids(CAcadLayer.getLayEnt(db, "路", "CURVE")));
-            Assert.Empty(Ids(CAcadLayer.getLayEnt(db, "")));
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.getLayEnt(new List<string> { "路" })));
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.getLayEnt("路")));
-            Assert.Equal(new[] { lamp }, Ids(CAcadLayer.getLayEnt("路灯")));
+            Assert.Equal(new[] { road, lamp, text }, TestDrawing.Handles(CAcadLayer.getLayEnt("路", (Document)null)));
+            Assert.Equal(new[] { text }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "Text")));
+            Assert.Equal(new[] { road, lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "CURVE")));
+            Assert.Empty(TestDrawing.Handles(CAcadLayer.getLayEnt(db, "")));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt(new List<string> { "路" })));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt("路")));
+            Assert.Equal(new[] { lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt("路灯")));
 
             DataTable table = new DataTable();
             table.Columns.Add("LayerDesc");
             table.Columns.Add("LayMemo");
             table.Rows.Add("路", "路灯");
             table.Rows.Add("无", "0");
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.GetEntryColl(table)));
-            Assert.Equal(new[] { road }, Ids(CAcadLayer.GetEntryColl(table, "分类", "乙")));
-            Assert.Empty(Ids(CAcadLayer.GetEntryColl(table, "分类", "丙")));
-            Assert.Equal(new[] { lamp, other }, Ids(CAcadLayer.GetEntryCollEX(table)));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.GetEntryColl(table)));
+            Assert.Equal(new[] { road }, TestDrawing.Handles(CAcadLayer.GetEntryColl(table, "分类", "乙")));
+            Assert.Empty(TestDrawing.Handles(CAcadLayer.GetEntryColl(table, "分类", "丙")));
+            Assert.Equal(new[] { lamp, other }, TestDrawing.Handles(CAcadLayer.GetEntryCollEX(table)));
         }
     }
 }

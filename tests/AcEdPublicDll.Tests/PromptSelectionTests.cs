@@ -24,11 +24,6 @@ namespace AcEdPublicDll.Tests
             return CAcadDb.CurrentDB.GetObjectId(false, new Handle(handle), 0);
         }
 
-        private static long[] Handles(ObjectIdCollection ids)
-        {
-            return ids.Cast<ObjectId>().Select(i => i.Handle.Value).OrderBy(h => h).ToArray();
-        }
-
         private static Point3dCollection Points(params double[] xy)
         {
             Point3dCollection pts = new Point3dCollection();
@@ -70,26 +65,26 @@ namespace AcEdPublicDll.Tests
         public void J20_J41_SelectionsTakeExactlyWhatTheirWindowPolygonOrFilterTakes()
         {
             Document doc = TestDrawing.Open(Wall, Door, Ring, Square);
-            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, Handles(CAcadDb.itorDb(doc)));
-            Assert.Equal(Handles(CAcadDb.itorDb((Document)null)), Handles(CAcadGet.itorDb(doc.Database)));
+            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadDb.itorDb(doc)));
+            Assert.Equal(TestDrawing.Handles(CAcadDb.itorDb((Document)null)), TestDrawing.Handles(CAcadGet.itorDb(doc.Database)));
 
             // 窗口只取完全在内的；交叉窗口也取只碰到的线；圆内的交叉窗口碰不到圆
-            Assert.Equal(new long[] { 0xF20 }, Handles(CAcadGet.getDbObjCollectionByWindow(doc, new Point3d(-1, -1, 0), new Point3d(8, 8, 0), null)));
-            Assert.Equal(new long[] { 0xF10 }, Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(25, -1, 0), new Point3d(35, 1, 0), null)));
-            Assert.Empty(Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(4.5, 4.5, 0), new Point3d(5.5, 5.5, 0), null)));
+            Assert.Equal(new long[] { 0xF20 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionByWindow(doc, new Point3d(-1, -1, 0), new Point3d(8, 8, 0), null)));
+            Assert.Equal(new long[] { 0xF10 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(25, -1, 0), new Point3d(35, 1, 0), null)));
+            Assert.Empty(TestDrawing.Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(4.5, 4.5, 0), new Point3d(5.5, 5.5, 0), null)));
             // 三角形窗口多边形包住圆，交叉多边形再碰到方框的一角
             Point3dCollection tri = Points(-2, 2, 20, 2, -2, 20);
-            Assert.Equal(new long[] { 0xF20 }, Handles(CAcadGet.getDbObjCollectionByWindowPolygon(doc, tri, null)));
-            Assert.Equal(new long[] { 0xF30 }, Handles(CAcadGet.getDbObjCollectionByCrossingPolygon(doc, Points(39, 39, 45, 41, 41, 45), null)));
+            Assert.Equal(new long[] { 0xF20 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionByWindowPolygon(doc, tri, null)));
+            Assert.Equal(new long[] { 0xF30 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionByCrossingPolygon(doc, Points(39, 39, 45, 41, 41, 45), null)));
 
             // 图层过滤、扩展数据过滤，以及 <or 组与通配的类型
             SelectionFilter onWall = new SelectionFilter(new[] { new TypedValue(8, "墙") });
-            Assert.Equal(new long[] { 0xF00, 0xF20 }, Handles(CAcadGet.getDbObjCollection(doc, onWall)));
-            Assert.Equal(new long[] { 0xF00 }, Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(-1, -1, 0), new Point3d(60, 60, 0),
+            Assert.Equal(new long[] { 0xF00, 0xF20 }, TestDrawing.Handles(CAcadGet.getDbObjCollection(doc, onWall)));
+            Assert.Equal(new long[] { 0xF00 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionByCrossingWindow(doc, new Point3d(-1, -1, 0), new Point3d(60, 60, 0),
                 new SelectionFilter(new[] { new TypedValue(1001, "ID"), new TypedValue(1000, "A*") }))));
             SelectionFilter orGroup = new SelectionFilter(new[] { new TypedValue(-4, "<or"), new TypedValue(0, "CIRCLE,LW*"), new TypedValue(8, "门"), new TypedValue(-4, "or>") });
-            Assert.Equal(new long[] { 0xF10, 0xF20, 0xF30 }, Handles(CAcadGet.getDbObjCollection(doc.Editor, orGroup)));
-            Assert.Empty(Handles(CAcadGet.getDbObjCollection(doc, new SelectionFilter(new[] { new TypedValue(0, "TEXT") }))));
+            Assert.Equal(new long[] { 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadGet.getDbObjCollection(doc.Editor, orGroup)));
+            Assert.Empty(TestDrawing.Handles(CAcadGet.getDbObjCollection(doc, new SelectionFilter(new[] { new TypedValue(0, "TEXT") }))));
 
             // 全选也取关闭图层上的实体
             CAcadLayer.setLayOff("门");
@@ -100,26 +95,26 @@ namespace AcEdPublicDll.Tests
 
             // 交互选择：窗口、点选，空行结束；按图层名单过滤
             TestDrawing.Input("W -1,-1 11,8", "25,0", "");
-            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
+            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
             TestDrawing.Input("C -1,-1 60,60", "");
-            Assert.Equal(new long[] { 0xF10, 0xF30 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, null, "选择", new ArrayList { "门" })));
+            Assert.Equal(new long[] { 0xF10, 0xF30 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, null, "选择", new ArrayList { "门" })));
             // ALL 也取关闭图层上的，锁定图层上的不取
             CAcadLayer.setLayOff("墙");
             CAcadLayer.setLayLock("门");
             TestDrawing.Input("ALL", "");
-            Assert.Equal(new long[] { 0xF00, 0xF20 }, Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
+            Assert.Equal(new long[] { 0xF00, 0xF20 }, TestDrawing.Handles(CAcadGet.getDbObjCollectionBySelection(doc, null, "选择")));
             CAcadLayer.setLayOn("墙");
             CAcadLayer.setLayUnLock("门");
             TestDrawing.Input("*Cancel*");
-            Assert.Empty(Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, onWall, "选择")));
+            Assert.Empty(TestDrawing.Handles(CAcadGet.getDbObjCollectionBySelection(doc.Editor, onWall, "选择")));
 
             SelectionSet a = doc.Editor.SelectAll(onWall).Value;
             SelectionSet b = doc.Editor.SelectWindow(new Point3d(15, -1, 0), new Point3d(55, 55, 0)).Value;
-            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, Handles(CAcadGet.JoinSSetObject(a, b)));
+            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadGet.JoinSSetObject(a, b)));
 
             Assert.False(CAcadDb.pickfirst(new ObjectIdCollection()));
             Assert.True(CAcadDb.pickfirst(CAcadGet.getSSetObject(a)));
-            Assert.Equal(new long[] { 0xF00, 0xF20 }, Handles(CAcadGet.getSSetObject(doc.Editor.SelectImplied().Value)));
+            Assert.Equal(new long[] { 0xF00, 0xF20 }, TestDrawing.Handles(CAcadGet.getSSetObject(doc.Editor.SelectImplied().Value)));
             Assert.True(CAcadDb.clearpickfist());
             Assert.Equal(PromptStatus.Error, doc.Editor.SelectImplied().Status);
         }
@@ -350,7 +345,7 @@ namespace AcEdPublicDll.Tests
             doc.Database.TileMode = true;
 
             Assert.True(CAcadEntity.HighLightEntityEx(doc, Id(0xF00)));
-            Assert.Equal(new long[] { 0xF00 }, Handles(CAcadGet.getSSetObject(doc.Editor.SelectImplied().Value)));
+            Assert.Equal(new long[] { 0xF00 }, TestDrawing.Handles(CAcadGet.getSSetObject(doc.Editor.SelectImplied().Value)));
         }
     }
 }

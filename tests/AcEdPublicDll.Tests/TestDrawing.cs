@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using AcEdPublicDll;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -56,6 +57,12 @@ namespace AcEdPublicDll.Tests
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             return output;
+        }
+
+        // 集合中对象的句柄，从小到大
+        public static long[] Handles(ObjectIdCollection ids)
+        {
+            return ids.Cast<ObjectId>().Select(i => i.Handle.Value).OrderBy(h => h).ToArray();
         }
 
         // 图层 layer 上从 (0,y) 到 (10,y) 的直线
