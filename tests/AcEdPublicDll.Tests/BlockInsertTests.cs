@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
@@ -28,22 +27,6 @@ namespace AcEdPublicDll.Tests
 
         private static readonly string Missing = TestDrawing.Folder + "\\none.dwg";
 
-        private static T Get<T>(ObjectId id) where T : DBObject
-        {
-            return (T)id.GetObject(OpenMode.ForRead);
-        }
-
-        private static List<Entity> Contents(ObjectId blockId)
-        {
-            return Get<BlockTableRecord>(blockId).Cast<ObjectId>().Select(Get<Entity>).ToList();
-        }
-
-        private static List<Entity> ModelSpace()
-        {
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            return Contents(Get<BlockTable>(db.BlockTableId)[BlockTableRecord.ModelSpace]);
-        }
-
         private static void Near(double x, double y, Point3d p)
         {
             Assert.True(Math.Abs(p.X - x) < 1e-9 && Math.Abs(p.Y - y) < 1e-9, "expected " + x + "," + y + " got " + p.X + "," + p.Y);
@@ -51,7 +34,7 @@ namespace AcEdPublicDll.Tests
 
         private static AttributeReference Attribute(BlockReference br)
         {
-            return br.AttributeCollection.Cast<ObjectId>().Select(Get<AttributeReference>).Single();
+            return br.AttributeCollection.Cast<ObjectId>().Select(TestDrawing.Get<AttributeReference>).Single();
         }
 
         [Fact]
@@ -64,27 +47,27 @@ namespace AcEdPublicDll.Tests
             Near(10, 20, br.Position);
             Assert.Equal(2, br.ScaleFactors.X);
             Assert.Equal(Math.PI / 2, br.Rotation);
-            Assert.Contains(ModelSpace(), e => e.ObjectId == br.ObjectId);
-            List<Entity> def = Contents(br.BlockTableRecord);
+            Assert.Contains(TestDrawing.Space(), e => e.ObjectId == br.ObjectId);
+            List<Entity> def = TestDrawing.Contents(br.BlockTableRecord);
             Assert.Equal("SYM", def.OfType<Circle>().Single().Layer);
             AttributeReference att = Attribute(br);
             Assert.Equal("K1", att.TextString);
             Near(10, 22, att.Position);
 
             ObjectId ex = CAcadDb.InsertBlockEx(null, sym, "sym2", 0, new Point3d(50, 0, 0), 1, "");
-            Assert.Equal("sym2", Get<BlockReference>(ex).Name);
+            Assert.Equal("sym2", TestDrawing.Get<BlockReference>(ex).Name);
             Database side = new Database(true, true);
             CAcadDb.InsertBlock_db(side, sym, "", 0, new Point3d(5, 5, 0), 3);
-            BlockReference sideRef = Contents(Get<BlockTable>(side.BlockTableId)[BlockTableRecord.ModelSpace]).OfType<BlockReference>().Single();
+            BlockReference sideRef = TestDrawing.Contents(TestDrawing.Get<BlockTable>(side.BlockTableId)[BlockTableRecord.ModelSpace]).OfType<BlockReference>().Single();
             Assert.Equal(3, sideRef.ScaleFactors.X);
-            Assert.Equal(2, Contents(sideRef.BlockTableRecord).Count);
+            Assert.Equal(2, TestDrawing.Contents(sideRef.BlockTableRecord).Count);
 
-            int count = ModelSpace().Count;
+            int count = TestDrawing.Space().Count;
             Assert.Null(CAcadDb.InsertBlock(null, Missing, "", 0, Point3d.Origin, 1, ""));
             Assert.Null(CAcadDb.InsertBlock(null, Missing, "", 0, Point3d.Origin, 1, "", null));
             Assert.True(CAcadDb.InsertBlockEx(null, Missing, "", 0, Point3d.Origin, 1, "").IsNull);
             CAcadDb.InsertBlock_db(side, Missing, "", 0, Point3d.Origin, 1);
-            Assert.Equal(count, ModelSpace().Count);
+            Assert.Equal(count, TestDrawing.Space().Count);
         }
 
         [Fact]
@@ -100,8 +83,8 @@ namespace AcEdPublicDll.Tests
 
             TestDrawing.Input("*Cancel*");
             Assert.Null(CAcadJig.InsertBlock(null, sym, "other", 0, Point3d.Origin, 1, ""));
-            Assert.Single(ModelSpace());
-            Assert.False(Get<BlockTable>(br.Database.BlockTableId).Has("other"));
+            Assert.Single(TestDrawing.Space());
+            Assert.False(TestDrawing.Get<BlockTable>(br.Database.BlockTableId).Has("other"));
         }
 
         [Fact]
@@ -119,31 +102,31 @@ namespace AcEdPublicDll.Tests
             string path = Dwg("frame.dwg", "0|LAYER|2|LG-图框|62|1|", tb + frame, "INSERT|2|FRAME|10|0|20|0");
             TestDrawing.Input("100,50");
             ObjectId id = CAcadJig.InsertBlock_TK(path, "A2图框", Point3d.Origin, 1, "", new double[] { 594, 420 }, new double[] { 25, 5, 5, 5 });
-            BlockReference br = Get<BlockReference>(id);
+            BlockReference br = TestDrawing.Get<BlockReference>(id);
             Near(100, 50, br.Position);
             Assert.Matches("^[0-9]{14}$", br.Name);
-            BlockReference inner = Contents(br.BlockTableRecord).OfType<BlockReference>().Single();
-            Assert.Equal(Get<BlockTable>(br.Database.BlockTableId)["A2图框"], inner.BlockTableRecord);
-            List<Entity> def = Contents(inner.BlockTableRecord);
+            BlockReference inner = TestDrawing.Contents(br.BlockTableRecord).OfType<BlockReference>().Single();
+            Assert.Equal(TestDrawing.Get<BlockTable>(br.Database.BlockTableId)["A2图框"], inner.BlockTableRecord);
+            List<Entity> def = TestDrawing.Contents(inner.BlockTableRecord);
             Polyline[] borders = def.OfType<Polyline>().ToArray();
             Near(-25, -5, borders[0].GetPoint3dAt(1));
             Near(569, 415, borders[0].GetPoint3dAt(3));
             Near(564, 410, borders[1].GetPoint3dAt(3));
             BlockReference title = def.OfType<BlockReference>().Single();
             Near(564, 0, title.Position);
-            Assert.Equal(Get<BlockTable>(br.Database.BlockTableId)["TB"], title.BlockTableRecord);
+            Assert.Equal(TestDrawing.Get<BlockTable>(br.Database.BlockTableId)["TB"], title.BlockTableRecord);
             Near(394, 40, Attribute(title).Position);
             Assert.Equal("示例工程", Attribute(title).TextString);
             Line line = def.OfType<Line>().Single();
             Near(0, 48, line.StartPoint);
             Near(564, 48, line.EndPoint);
 
-            int count = ModelSpace().Count;
+            int count = TestDrawing.Space().Count;
             File.Delete(ECADPubDll.WriteLog.LogPath);
             TestDrawing.Input("*Cancel*");
             Assert.True(CAcadJig.InsertBlock_TK(path, "A3图框", Point3d.Origin, 1, "", new double[] { 420, 297 }, new double[] { 25, 5, 5, 5 }).IsNull);
             Assert.True(CAcadJig.InsertBlock_TK(Missing, "A3图框", Point3d.Origin, 1, "", new double[] { 420, 297 }, new double[] { 25, 5, 5, 5 }).IsNull);
-            Assert.Equal(count, ModelSpace().Count);
+            Assert.Equal(count, TestDrawing.Space().Count);
             Assert.Contains("插入图框失败", File.ReadAllText(ECADPubDll.WriteLog.LogPath));
         }
 
@@ -164,19 +147,19 @@ namespace AcEdPublicDll.Tests
             Assert.Equal("图例表", br.Name);
             Near(500, 100, br.Position);
             Assert.Contains("正在插入图例 3/3", output.ToString());
-            List<Entity> def = Contents(br.BlockTableRecord);
+            List<Entity> def = TestDrawing.Contents(br.BlockTableRecord);
             Line[] lines = def.OfType<Line>().ToArray();
             Near(200, 0, lines[0].EndPoint);
             Near(70, -10, lines[1].StartPoint);
             Near(130, -10, lines[1].EndPoint);
             Near(100, 5, def.OfType<DBText>().Single().AlignmentPoint);
             Dictionary<string, BlockReference> legend = def.OfType<BlockReference>().ToDictionary(r => r.Name);
-            Assert.Equal(Get<BlockTable>(br.Database.BlockTableId)["A1"], legend["A1"].BlockTableRecord);
+            Assert.Equal(TestDrawing.Get<BlockTable>(br.Database.BlockTableId)["A1"], legend["A1"].BlockTableRecord);
             Near(10, -20, legend["A1"].Position);
             Near(10, -28, legend["A2"].Position);
             Near(110, -20, legend["B1"].Position);
             Assert.Equal(1.5, legend["B1"].ScaleFactors.X);
-            Assert.IsType<Circle>(Contents(legend["A1"].BlockTableRecord).Single());
+            Assert.IsType<Circle>(TestDrawing.Contents(legend["A1"].BlockTableRecord).Single());
 
             Assert.Null(CAcadJig.InsertBlock_tl(Missing, "", Point3d.Origin, "", 200, items, Point3d.Origin, 8, 1, 1, new Point3d(1, 1, 0)));
         }
@@ -198,7 +181,7 @@ namespace AcEdPublicDll.Tests
             BlockReference br = CAcadJig.InsertBlock_zb(template, "目录", 0, Point3d.Origin, 1, "", items);
             Assert.Equal("目录", br.Name);
             Near(300, 200, br.Position);
-            List<Entity> def = Contents(br.BlockTableRecord);
+            List<Entity> def = TestDrawing.Contents(br.BlockTableRecord);
             DBText text = def.OfType<DBText>().Single(t => t.TextString == "X坐标");
             Assert.Equal("HZ", text.TextStyleName);
             Assert.Equal(0.8, text.WidthFactor);
@@ -218,17 +201,17 @@ namespace AcEdPublicDll.Tests
         {
             TestDrawing.Open();
             string path = Dwg("xr.dwg", "0|LAYER|2|WALL|62|3|", null, "LINE|8|WALL|10|0|20|0|11|10|21|0");
-            BlockReference br = Get<BlockReference>(CAcadDb.InsertBlockREID(new Point3d(5, 5, 0), path, "xr"));
+            BlockReference br = TestDrawing.Get<BlockReference>(CAcadDb.InsertBlockREID(new Point3d(5, 5, 0), path, "xr"));
             Near(5, 5, br.Position);
             Assert.Equal(path, CAcadDb.getXrefPath(br.BlockTableRecord));
-            Assert.Equal("xr|WALL", Contents(br.BlockTableRecord).Single().Layer);
+            Assert.Equal("xr|WALL", TestDrawing.Contents(br.BlockTableRecord).Single().Layer);
 
             Assert.True(CAcadDb.unLoadBlockRef(br.BlockTableRecord));
-            Assert.False(Get<BlockTable>(br.Database.BlockTableId).Has("xr"));
+            Assert.False(TestDrawing.Get<BlockTable>(br.Database.BlockTableId).Has("xr"));
 
-            BlockReference unresolved = Get<BlockReference>(CAcadDb.InsertBlockREID(Point3d.Origin, Missing, "none"));
+            BlockReference unresolved = TestDrawing.Get<BlockReference>(CAcadDb.InsertBlockREID(Point3d.Origin, Missing, "none"));
             Assert.Equal(Missing, CAcadDb.getXrefPath(unresolved.BlockTableRecord));
-            Assert.Empty(Contents(unresolved.BlockTableRecord));
+            Assert.Empty(TestDrawing.Contents(unresolved.BlockTableRecord));
         }
     }
 }

@@ -21,16 +21,6 @@ namespace AcEdPublicDll.Tests
             TestDrawing.OpenWith("0|ENDSEC|0|SECTION|2|HEADER|9|$TILEMODE|70|0|", entities);
         }
 
-        private static List<Entity> Space(string name = BlockTableRecord.ModelSpace)
-        {
-            Database db = CAcadDb.CurrentDB;
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                BlockTable bt = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
-                return ((BlockTableRecord)tr.GetObject(bt[name], OpenMode.ForRead)).Cast<ObjectId>().Select(id => (Entity)tr.GetObject(id, OpenMode.ForRead)).ToList();
-            }
-        }
-
         private static ObjectId Style()
         {
             using (Transaction tr = CAcadDb.CurrentDB.TransactionManager.StartTransaction())
@@ -41,12 +31,12 @@ namespace AcEdPublicDll.Tests
 
         private static DBText Text(string s)
         {
-            return Space().OfType<DBText>().Single(t => t.TextString == s);
+            return TestDrawing.Space().OfType<DBText>().Single(t => t.TextString == s);
         }
 
         private static int Texts(string s = null)
         {
-            return Space().OfType<DBText>().Count(t => s == null || t.TextString == s);
+            return TestDrawing.Space().OfType<DBText>().Count(t => s == null || t.TextString == s);
         }
 
         private static Point3d P(double x, double y)
@@ -69,13 +59,13 @@ namespace AcEdPublicDll.Tests
             ObjectId b = CAcadEntity.AddToModelSpace(CAcadDb.acDoc, new Circle(P(5, 5), Vector3d.ZAxis, 2));
             ObjectId c = CAcadEntity.AddToModelSpace(CAcadDb.CurrentDB, new Arc(P(5, 5), 3, 0, Math.PI));
             ObjectId d = CAcadEntity.AddToPaperSpace(new Line(P(0, 0), P(2, 2)));
-            Assert.Equal(new[] { a, b, c }, Space().Select(e => e.ObjectId));
-            Assert.Equal(new[] { d }, Space("*Paper_Space").Select(e => e.ObjectId));
+            Assert.Equal(new[] { a, b, c }, TestDrawing.Space().Select(e => e.ObjectId));
+            Assert.Equal(new[] { d }, TestDrawing.Space("*Paper_Space").Select(e => e.ObjectId));
 
             // 已在图中的实体：错误写到命令行，不给 id，不重复加入
             Assert.True(CAcadEntity.AddToModelSpace(line).IsNull);
             Assert.Contains("eAlreadyInDb", output.ToString());
-            Assert.Equal(3, Space().Count);
+            Assert.Equal(3, TestDrawing.Space().Count);
         }
 
         [Fact]
@@ -119,7 +109,7 @@ namespace AcEdPublicDll.Tests
 
             CAcadEntity.AddLightweightPolyline(new Point2d(0, 0), new Point2d(10, 0), 5);
             CAcadEntity.AddLightweightPolyline(new Point2d(0, 0), new Point2d(0, 10), 0, "蓝");
-            List<Entity> model = Space();
+            List<Entity> model = TestDrawing.Space();
             Assert.Equal(new object[] { line, "红", 2 }, new object[] { model[0], line.Layer, line.ColorIndex });
             Polyline wide = (Polyline)model[1];
             Polyline thin = (Polyline)model[2];
@@ -185,7 +175,7 @@ namespace AcEdPublicDll.Tests
 
         private static IEnumerable<double> Grid(Func<Polyline, bool> which, Func<Polyline, double> value)
         {
-            return Space().OfType<Polyline>().Where(which).Select(value);
+            return TestDrawing.Space().OfType<Polyline>().Where(which).Select(value);
         }
 
         [Fact]
@@ -197,7 +187,7 @@ namespace AcEdPublicDll.Tests
             DataTable dt = Table(new[] { "名称", "类型", "面积", "比例" }, c => rows[r++], c => rows[r++], c => rows[r++]);
             TestDrawing.Input("*Cancel*");
             CAcadEntity.CreatTable(dt);
-            Assert.Empty(Space());
+            Assert.Empty(TestDrawing.Space());
 
             // 列宽：前两列按第二行文字长 ×180，其余按列名长 ×180；行高 400；外框宽 10；三位以内的数字不写
             TestDrawing.Input("1000,2000");
@@ -218,7 +208,7 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Input("0,0");
             CAcadEntity.CreatTable(smart, "蓝", new ArrayList { "注1", "注2" });
             Assert.False(smart.Columns.Contains("户型面积类型"));
-            Assert.All(Space(), e => Assert.Equal("蓝", e.Layer));
+            Assert.All(TestDrawing.Space(), e => Assert.Equal("蓝", e.Layer));
             Near(P(810, -950), Text("住宅").AlignmentPoint);
             Near(P(810, -1550), Text("商业").AlignmentPoint);
             Near(P(0, -2300), Text("注2").Position);
@@ -251,7 +241,7 @@ namespace AcEdPublicDll.Tests
                 TestDrawing.OpenWith(Layers);
                 Assert.True(overload == 0 ? CAcadEntity.JZJSDT(bp, "红", roll, project, floors, Style()) : CAcadEntity.JZ(bp, "红", roll, project, floors, Style()));
                 Assert.Equal((overload == 0 ? 21 : 23) + 26, Texts());
-                MText remark = Space().OfType<MText>().Single();
+                MText remark = TestDrawing.Space().OfType<MText>().Single();
                 Assert.Equal(new object[] { "备注：vRemark", 300.0, 23237.505, "红", "仿宋" }, new object[] { remark.Contents, remark.TextHeight, remark.Width, remark.Layer, remark.TextStyleName });
                 Near(P(2163.6308, 18075.9299), remark.Location);
                 // 明细宽 0.9；容积率面积为 0 的楼层留空，合计行照写
@@ -261,7 +251,7 @@ namespace AcEdPublicDll.Tests
             var output = TestDrawing.CaptureOutput();
             TestDrawing.OpenWith(Layers);
             Assert.True(CAcadEntity.JZ(bp, "红", roll, project, floors.Clone()));
-            Assert.Empty(Space());
+            Assert.Empty(TestDrawing.Space());
             Assert.Contains("项目详细内容为空!", output.ToString());
         }
 
@@ -323,8 +313,8 @@ namespace AcEdPublicDll.Tests
 
             // 当前布局是图纸空间：只删图纸空间里的实体
             Assert.True(CAcadEntity.delEntByLayOut());
-            Assert.Empty(Space("*Paper_Space"));
-            Assert.Single(Space());
+            Assert.Empty(TestDrawing.Space("*Paper_Space"));
+            Assert.Single(TestDrawing.Space());
         }
     }
 }

@@ -16,11 +16,6 @@ namespace AcEdPublicDll.Tests
 {
     public class StyleOrderGroupImageTests
     {
-        private static T Open<T>(ObjectId id) where T : DBObject
-        {
-            return (T)id.GetObject(OpenMode.ForRead);
-        }
-
         private static ObjectId[] ModelSpace(Document doc)
         {
             return CAcadDb.itorDb(doc).Cast<ObjectId>().ToArray();
@@ -60,13 +55,13 @@ namespace AcEdPublicDll.Tests
             Assert.False(CAcadDb.FindTextStyle(null, "Standard").IsNull);
             Assert.True(CAcadDb.FindTextStyle(null, "黑体").IsNull);
             ObjectId hei = CAcadDb.getTextStyleId("黑体");
-            Assert.Equal("simhei.ttf", Open<TextStyleTableRecord>(hei).FileName);
+            Assert.Equal("simhei.ttf", TestDrawing.Get<TextStyleTableRecord>(hei).FileName);
             Assert.Equal(hei, CAcadDb.getTextStyleId("黑体"));
             Assert.Equal(hei, CAcadDb.FindTextStyle(CAcadDb.CurrentDB, "黑体"));
 
             ObjectId note = CAcadDb.CreaTextStyle(null, "说明", "romans.shx", 3.5, 0.7);
             Assert.Equal(note, CAcadDb.CreaTextStyle(null, "说明", "simsun.ttc", 9, 1));
-            TextStyleTableRecord style = Open<TextStyleTableRecord>(note);
+            TextStyleTableRecord style = TestDrawing.Get<TextStyleTableRecord>(note);
             Assert.Equal(new object[] { "romans.shx", 3.5, 0.7, "" }, new object[] { style.FileName, style.TextSize, style.XScale, style.BigFontFileName });
 
             // 字体缺省为 CAD 的 txt.shx，大字体 gbcbig.shx 从注册表给出的安装文件夹找
@@ -74,7 +69,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(cad + "\\Fonts\\txt.shx", style.FileName);
             Assert.Equal(cad + "\\Fonts\\gbcbig.shx", style.BigFontFileName);
             Assert.Equal(hei, CAcadDb.ModTextStyle(null, "黑体", null, 0, 0, true));
-            style = Open<TextStyleTableRecord>(hei);
+            style = TestDrawing.Get<TextStyleTableRecord>(hei);
             Assert.Equal(new object[] { cad + "\\Fonts\\txt.shx", CAcadDb.DBTextHeight, 1.0, cad + "\\Fonts\\gbcbig.shx" },
                 new object[] { style.FileName, style.TextSize, style.XScale, style.BigFontFileName });
 
@@ -89,7 +84,7 @@ namespace AcEdPublicDll.Tests
         {
             Document doc = TestDrawing.Open(TestDrawing.LineOn("0", 0), TestDrawing.LineOn("0", 1), TestDrawing.LineOn("0", 2));
             ObjectId[] e = ModelSpace(doc);
-            Func<ObjectId[]> order = () => Open<DrawOrderTable>(doc.Database.CurrentSpace.DrawOrderTableId).Order.ToArray();
+            Func<ObjectId[]> order = () => TestDrawing.Get<DrawOrderTable>(doc.Database.CurrentSpace.DrawOrderTableId).Order.ToArray();
 
             CAcadDb.MoveTop(e[0], null);
             Assert.Equal(new[] { e[1], e[2], e[0] }, order());
@@ -115,7 +110,7 @@ namespace AcEdPublicDll.Tests
             CAcadEntEdit.CreateGroup(Collection(e[0], e[1]), "G1");
             Assert.Equal(new[] { e[0], e[1] }, CAcadEntEdit.GetGroupById("G1").Cast<ObjectId>());
             Assert.Empty(CAcadEntEdit.GetGroupById("G2").Cast<ObjectId>());
-            Assert.Empty(CAcadEntEdit.GetGroups(Open<Entity>(e[2])));
+            Assert.Empty(CAcadEntEdit.GetGroups(TestDrawing.Get<Entity>(e[2])));
 
             using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
             {
@@ -125,7 +120,7 @@ namespace AcEdPublicDll.Tests
                 CAcadEntEdit.setEntLayCL(member, "组", Color.FromColorIndex(ColorMethod.ByAci, 1));
                 tr.Commit();
             }
-            Assert.Equal(new[] { "组:1", "组:1", "0:256" }, e.Take(3).Select(id => Open<Entity>(id).Layer + ":" + Open<Entity>(id).ColorIndex));
+            Assert.Equal(new[] { "组:1", "组:1", "0:256" }, e.Take(3).Select(id => TestDrawing.Get<Entity>(id).Layer + ":" + TestDrawing.Get<Entity>(id).ColorIndex));
 
             CAcadEntity.OpenObject(doc, e[0], OpenMode.ForWrite).Erase();
             Assert.Equal(new[] { e[1] }, CAcadEntEdit.GetGroupById("G1").Cast<ObjectId>());
@@ -138,7 +133,7 @@ namespace AcEdPublicDll.Tests
             ObjectId brick = CAcadSolid.CreaMaterial("砖墙", "brick.jpg", 1.0);
             Assert.False(brick.IsNull);
             Assert.Equal(brick, CAcadSolid.CreaMaterial("砖墙", "stone.jpg", 2.0));
-            Material material = Open<Material>(brick);
+            Material material = TestDrawing.Get<Material>(brick);
             Assert.Equal("砖墙", material.Name);
             Assert.Equal("brick.jpg", material.Diffuse.Map.FileName);
 
@@ -175,7 +170,7 @@ namespace AcEdPublicDll.Tests
                 GlobValue.GcPath_debug = debug;
             }
 
-            RasterImage[] images = ModelSpace(doc).Select(Open<Entity>).OfType<RasterImage>().ToArray();
+            RasterImage[] images = ModelSpace(doc).Select(TestDrawing.Get<Entity>).OfType<RasterImage>().ToArray();
             Assert.Equal(3, images.Length);
             Func<RasterImage, double[]> box = img => new[] { img.GeometricExtents.MinPoint, img.GeometricExtents.MaxPoint }
                 .SelectMany(p => new[] { p.X, p.Y }).Select(v => Math.Round(v, 6)).ToArray();
@@ -186,9 +181,9 @@ namespace AcEdPublicDll.Tests
 
             // 同名的图像定义只有一个，记着图片的像素尺寸
             Assert.Equal(images[0].ImageDefId, images[1].ImageDefId);
-            RasterImageDef def = Open<RasterImageDef>(images[0].ImageDefId);
+            RasterImageDef def = TestDrawing.Get<RasterImageDef>(images[0].ImageDefId);
             Assert.Equal(new object[] { jpg, 40, 30 }, new object[] { def.SourceFileName, def.PixelWidth, def.PixelHeight });
-            DBDictionary dict = Open<DBDictionary>(RasterImageDef.GetImageDictionary(doc.Database));
+            DBDictionary dict = TestDrawing.Get<DBDictionary>(RasterImageDef.GetImageDictionary(doc.Database));
             Assert.Equal(new[] { "图一", "指标复核IMG" }, dict.Cast<DBDictionaryEntry>().Select(d => d.Key));
         }
     }

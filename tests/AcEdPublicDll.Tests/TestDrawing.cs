@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AcEdPublicDll;
@@ -57,6 +58,24 @@ namespace AcEdPublicDll.Tests
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             return output;
+        }
+
+        public static T Get<T>(ObjectId id) where T : DBObject
+        {
+            return (T)id.GetObject(OpenMode.ForRead);
+        }
+
+        // 块表记录中的实体
+        public static List<Entity> Contents(ObjectId blockId)
+        {
+            return Get<BlockTableRecord>(blockId).Cast<ObjectId>().Select(Get<Entity>).ToList();
+        }
+
+        // 当前图纸中某空间（默认模型空间）的实体
+        public static List<Entity> Space(string name = BlockTableRecord.ModelSpace)
+        {
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            return Contents(Get<BlockTable>(db.BlockTableId)[name]);
         }
 
         // 集合中对象的句柄，从小到大
