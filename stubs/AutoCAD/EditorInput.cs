@@ -371,12 +371,15 @@ namespace Autodesk.AutoCAD.EditorInput
             this.editor = editor;
         }
 
+        // 本次拖动最后读到的输入
+        internal PromptPointResult Last { get; private set; }
+
         // 拖动时读取一个点或关键字
         public PromptPointResult AcquirePoint(JigPromptPointOptions options)
         {
             bool allowNone = (options.UserInputControls & UserInputControls.NullResponseAccepted) != 0;
-            editor.LastJigResult = editor.ReadPoint(options.Message, options.Keywords, allowNone);
-            return editor.LastJigResult;
+            Last = editor.ReadPoint(options.Message, options.Keywords, allowNone);
+            return Last;
         }
     }
 
@@ -384,8 +387,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly Document document;
         private ObjectId[] implied = new ObjectId[0];
-
-        internal PromptPointResult LastJigResult;
 
         internal Editor(Document document)
         {
@@ -419,6 +420,14 @@ namespace Autodesk.AutoCAD.EditorInput
         private static bool IsCancel(string line)
         {
             return line == null || line.Trim() == "*Cancel*";
+        }
+
+        // 显示提示、读一行回答：输入结束或 *Cancel* 时为 null，否则为去掉首尾空白的回答
+        internal string Ask(string message)
+        {
+            WriteMessage("\n" + message);
+            string line = ReadLine();
+            return IsCancel(line) ? null : line.Trim();
         }
 
         public void WriteMessage(string message)
@@ -455,13 +464,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(message);
+                if (line == null)
                 {
                     return new PromptPointResult(PromptStatus.Cancel, null, new Point3d());
                 }
-                line = line.Trim();
                 if (line.Length == 0 && allowNone)
                 {
                     return new PromptPointResult(PromptStatus.None, "", new Point3d());
@@ -496,6 +503,7 @@ namespace Autodesk.AutoCAD.EditorInput
         internal List<ObjectId> EntitiesAt(Point3d point)
         {
             List<KeyValuePair<double, ObjectId>> hits = new List<KeyValuePair<double, ObjectId>>();
+            double aperture = Aperture;
             foreach (Entity ent in Selector.Visible(document.Database))
             {
                 double d;
@@ -507,7 +515,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     continue;
                 }
-                if (d <= Aperture)
+                if (d <= aperture)
                 {
                     hits.Add(new KeyValuePair<double, ObjectId>(d, ent.ObjectId));
                 }
@@ -540,13 +548,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + options.Message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(options.Message);
+                if (line == null)
                 {
                     return new PromptEntityResult(PromptStatus.Cancel, ObjectId.Null, new Point3d());
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     return new PromptEntityResult(PromptStatus.None, ObjectId.Null, new Point3d());
@@ -587,13 +593,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(message);
+                if (line == null)
                 {
                     return new PromptDoubleResult(PromptStatus.Cancel, 0);
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     return new PromptDoubleResult(PromptStatus.None, 0);
@@ -611,13 +615,11 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                WriteMessage("\n" + options.Message);
-                string line = ReadLine();
-                if (IsCancel(line))
+                string line = Ask(options.Message);
+                if (line == null)
                 {
                     return new PromptResult(PromptStatus.Cancel, null);
                 }
-                line = line.Trim();
                 if (line.Length == 0)
                 {
                     if (!string.IsNullOrEmpty(options.Keywords.Default))
@@ -701,10 +703,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult SelectImplied()
         {
-            ObjectId[] live = implied.Where(id => id.IsValid && !id.IsErased).ToArray();
-            return live.Length == 0
-                ? new PromptSelectionResult(PromptStatus.Error, null)
-                : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(live));
+            return Selector.Result(implied.Where(id => id.IsValid && !id.IsErased), null);
         }
 
         public void SetImpliedSelection(ObjectId[] selectedObjects)

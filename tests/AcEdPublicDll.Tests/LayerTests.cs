@@ -13,14 +13,8 @@ namespace AcEdPublicDll.Tests
         // 图纸：layers 为 "名称:颜色:标志"（颜色为负即关闭，标志 1 冻结、4 锁定），实体写成组码序列
         private static Document Open(string[] layers, params string[] entities)
         {
-            Application.DocumentManager.Reset();
             string tables = string.Concat(layers.Select(l => l.Split(':')).Select(p => "0|LAYER|2|" + p[0] + "|62|" + p[1] + "|70|" + p[2] + "|"));
-            return CAcadDb.OpenDWG(TestDrawing.WriteDxf("layers.dxf", tables, entities));
-        }
-
-        private static string Line(string layer, double y)
-        {
-            return "LINE|8|" + layer + "|10|0|20|" + y + "|11|10|21|" + y;
+            return TestDrawing.OpenWith(tables, entities);
         }
 
         private static LayerTableRecord Layer(string name)
@@ -34,15 +28,10 @@ namespace AcEdPublicDll.Tests
             return ids.Cast<ObjectId>().Select(id => ((Entity)id.GetObject(OpenMode.ForRead)).Layer).ToArray();
         }
 
-        private static long[] Ids(ObjectIdCollection ids)
-        {
-            return ids.Cast<ObjectId>().Select(id => id.OldId).OrderBy(h => h).ToArray();
-        }
-
         [Fact]
         public void J33_LayersAreQueriedByStateAndTheWatermarkLayerIsLeftOut()
         {
-            Document doc = Open(new[] { "墙:1:0", "关:-3:0", "锁:5:4", "水印加密:7:0" }, Line("墙", 0));
+            Document doc = Open(new[] { "墙:1:0", "关:-3:0", "锁:5:4", "水印加密:7:0" }, TestDrawing.LineOn("墙", 0));
             ObjectId line = CAcadDb.itorDb(doc)[0];
             Assert.True(CAcadLayer.hasLay(null, "墙"));
             Assert.False(CAcadLayer.hasLay(null, "无"));
@@ -63,7 +52,7 @@ namespace AcEdPublicDll.Tests
         public void J34_LayersAreSwitchedLockedFrozenAndMadeCurrentButProtectedOnesStayOn()
         {
             Document doc = Open(new[] { "甲:1:0", "冻:2:1", "HM-红:1:0", "HM-蓝:5:0", "印章:1:0", "水印:1:0" },
-                Line("甲", 0) + "|60|1", Line("冻", 5));
+                TestDrawing.LineOn("甲", 0) + "|60|1", TestDrawing.LineOn("冻", 5));
             ObjectId hidden = CAcadDb.itorDb(doc)[0];
 
             Assert.True(CAcadLayer.setCurLay("冻"));
@@ -167,7 +156,7 @@ namespace AcEdPublicDll.Tests
         public void J37_DeletingALayerErasesItsEntitiesInEverySpaceButNotTheCurrentLayer()
         {
             Document doc = Open(new[] { "墙:1:0", "墙线:2:0", "空:3:0" },
-                Line("墙", 0), Line("墙线", 5), Line("0", 10), Line("墙", 15) + "|67|1");
+                TestDrawing.LineOn("墙", 0), TestDrawing.LineOn("墙线", 5), TestDrawing.LineOn("0", 10), TestDrawing.LineOn("墙", 15) + "|67|1");
             var output = TestDrawing.CaptureOutput();
 
             // 只清模型空间里图层名含"墙"的实体
@@ -195,30 +184,30 @@ namespace AcEdPublicDll.Tests
         public void J38_EntitiesAreCollectedByLayerNameTypeListAndSortTable()
         {
             Document doc = Open(new[] { "路:1:0", "路灯:-2:0" },
-                Line("路", 0) + "|1001|分类|1000|甲,乙", Line("路灯", 5),
-                "TEXT|8|路|10|0|20|9|40|2|1|路名", Line("0", 12));
+                TestDrawing.LineOn("路", 0) + "|1001|分类|1000|甲,乙", TestDrawing.LineOn("路灯", 5),
+                "TEXT|8|路|10|0|20|9|40|2|1|路名", TestDrawing.LineOn("0", 12));
             Database db = doc.Database;
-            long[] all = Ids(CAcadDb.itorDb(doc));
+            long[] all = TestDrawing.Handles(CAcadDb.itorDb(doc));
             long road = all[0], lamp = all[1], text = all[2], other = all[3];
 
             // 按图层名包含、按类型、按名称列表与按选择过滤器（含关闭图层上的实体）
-            Assert.Equal(new[] { road, lamp, text }, Ids(CAcadLayer.getLayEnt("路", (Document)null)));
-            Assert.Equal(new[] { text }, Ids(CAcadLayer.getLayEnt(db, "路", "Text")));
-            Assert.Equal(new[] { road, lamp }, Ids(CAcadLayer.getLayEnt(db, "路", "CURVE")));
-            Assert.Empty(Ids(CAcadLayer.getLayEnt(db, "")));
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.getLayEnt(new List<string> { "路" })));
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.getLayEnt("路")));
-            Assert.Equal(new[] { lamp }, Ids(CAcadLayer.getLayEnt("路灯")));
+            Assert.Equal(new[] { road, lamp, text }, TestDrawing.Handles(CAcadLayer.getLayEnt("路", (Document)null)));
+            Assert.Equal(new[] { text }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "Text")));
+            Assert.Equal(new[] { road, lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "CURVE")));
+            Assert.Empty(TestDrawing.Handles(CAcadLayer.getLayEnt(db, "")));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt(new List<string> { "路" })));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt("路")));
+            Assert.Equal(new[] { lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt("路灯")));
 
             DataTable table = new DataTable();
             table.Columns.Add("LayerDesc");
             table.Columns.Add("LayMemo");
             table.Rows.Add("路", "路灯");
             table.Rows.Add("无", "0");
-            Assert.Equal(new[] { road, text }, Ids(CAcadLayer.GetEntryColl(table)));
-            Assert.Equal(new[] { road }, Ids(CAcadLayer.GetEntryColl(table, "分类", "乙")));
-            Assert.Empty(Ids(CAcadLayer.GetEntryColl(table, "分类", "丙")));
-            Assert.Equal(new[] { lamp, other }, Ids(CAcadLayer.GetEntryCollEX(table)));
+            Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.GetEntryColl(table)));
+            Assert.Equal(new[] { road }, TestDrawing.Handles(CAcadLayer.GetEntryColl(table, "分类", "乙")));
+            Assert.Empty(TestDrawing.Handles(CAcadLayer.GetEntryColl(table, "分类", "丙")));
+            Assert.Equal(new[] { lamp, other }, TestDrawing.Handles(CAcadLayer.GetEntryCollEX(table)));
         }
     }
 }
