@@ -20,7 +20,7 @@ namespace AcEdPublicDll.Tests
         {
             get
             {
-                string dir = Path.Combine(Path.GetTempPath(), "AcEdPublicDll.Tests");
+                string dir = Path.Combine(Path.GetTempPath(), "AcEdPublicDll.Tests." + System.Diagnostics.Process.GetCurrentProcess().Id);
                 Directory.CreateDirectory(dir);
                 return dir;
             }
