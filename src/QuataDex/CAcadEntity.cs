@@ -327,6 +327,10 @@ namespace AcEdPublicDll
                         CreateText(bodyrows[i], pt3ds[i], 200, 0.6);
                         //创建文本
                     }
+                    else
+                    {
+                        CreateText(bodyrows[i], pt3ds[i], 200, 1);
+                    }
                 }
                 else if (bodyrows[i].ToString().Contains("%"))
                 {

@@ -354,6 +354,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return copy;
         }
 
+        // 把同类型的另一对象的内容复制过来；本对象的 id、拥有者与扩展数据不变
+        public void CopyFrom(DBObject other)
+        {
+            if (other.GetType() != GetType())
+            {
+                throw new ArgumentException("eWrongObjectType");
+            }
+            DBObject copy = other.Copy();
+            foreach (FieldInfo f in Snapshots.Fields(GetType()).Where(f => f.DeclaringType != typeof(DBObject)))
+            {
+                f.SetValue(this, f.GetValue(copy));
+            }
+        }
+
         // 各字段的副本，集合字段另行复制：Clone 与事务的还原点都由此而来
         internal DBObject Copy()
         {

@@ -38,6 +38,7 @@ namespace AcEdPublicDll.Tests
         {
             Document doc = TestDrawing.Open(
                 "ARC|5|A1|8|0|10|0|20|0|40|10|50|0|51|90",
+                "ARC|5|A2|8|0|10|0|20|0|40|10|50|200|51|20",
                 "CIRCLE|5|C1|8|0|10|0|20|0|40|2",
                 "POLYLINE|5|D1|8|0|66|1|70|1|0|VERTEX|8|0|10|0|20|0|42|1|0|VERTEX|8|0|10|4|20|0|0|VERTEX|8|0|10|4|20|4|0|SEQEND",
                 "SPLINE|5|E1|8|0|70|8|71|3|72|8|73|4|40|0|40|0|40|0|40|0|40|1|40|1|40|1|40|1|10|0|20|0|10|10|20|10|10|20|20|-10|10|30|20|0",
@@ -51,6 +52,8 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new Point3d(10, 0, 0), arc.StartPoint);
             Assert.True(arc.EndPoint.DistanceTo(new Point3d(0, 10, 0)) < 1e-9);
             Assert.Equal(5 * Math.PI, arc.GetDistanceAtParameter(arc.EndParam), 6);
+            Polyline half = CAcadEntity.CrueToPl(doc, Id("A2"));
+            Assert.Equal(10 * Math.PI, half.GetDistanceAtParameter(half.EndParam), 6);
 
             Point3dCollection pts = new Point3dCollection();
             DoubleCollection bulges = new DoubleCollection();

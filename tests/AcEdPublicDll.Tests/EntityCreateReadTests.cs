@@ -189,7 +189,7 @@ namespace AcEdPublicDll.Tests
             CAcadEntity.CreatTable(dt);
             Assert.Empty(TestDrawing.Space());
 
-            // 列宽：前两列按第二行文字长 ×180，其余按列名长 ×180；行高 400；外框宽 10；三位以内的数字不写
+            // 列宽：前两列按第二行文字长 ×180，其余按列名长 ×180；行高 400；外框宽 10；三位以内的数字宽度系数 1
             TestDrawing.Input("1000,2000");
             CAcadEntity.CreatTable(dt);
             Assert.Equal(new[] { 1000.0, 1720, 1900, 2260, 2620 }, Grid(l => l.StartPoint.X == l.EndPoint.X, l => l.StartPoint.X));
@@ -197,8 +197,8 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { 10.0, 0, 0, 0, 10, 10, 0, 0, 0, 10 }, Grid(l => true, l => l.ConstantWidth));
             Near(P(1060, 1620), Text("名称").Position);
             Near(P(1960, 1220), Text("1234.5").Position);
-            Assert.Equal(new[] { 0.6, 0.6, 1.0 }, new[] { Text("1234.5").WidthFactor, Text("45%").WidthFactor, Text("车库").WidthFactor });
-            Assert.Equal(15, Texts());
+            Assert.Equal(new[] { 0.6, 0.6, 1.0, 1.0 }, new[] { Text("1234.5").WidthFactor, Text("45%").WidthFactor, Text("车库").WidthFactor, Text("12").WidthFactor });
+            Assert.Equal(16, Texts());
 
             // 智能表格：去掉“户型面积类型”列，第一列相同的行合并，表右移 1620，注释写在表下
             TestDrawing.OpenWith(Layers);

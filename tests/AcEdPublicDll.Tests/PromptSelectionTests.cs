@@ -306,6 +306,10 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Input("-5,2");
             pts = CAcadEntity.getLeadPointc("", "P", new Point3d(1, 1, 0));
             Assert.Equal(new Point3d(-5 - 7 * 1250, 2, 0), pts[2]);
+            TestDrawing.Input("3,3", "3,9");
+            Assert.Equal(new Point3d(3 - 3 * 1250, 9, 0), CAcadEntity.getLeadPointc("abc", "")[2]);
+            TestDrawing.Input("3,9");
+            Assert.Equal(new Point3d(3 - 7 * 1250, 9, 0), CAcadEntity.getLeadPointc("", "P", new Point3d(3, 3, 0))[2]);
             TestDrawing.Input("0,0", "*Cancel*");
             Assert.Equal(0, CAcadEntity.getLeadPointc("abc", "").Count);
 

@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using ECADPubDll;
 using Microsoft.Win32;
 using Xunit;
 
@@ -135,7 +134,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(brick, CAcadSolid.CreaMaterial("砖墙", "stone.jpg", 2.0));
             Material material = TestDrawing.Get<Material>(brick);
             Assert.Equal("砖墙", material.Name);
-            Assert.Equal("brick.jpg", material.Diffuse.Map.FileName);
+            Assert.Equal("stone.jpg", material.Diffuse.Map.FileName);
 
             ObjectId found = ObjectId.Null;
             Assert.True(CAcadSolid.hasMaterial("砖墙", ref found));
@@ -159,16 +158,8 @@ namespace AcEdPublicDll.Tests
             Assert.True(CAcadEntity.insertimage(jpg, "图一", new Point3d(10, 20, 0), 0, 400, 300, ""));
             Assert.True(CAcadEntity.insertimageS(jpg, "图一", new Point3d(0, 0, 0), 90, 40, 30, "图片", 3));
             Assert.False(CAcadEntity.insertimage(jpg + ".无", "图二", Point3d.Origin, 0, 1, 1, ""));
-            string debug = GlobValue.GcPath_debug;
-            GlobValue.GcPath_debug = TestDrawing.Folder;
-            try
-            {
-                Assert.True(CAcadEntity.insertImag(new Point3d(0, 2000, 0), "图片"));
-            }
-            finally
-            {
-                GlobValue.GcPath_debug = debug;
-            }
+            // 随程序集发布的复核图片
+            Assert.True(CAcadEntity.insertImag(new Point3d(0, 2000, 0), "图片"));
 
             RasterImage[] images = ModelSpace(doc).Select(TestDrawing.Get<Entity>).OfType<RasterImage>().ToArray();
             Assert.Equal(3, images.Length);

@@ -223,7 +223,7 @@ namespace AcEdPublicDll
             {//向右放置标签
                 ptLal = new Point3d(p2.X + xlen, p2.Y, 0);//获取的新点
             }
-            else if (p1.X > p2.X)
+            else
             {
                 ptLal = new Point3d(p2.X - xlen, p2.Y, 0);//获取的新点
             }
@@ -280,7 +280,7 @@ namespace AcEdPublicDll
             {//向右放置标签
                 ptLal = new Point3d(p2.X + xlen, p2.Y, 0);//获取的新点
             }
-            else if (p1.X > p2.X)
+            else
             {
                 ptLal = new Point3d(p2.X - xlen, p2.Y, 0);//获取的新点
             }

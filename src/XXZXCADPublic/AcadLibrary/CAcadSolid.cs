@@ -59,7 +59,7 @@ namespace AcEdPublicDll
                     {
                         id = pDict.GetAt(mMaterial.Name);
                         Autodesk.AutoCAD.DatabaseServices.Material eMaterial = pTran.GetObject(id, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Material;
-                        eMaterial = mMaterial;
+                        eMaterial.CopyFrom(mMaterial);
                     }
                     else
                     {

@@ -42,7 +42,7 @@ namespace AcEdPublicDll
                 double stAngle = arc.StartAngle;
                 double endAngle = arc.EndAngle;
                 double s1 = CAcadMath.Dist2P(ptStart, ptEnd) / 2;
-                double s2 = arc.Length > Math.PI * r ? -Math.Sqrt(r * r - s1 * s1) : Math.Sqrt(r * r - s1 * s1);
+                double s2 = arc.Length > Math.PI * r ? -Math.Sqrt(Math.Max(0, r * r - s1 * s1)) : Math.Sqrt(Math.Max(0, r * r - s1 * s1));
                 double mid = (r - s2) / s1;
                 Point3d pm = arc.GetPointAtDist(arc.Length / 2);
                 if (CAcadMath.Clockwise(ptStart, pm, ptEnd) == -1)
