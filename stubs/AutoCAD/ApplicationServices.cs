@@ -54,7 +54,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             variables["VIEWCTR"] = new Point3d(6, 4.5, 0);
             variables["VIEWSIZE"] = 9.0;
             variables["SCREENSIZE"] = new Point2d(1024, 768);
-            variables["DIMSCALE"] = 1.0;
+            variables["DIMSCALE"] = database.Dimscale;
         }
 
         public Database Database

@@ -162,7 +162,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             // 复制对象及其附属对象（属性参照、顶点）；属主 id 稍后换成目标的
             private DBObject Clone(DBObject obj)
             {
-                DBObject copy = (DBObject)obj.Clone();
+                DBObject copy = obj.Detached();
                 copy.OwnerId = obj.OwnerId;
                 target.Add(copy);
                 map[obj.ObjectId] = copy.ObjectId;

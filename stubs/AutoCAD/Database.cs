@@ -345,6 +345,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual object Clone()
         {
+            return Detached();
+        }
+
+        // 不在任何图中的副本，不带附属对象（属性参照、顶点）：块的深复制另行复制附属对象
+        internal DBObject Detached()
+        {
             DBObject copy = Copy();
             copy.Database = null;
             copy.HandleValue = 0;
@@ -732,6 +738,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId GroupDictionaryId { get; private set; }
         public ObjectId MaterialDictionaryId { get; private set; }
         public ObjectId Clayer { get; set; }
+
+        // 标注比例：文件头的 $DIMSCALE，文档的系统变量 DIMSCALE 由此开始
+        internal double Dimscale { get; set; } = 1;
 
         private bool tileMode = true;
 

@@ -66,7 +66,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 db.BuildDefaults();
             }
+            // 块可以引用 BLOCKS 段中排在它后面的块：先建好所有块表记录
+            foreach (Record b in records.Where(x => x.Type == "BLOCK"))
+            {
+                BlockFor(db, b.Str(2, ""));
+            }
             string section = null;
+            string clayer = null;
             BlockTableRecord block = null;
             Entity lastOwner = null;
             for (int i = 0; i < records.Count; i++)
@@ -78,7 +84,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         section = r.Str(2, "");
                         if (section == "HEADER")
                         {
-                            ReadHeader(db, r);
+                            clayer = ReadHeader(db, r);
                         }
                         continue;
                     case "ENDSEC":
@@ -117,7 +123,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (r.Type == "ATTRIB" && lastOwner is BlockReference)
                 {
                     AttributeReference att = new AttributeReference();
-                    ReadText(r, att);
+                    ReadText(db, r, att);
                     att.Tag = r.Str(2, "");
                     Common(db, r, att);
                     ((BlockReference)lastOwner).AttributeCollection.AppendAttribute(att);
@@ -145,16 +151,29 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 owner.EntityIds.Add(ent.ObjectId);
                 lastOwner = ent;
             }
+            if (clayer != null)
+            {
+                db.Clayer = RecordFor(db.LayerTableId, clayer, () => new LayerTableRecord()).ObjectId;
+            }
         }
 
-        // 文件头变量：$TILEMODE 为 0 时图纸存盘时在布局（图纸空间）中，打开后仍在布局中
-        private static void ReadHeader(Database db, Record r)
+        // 文件头变量：$TILEMODE 为 0 时图纸存盘时在布局（图纸空间）中，打开后仍在布局中；
+        // $DIMSCALE 为标注比例；返回 $CLAYER 当前图层名，读完图层表后再设
+        private static string ReadHeader(Database db, Record r)
         {
-            int at = r.Pairs.FindIndex(p => p.Key == 9 && p.Value == "$TILEMODE");
-            if (at >= 0 && at + 1 < r.Pairs.Count && r.Pairs[at + 1].Key == 70)
+            string tileMode = Header(r, "$TILEMODE", 70);
+            if (tileMode != null)
             {
-                db.TileMode = r.Pairs[at + 1].Value.Trim() != "0";
+                db.TileMode = tileMode != "0";
             }
+            db.Dimscale = double.Parse(Header(r, "$DIMSCALE", 40) ?? "1", CultureInfo.InvariantCulture);
+            return Header(r, "$CLAYER", 8);
+        }
+
+        private static string Header(Record r, string name, int code)
+        {
+            int at = r.Pairs.FindIndex(p => p.Key == 9 && p.Value == name);
+            return at >= 0 && at + 1 < r.Pairs.Count && r.Pairs[at + 1].Key == code ? r.Pairs[at + 1].Value.Trim() : null;
         }
 
         internal static long ParseHandle(string text)
@@ -319,8 +338,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return rb;
         }
 
-        private static void ReadText(Record r, DBText text)
+        // 组码 7 的文字样式：样式表中有时用它，否则为 Standard
+        private static ObjectId TextStyle(Database db, Record r)
         {
+            TextStyleTable styles = (TextStyleTable)Database.Open(db.TextStyleTableId, false);
+            string name = r.Str(7, null);
+            return name != null && styles.Has(name) ? styles[name] : ObjectId.Null;
+        }
+
+        private static void ReadText(Database db, Record r, DBText text)
+        {
+            text.TextStyleId = TextStyle(db, r);
             text.Position = r.Point(10);
             text.AlignmentPoint = r.Str(11, null) == null ? r.Point(10) : r.Point(11);
             text.Height = r.Num(40, 2.5);
@@ -345,11 +373,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     return ReadLwPolyline(r);
                 case "TEXT":
                     DBText text = new DBText();
-                    ReadText(r, text);
+                    ReadText(db, r, text);
                     return text;
                 case "ATTDEF":
                     AttributeDefinition def = new AttributeDefinition();
-                    ReadText(r, def);
+                    ReadText(db, r, def);
                     def.Tag = r.Str(2, "");
                     def.Prompt = r.Str(3, "");
                     def.Constant = ((int)r.Num(70, 0) & 2) != 0;
@@ -361,7 +389,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         TextHeight = r.Num(40, 2.5),
                         Width = r.Num(41, 0),
                         Contents = string.Concat(r.All(3)) + r.Str(1, ""),
-                        Attachment = (AttachmentPoint)(int)r.Num(71, 1)
+                        Attachment = (AttachmentPoint)(int)r.Num(71, 1),
+                        TextStyleId = TextStyle(db, r)
                     };
                     mtext.Rotation = r.Num(50, 0) * Math.PI / 180;
                     return mtext;

@@ -361,6 +361,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        // 复制块参照时属性也复制（如多段线的顶点），变换副本不动原属性
+        public override object Clone()
+        {
+            BlockReference copy = (BlockReference)base.Clone();
+            copy.AttributeIds = VertexList.Copy(AttributeIds);
+            return copy;
+        }
+
         // 炸开：块定义中的实体按块变换复制出来（属性参照不保留）
         public override void Explode(DBObjectCollection entitySet)
         {
@@ -541,11 +549,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    // 标注：以其匿名块保存的图形表示
+    // 标注：以其匿名块保存的图形表示，块中图形按标注此后所受的变换放到图中
     public abstract class Dimension : Entity
     {
         internal Point3d textPosition;
         internal ObjectId DimBlockId;
+        private Matrix3d transform;
 
         public Point3d TextPosition
         {
@@ -563,7 +572,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     Entity ent = id.Object as Entity;
                     if (ent != null)
                     {
-                        points.AddRange(ent.GeometricExtents.Corners());
+                        points.AddRange(ent.GeometricExtents.Corners().Select(p => p.TransformBy(transform)));
                     }
                 }
             }
@@ -579,8 +588,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             foreach (ObjectId id in ((BlockTableRecord)block).EntityIds)
             {
-                entitySet.Add((DBObject)id.Object.Clone());
+                entitySet.Add(((Entity)id.Object).GetTransformedCopy(transform));
             }
+        }
+
+        public override void TransformBy(Matrix3d transform)
+        {
+            textPosition = textPosition.TransformBy(transform);
+            this.transform = transform.PostMultiplyBy(this.transform);
         }
     }
 
@@ -612,8 +627,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d Min;
         internal Point3d Max;
 
-        internal Solid3d()
+        public Solid3d()
         {
+        }
+
+        // 以原点为中心、各边沿坐标轴的长方体，如 AutoCAD
+        public void CreateBox(double lengthAlongX, double lengthAlongY, double lengthAlongZ)
+        {
+            Max = new Point3d(lengthAlongX / 2, lengthAlongY / 2, lengthAlongZ / 2);
+            Min = new Point3d(-Max.X, -Max.Y, -Max.Z);
         }
 
         internal override IEnumerable<Point3d> ExtentPoints()

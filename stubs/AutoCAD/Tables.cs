@@ -34,7 +34,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<ObjectId> ids = new List<ObjectId>();
         private Dictionary<string, ObjectId> byName = new Dictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
 
-        internal ObjectId AddRecord(SymbolTableRecord record)
+        internal virtual ObjectId AddRecord(SymbolTableRecord record)
         {
             CheckName(null, record.Name);
             Database.Add(record);
@@ -196,6 +196,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Add(LayerTableRecord value)
         {
             return AddRecord(value);
+        }
+
+        // 没有给线型的新图层为 Continuous，如 AutoCAD
+        internal override ObjectId AddRecord(SymbolTableRecord record)
+        {
+            LayerTableRecord layer = (LayerTableRecord)record;
+            LinetypeTable linetypes = (LinetypeTable)Database.Open(Database.LinetypeTableId, false);
+            if (layer.LinetypeObjectId.IsNull && linetypes.Has("Continuous"))
+            {
+                layer.LinetypeObjectId = linetypes["Continuous"];
+            }
+            return base.AddRecord(record);
         }
     }
 

@@ -5,10 +5,13 @@ using System.Drawing;
 
 namespace Autodesk.AutoCAD.Windows
 {
-    // 只列出代码用到的值；AutoCAD 的其余停靠边（Left 0x1000、Right 0x2000、Top 0x4000）按数值传入时照样停靠
     [Flags]
     public enum DockSides
     {
+        None = 0,
+        Left = 0x1000,
+        Right = 0x2000,
+        Top = 0x4000,
         Bottom = 0x8000
     }
 
@@ -74,7 +77,7 @@ namespace Autodesk.AutoCAD.Windows
                 {
                     form.Location = new Point(area.Left, area.Bottom - form.Height);
                 }
-                else if (((int)value & 0x2000) != 0)
+                else if ((value & DockSides.Right) != 0)
                 {
                     form.Location = new Point(area.Right - form.Width, area.Top);
                 }

@@ -99,7 +99,7 @@ namespace AcEdPublicDll.Tests
                 + "0|LWPOLYLINE|8|LG-图框|90|4|70|1|10|-25|20|-5|10|395|20|-5|10|395|20|292|10|-25|20|292|"
                 + "0|LWPOLYLINE|8|LG-图框|90|4|70|1|10|0|20|0|10|390|20|0|10|390|20|287|10|0|20|287|"
                 + "0|INSERT|2|TB|10|0|20|0|66|1|0|ATTRIB|8|0|10|-170|20|40|40|3|1|示例工程|2|工程名称|0|SEQEND|0|ENDBLK|";
-            string path = Dwg("frame.dwg", "0|LAYER|2|LG-图框|62|1|", tb + frame, "INSERT|2|FRAME|10|0|20|0");
+            string path = Dwg("frame.dwg", "0|LAYER|2|LG-图框|62|1|", frame + tb, "INSERT|2|FRAME|10|0|20|0");
             TestDrawing.Input("100,50");
             ObjectId id = CAcadJig.InsertBlock_TK(path, "A2图框", Point3d.Origin, 1, "", new double[] { 594, 420 }, new double[] { 25, 5, 5, 5 });
             BlockReference br = TestDrawing.Get<BlockReference>(id);

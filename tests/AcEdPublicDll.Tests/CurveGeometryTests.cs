@@ -151,7 +151,15 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J17_CopyMoveRotateScale()
         {
-            TestDrawing.Open();
+            // 块参照的副本带着自己的属性
+            Document doc = TestDrawing.OpenWith("0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|B|10|0|20|0|0|ENDBLK|",
+                "INSERT|5|B1|8|0|2|B|10|0|20|0|66|1", "ATTRIB|8|0|10|10|20|1|40|1|1|x|2|NO", "SEQEND");
+            BlockReference br = (BlockReference)CAcadEntity.OpenObject(doc, Id("B1"), OpenMode.ForRead);
+            BlockReference brCopy = (BlockReference)CAcadEntity.CopyTo(br, Point3d.Origin, new Point3d(100, 50, 0));
+            Func<BlockReference, Point3d> attribute = b => TestDrawing.Get<AttributeReference>(b.AttributeCollection.Cast<ObjectId>().Single()).Position;
+            Assert.Equal(new Point3d(110, 51, 0), attribute(brCopy));
+            Assert.Equal(new Point3d(10, 1, 0), attribute(br));
+
             Line line = new Line(new Point3d(1, 0, 0), new Point3d(3, 0, 0));
             Line copy = (Line)CAcadEntity.CopyTo(line, new Point3d(1, 0, 0), new Point3d(1, 5, 0));
             Assert.Equal(new Point3d(3, 5, 0), copy.EndPoint);
@@ -161,12 +169,13 @@ namespace AcEdPublicDll.Tests
             CAcadEntity.Scale(line, new Point3d(1, 0, 0), 3);
             Assert.True(line.EndPoint.DistanceTo(new Point3d(1, 6, 0)) < 1e-12);
 
-            Solid3d box = new Solid3d { Min = new Point3d(0, 0, 0), Max = new Point3d(1, 1, 1) };
+            Solid3d box = new Solid3d();
+            box.CreateBox(2, 2, 2);
             Solid3d lifted = CAcadSolid.CopyMove(box, 5, true);
             Assert.NotSame(box, lifted);
             Assert.Equal(new Point3d(1, 1, 6), lifted.GeometricExtents.MaxPoint);
             Assert.Same(box, CAcadSolid.CopyMove(box, -2, false));
-            Assert.Equal(new Point3d(0, 0, -2), box.GeometricExtents.MinPoint);
+            Assert.Equal(new Point3d(-1, -1, -3), box.GeometricExtents.MinPoint);
         }
 
         [Fact]
@@ -177,7 +186,8 @@ namespace AcEdPublicDll.Tests
                 + "|0|LWPOLYLINE|8|0|90|3|70|1|10|0|20|0|10|2|20|0|10|2|20|1"
                 + "|0|TEXT|8|0|10|0|20|2|40|1|1|note|0|POLYLINE|8|0|66|1|70|0|0|VERTEX|8|0|10|0|20|0|0|VERTEX|8|0|10|0|20|-1|0|SEQEND"
                 + "|0|ATTDEF|8|0|10|0|20|3|40|1|1|x|2|NO|3|No"
-                + "|0|HATCH|8|0|2|SOLID|70|1|91|1|92|2|72|0|73|1|93|3|10|0|20|0|10|1|20|0|10|0|20|1|0|ENDBLK|";
+                + "|0|HATCH|8|0|2|SOLID|70|1|91|1|92|2|72|0|73|1|93|3|10|0|20|0|10|1|20|0|10|0|20|1"
+                + "|0|DIMENSION|8|0|2|*D1|11|0|21|-2|0|ENDBLK|0|BLOCK|2|*D1|10|0|20|0|0|LINE|8|0|10|0|20|-2|11|1|21|-2|0|ENDBLK|";
             Document doc = TestDrawing.OpenWith(blocks,
                 "INSERT|5|B1|8|0|2|B|10|100|20|50|41|2|42|2|50|90|66|1",
                 "ATTRIB|8|0|10|100|20|56|40|2|1|A-7|2|NO",
@@ -186,11 +196,12 @@ namespace AcEdPublicDll.Tests
 
             DBObjectCollection all = new DBObjectCollection();
             CAcadEntity.getAll(ref all, br);
-            Assert.Equal(6, all.Count);
-            Assert.True(all.OfType<Line>().Single().EndPoint.DistanceTo(new Point3d(100, 52, 0)) < 1e-9);
+            Assert.Equal(7, all.Count);
+            Assert.True(all.OfType<Line>().First().EndPoint.DistanceTo(new Point3d(100, 52, 0)) < 1e-9);
+            Assert.True(all.OfType<Line>().Last().EndPoint.DistanceTo(new Point3d(104, 52, 0)) < 1e-9);
 
             List<Entity> curves = CAcadEntity.getSubInEnt(br, "BLOCK:POLYLINE");
-            Assert.Equal(3, curves.Count);
+            Assert.Equal(4, curves.Count);
             Assert.Equal(new Point3d(102, 50, 0), ((Curve)curves.Single(c => c is Polyline2d)).EndPoint);
             Assert.Equal(4, curves.OfType<Polyline>().Single().Area, 9);
             Assert.Equal("note", ((DBText)CAcadEntity.getSubInEnt(br, "ENTITY:TEXT").Single()).TextString);

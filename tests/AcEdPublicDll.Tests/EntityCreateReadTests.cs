@@ -262,7 +262,7 @@ namespace AcEdPublicDll.Tests
             TestDrawing.OpenWith(Layers + "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|BOX|10|0|20|0|0|LINE|8|0|10|0|20|0|11|2|21|0|0|ENDBLK|",
                 "LINE|5|30|8|红|10|0|20|0|11|10|21|0",
                 "LWPOLYLINE|5|31|8|蓝|62|3|6|Continuous|370|50|90|2|43|2|10|0|20|20|10|10|20|20",
-                "TEXT|5|32|8|蓝|10|30|20|0|40|5|50|90|1|ABC",
+                "TEXT|5|32|8|蓝|7|仿宋|10|30|20|0|40|5|50|90|1|ABC",
                 "INSERT|5|33|8|0|2|BOX|10|50|20|50|41|3");
             ObjectId lineId = CAcadEntity.GetobjByHandle(new Handle(0x30));
             ObjectId plId = CAcadEntity.GetobjByHandle(new Handle(0x31));
@@ -283,7 +283,7 @@ namespace AcEdPublicDll.Tests
             Near(P(0, 20), CAcadEntity.getEntPoint(pl));
             Near(P(27.5, 4.5), CAcadEntity.getEntPoint(text));
             Near(P(50, 50), CAcadEntity.getEntPoint(insert));
-            Assert.Equal(new object[] { 5.0, "ABC", "Standard", "BOX", "3", "" }, new object[] { CAcadEntity.getEntTextH(text), CAcadEntity.getEntTextString(text),
+            Assert.Equal(new object[] { 5.0, "ABC", "仿宋", "BOX", "3", "" }, new object[] { CAcadEntity.getEntTextH(text), CAcadEntity.getEntTextString(text),
                 CAcadEntity.getEntTextFont(text), CAcadEntity.getBlockName(insert), CAcadEntity.getBlockScale(insert), CAcadEntity.getBlockName(line) });
 
             Assert.True(CAcadEntity.setEntColor(null, plId, 6) && CAcadEntity.getEntColor(plId) == 6);

@@ -109,6 +109,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal("CENTER", CAcadLayer.getLayLineTypeStr("丁"));
             Assert.Equal(0.5, CAcadLayer.getLayLineW("戊"));
             Assert.Equal(0.0, CAcadLayer.getLayLineW("甲"));
+            Assert.Equal("Continuous", CAcadLayer.getLayLineTypeStr("甲"));
 
             // 已有的图层不变；无名不建
             Assert.True(CAcadLayer.creaLay(null, "乙", 6));
@@ -178,6 +179,11 @@ namespace AcEdPublicDll.Tests
             Assert.False(CAcadLayer.delLayAllEnt("空"));
             Assert.True(CAcadLayer.delLay("空"));
             Assert.Equal(new[] { "0", "墙线" }, CAcadLayer.getAllLayName(null));
+
+            // 文件头 $CLAYER 给出的当前图层
+            TestDrawing.OpenWith("0|LAYER|2|WALL|0|ENDSEC|0|SECTION|2|HEADER|9|$CLAYER|8|WALL|");
+            Assert.Equal("WALL", CAcadLayer.getCurrentLayName());
+            Assert.False(CAcadLayer.delLay("WALL"));
         }
 
         [Fact]

@@ -59,6 +59,10 @@ namespace AcEdPublicDll.Tests
             CAcadDb.LoadAssembly(typeof(CAcadDb).Assembly.Location);
             Assert.Contains("已成功载入！", output.ToString());
             Assert.ThrowsAny<Exception>(() => CAcadDb.OpenDwgBYDataBase(TestDrawing.Folder + "/none.dxf"));
+
+            // 文件头的标注比例 $DIMSCALE
+            TestDrawing.OpenWith("0|ENDSEC|0|SECTION|2|HEADER|9|$DIMSCALE|40|100|");
+            Assert.Equal(12.5, CAcadDb.DBTextHeight, 6);
         }
 
         [Fact]

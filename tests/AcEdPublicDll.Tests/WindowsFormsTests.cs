@@ -224,7 +224,7 @@ namespace AcEdPublicDll.Tests
             ListBox props = new ListBox { Tag = new Dictionary<string, string> { { "TEXT", "属性" } } };
             try
             {
-                CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Bottom, new Size(300, 400));
+                CADPalette.ShowPaletteSet2("工具", new List<Control> { layers, props }, DockSides.Left, new Size(300, 400));
                 PaletteSet first = CADPalette.ShowPaletteSetDic["工具"];
                 Assert.Same(first, CADPalette.Palette);
                 Assert.True(first.Visible);
