@@ -32,11 +32,6 @@ namespace AcEdPublicDll.Tests
             Assert.True(Math.Abs(p.X - x) < 1e-9 && Math.Abs(p.Y - y) < 1e-9, "expected " + x + "," + y + " got " + p.X + "," + p.Y);
         }
 
-        private static AttributeReference Attribute(BlockReference br)
-        {
-            return br.AttributeCollection.Cast<ObjectId>().Select(TestDrawing.Get<AttributeReference>).Single();
-        }
-
         [Fact]
         public void J26_InsertBlockFromFileFillsAttributesAndMissingFileFails()
         {
@@ -50,7 +45,7 @@ namespace AcEdPublicDll.Tests
             Assert.Contains(TestDrawing.Space(), e => e.ObjectId == br.ObjectId);
             List<Entity> def = TestDrawing.Contents(br.BlockTableRecord);
             Assert.Equal("SYM", def.OfType<Circle>().Single().Layer);
-            AttributeReference att = Attribute(br);
+            AttributeReference att = TestDrawing.Attribute(br);
             Assert.Equal("K1", att.TextString);
             Near(10, 22, att.Position);
 
@@ -78,8 +73,8 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Input("30,40");
             BlockReference br = CAcadJig.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "", new Dictionary<string, string> { { "NO", "J1" } });
             Near(30, 40, br.Position);
-            Assert.Equal("J1", Attribute(br).TextString);
-            Near(31, 40, Attribute(br).Position);
+            Assert.Equal("J1", TestDrawing.Attribute(br).TextString);
+            Near(31, 40, TestDrawing.Attribute(br).Position);
 
             TestDrawing.Input("*Cancel*");
             Assert.Null(CAcadJig.InsertBlock(null, sym, "other", 0, Point3d.Origin, 1, ""));
@@ -115,8 +110,8 @@ namespace AcEdPublicDll.Tests
             BlockReference title = def.OfType<BlockReference>().Single();
             Near(564, 0, title.Position);
             Assert.Equal(TestDrawing.Get<BlockTable>(br.Database.BlockTableId)["TB"], title.BlockTableRecord);
-            Near(394, 40, Attribute(title).Position);
-            Assert.Equal("示例工程", Attribute(title).TextString);
+            Near(394, 40, TestDrawing.Attribute(title).Position);
+            Assert.Equal("示例工程", TestDrawing.Attribute(title).TextString);
             Line line = def.OfType<Line>().Single();
             Near(0, 48, line.StartPoint);
             Near(564, 48, line.EndPoint);

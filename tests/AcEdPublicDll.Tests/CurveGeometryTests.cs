@@ -156,9 +156,8 @@ namespace AcEdPublicDll.Tests
                 "INSERT|5|B1|8|0|2|B|10|0|20|0|66|1", "ATTRIB|8|0|10|10|20|1|40|1|1|x|2|NO", "SEQEND");
             BlockReference br = (BlockReference)CAcadEntity.OpenObject(doc, Id("B1"), OpenMode.ForRead);
             BlockReference brCopy = (BlockReference)CAcadEntity.CopyTo(br, Point3d.Origin, new Point3d(100, 50, 0));
-            Func<BlockReference, Point3d> attribute = b => TestDrawing.Get<AttributeReference>(b.AttributeCollection.Cast<ObjectId>().Single()).Position;
-            Assert.Equal(new Point3d(110, 51, 0), attribute(brCopy));
-            Assert.Equal(new Point3d(10, 1, 0), attribute(br));
+            Assert.Equal(new Point3d(110, 51, 0), TestDrawing.Attribute(brCopy).Position);
+            Assert.Equal(new Point3d(10, 1, 0), TestDrawing.Attribute(br).Position);
 
             Line line = new Line(new Point3d(1, 0, 0), new Point3d(3, 0, 0));
             Line copy = (Line)CAcadEntity.CopyTo(line, new Point3d(1, 0, 0), new Point3d(1, 5, 0));

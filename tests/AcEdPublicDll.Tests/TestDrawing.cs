@@ -78,6 +78,12 @@ namespace AcEdPublicDll.Tests
             return Contents(Get<BlockTable>(db.BlockTableId)[name]);
         }
 
+        // 块参照唯一的属性
+        public static AttributeReference Attribute(BlockReference br)
+        {
+            return br.AttributeCollection.Cast<ObjectId>().Select(Get<AttributeReference>).Single();
+        }
+
         // 集合中对象的句柄，从小到大
         public static long[] Handles(ObjectIdCollection ids)
         {
