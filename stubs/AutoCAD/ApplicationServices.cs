@@ -17,14 +17,30 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
+    public enum DocumentLockMode
+    {
+        NotLocked = 0,
+        Write = 4
+    }
+
+    // 文档锁：未释放的锁让文档一直处于锁定状态
     public class DocumentLock : IDisposable
     {
-        internal DocumentLock()
+        private Document document;
+
+        internal DocumentLock(Document document)
         {
+            this.document = document;
+            document.Locks++;
         }
 
         public void Dispose()
         {
+            if (document != null)
+            {
+                document.Locks--;
+                document = null;
+            }
         }
     }
 
@@ -72,9 +88,16 @@ namespace Autodesk.AutoCAD.ApplicationServices
             get { return database.TransactionManager; }
         }
 
+        internal int Locks;
+
         public DocumentLock LockDocument()
         {
-            return new DocumentLock();
+            return new DocumentLock(this);
+        }
+
+        public DocumentLockMode LockMode()
+        {
+            return Locks > 0 ? DocumentLockMode.Write : DocumentLockMode.NotLocked;
         }
 
         // 发送到命令行的文字：空格与回车都结束一项输入，如 AutoCAD

@@ -120,7 +120,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 return top.GetObject(this, mode, openErased);
             }
-            return Database.Open(this, openErased);
+            return Database.Open(this, mode, openErased);
         }
 
         public static bool operator ==(ObjectId a, ObjectId b)
@@ -454,7 +454,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
-            DBObject obj = Database.Open(id, openErased);
+            DBObject obj = Database.Open(id, mode, openErased);
             Track(obj);
             return obj;
         }
@@ -695,6 +695,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (obj.IsErased && !openErased)
             {
                 throw new InvalidOperationException("eWasErased");
+            }
+            return obj;
+        }
+
+        // 锁定图层上的实体不能以写方式打开，如 AutoCAD
+        internal static DBObject Open(ObjectId id, OpenMode mode, bool openErased)
+        {
+            DBObject obj = Open(id, openErased);
+            if (mode == OpenMode.ForWrite && obj is Entity && EditorInput.Selector.LayerOf(id.Database, id).IsLocked)
+            {
+                throw new InvalidOperationException("eOnLockedLayer");
             }
             return obj;
         }
