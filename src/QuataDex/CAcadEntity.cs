@@ -42,7 +42,7 @@ namespace AcEdPublicDll
                 //**锁文档
                 using (DocumentLock docLock = curDoc.LockDocument())
                 {
-                    using (Database db = curDoc.Database)
+                    Database db = curDoc.Database;//当前文档的数据库，随文档存在，不可释放
                     {
                         // Start a transaction
 
@@ -139,7 +139,7 @@ namespace AcEdPublicDll
                 //**锁文档
                 using (DocumentLock docLock = curDoc.LockDocument())
                 {
-                    using (Database db = curDoc.Database)
+                    Database db = curDoc.Database;//当前文档的数据库，随文档存在，不可释放
                     {
                         // Start a transaction
 
