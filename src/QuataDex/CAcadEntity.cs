@@ -222,12 +222,13 @@ namespace AcEdPublicDll
             if (bl == false) { return; }
             Document acDoc = Application.DocumentManager.MdiActiveDocument;
             Editor acEd = acDoc.Editor;
-            DocumentLock loc = acDoc.LockDocument();
+            using (DocumentLock loc = acDoc.LockDocument())
+            {
 
             double tableHeight = (dt.Rows.Count + 1) * 400;
             double _tattableWidth = 0;
-            double cellXWidth_191 = (dt.Rows[1][0].ToString()).Length * 180;
-            double cellXWidth_192 = (dt.Rows[1][1].ToString()).Length * 180;
+            double cellXWidth_191 = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][0].ToString()).Length * 180;//按第二行文字长，只有一行时按第一行
+            double cellXWidth_192 = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][1].ToString()).Length * 180;
             List<double>cellXWidths_191=new List<double>();
             List<double> cellXWidths_192 = new List<double>();
             cellXWidths_191.Add(pt3dValue.X);
@@ -343,7 +344,7 @@ namespace AcEdPublicDll
                     //创建文本
                 }
             }
-            
+            }// end using document lock
         }
         /// <summary>
         /// 生成智能表格
@@ -390,7 +391,8 @@ namespace AcEdPublicDll
             Point3d pt3dValue1 = new Point3d(pt3dValue.X + 1620, pt3dValue.Y, 0);
             Document acDoc = Application.DocumentManager.MdiActiveDocument;
             Editor acEd = acDoc.Editor;
-            DocumentLock loc = acDoc.LockDocument();
+            using (DocumentLock loc = acDoc.LockDocument())
+            {
 
             double tableHeight = (dt.Rows.Count + 1) * 400;
             double _tattableWidth = 0;
@@ -539,6 +541,7 @@ namespace AcEdPublicDll
                 CreateText(bodyrows[i], pt3ds[i], 150, 0.6,laymemo);
                 //创建文本
             }
+            }// end using document lock
         }
         /// <summary>
         /// 取得图元的线型

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -181,7 +182,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J49_TablesAreDrawnAtTheTypedPoint()
         {
-            TestDrawing.OpenWith(Layers);
+            Document doc = TestDrawing.OpenWith(Layers);
             string[] rows = { "住宅", "A", "1234.5", "45%", "商业用房", "B", "12", "5%", "车库", "C", "3456", "50%" };
             int r = 0;
             DataTable dt = Table(new[] { "名称", "类型", "面积", "比例" }, c => rows[r++], c => rows[r++], c => rows[r++]);
@@ -199,9 +200,16 @@ namespace AcEdPublicDll.Tests
             Near(P(1960, 1220), Text("1234.5").Position);
             Assert.Equal(new[] { 0.6, 0.6, 1.0, 1.0 }, new[] { Text("1234.5").WidthFactor, Text("45%").WidthFactor, Text("车库").WidthFactor, Text("12").WidthFactor });
             Assert.Equal(16, Texts());
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
+
+            // 只有一行时列宽按这一行
+            TestDrawing.OpenWith(Layers);
+            TestDrawing.Input("0,0");
+            CAcadEntity.CreatTable(Table(new[] { "名称", "类型", "面积" }, c => c == "名称" ? "住宅" : "A"));
+            Assert.Equal(new[] { 0.0, 360, 540, 900 }, Grid(l => l.StartPoint.X == l.EndPoint.X, l => l.StartPoint.X));
 
             // 智能表格：去掉“户型面积类型”列，第一列相同的行合并，表右移 1620，注释写在表下
-            TestDrawing.OpenWith(Layers);
+            doc = TestDrawing.OpenWith(Layers);
             rows = new[] { "住宅", "A", "10", "1234.5", "住宅", "B", "12", "900", "商业", "C", "3", "500" };
             r = 0;
             DataTable smart = Table(new[] { "户型面积类型", "户型", "套数", "面积" }, c => rows[r++], c => rows[r++], c => rows[r++]);
@@ -215,6 +223,7 @@ namespace AcEdPublicDll.Tests
             Near(P(3270, -1580), Text("500").Position);
             Assert.Equal(new[] { 0.0, 1620, 1770, 3210, 3670 }, Grid(l => l.StartPoint.X == l.EndPoint.X, l => l.StartPoint.X).OrderBy(x => x));
             Assert.Equal(new[] { 0.0, -400, -1200, -1600 }, Grid(l => l.StartPoint.X == 1620 && l.EndPoint.X == 0, l => l.StartPoint.Y));
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
         }
 
         [Fact]
