@@ -298,6 +298,11 @@ namespace AcEdPublicDll.Tests
             Assert.True(CAcadEntity.setEntColor(null, plId, 6) && CAcadEntity.getEntColor(plId) == 6);
             Assert.True(CAcadEntity.setEntColor(null, plId, Color.FromColorIndex(ColorMethod.ByLayer, 0)) && CAcadEntity.getEntColor(plId) == 5);
             Assert.False(CAcadEntity.setEntColor(null, ObjectId.Null, 6));
+
+            // 蓝层上的红色（索引 1）实体取自己的颜色
+            Assert.True(CAcadEntity.setEntColor(null, plId, 1));
+            pl = (Polyline)CAcadEntity.GetEntByID(plId, OpenMode.ForRead);
+            Assert.Equal(new object[] { 1, "255,0,0", 0xFF }, new object[] { CAcadEntity.getColorIndex(pl), CAcadEntity.getColorRGB(pl), CAcadEntity.getColorASIRGB(pl) });
         }
 
         [Fact]

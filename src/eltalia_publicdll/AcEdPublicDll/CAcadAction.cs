@@ -27,7 +27,7 @@ namespace AcEdPublicDll
 			int iColor=0;
 			iColor = mEnt.ColorIndex;
 
-			if (iColor == 1 || iColor == 256)
+			if (iColor == 256)
 				iColor = getLayColor(mEnt.Layer);
 			return iColor;
 		}
@@ -41,7 +41,7 @@ namespace AcEdPublicDll
 		{
 			int iColor = mEnt.ColorIndex;
             string rgbcolor="0,0,0";
-            if (iColor == 1 || iColor == 256)            
+            if (iColor == 256)            
                 rgbcolor = getLayColorRGB(mEnt.Layer);
             else
             { 
@@ -57,7 +57,7 @@ namespace AcEdPublicDll
         {
             int iColor = mEnt.ColorIndex;
             int asirgb=-1;
-            if (iColor == 1 || iColor == 256)
+            if (iColor == 256)
                 asirgb = getLayColorASIRGB(mEnt.Layer);
             else
             {
