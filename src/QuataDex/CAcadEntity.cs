@@ -590,6 +590,10 @@ namespace AcEdPublicDll
                 string layName = ent.Layer;
                 entw = CAcadLayer.getLayLineW(layName);
             }
+            else if (ent.LineWeight >= LineWeight.LineWeight000)
+            {
+                entw = CAcadLayer.LineWToDouble(ent.LineWeight);//实体自设的线宽
+            }
             ent.Dispose();
             return entw;
         }

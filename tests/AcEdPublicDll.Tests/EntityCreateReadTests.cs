@@ -286,6 +286,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { "DASHED", "Continuous", "DASHED", "Continuous" },
                 new[] { CAcadEntity.getEntLineType(lineId), CAcadEntity.getEntLineType(plId), CAcadEntity.getLineType(line), CAcadEntity.getLineType(pl) });
             Assert.Equal(new[] { 0.3, 0.3, 2, 2 }, new[] { CAcadEntity.getEntLineW(lineId), CAcadEntity.getLineW(line), CAcadEntity.getLineW(pl), CAcadEntity.getPlCostW(pl) });
+            Assert.Equal(0.5, CAcadEntity.getEntLineW(plId));
 
             // 代表点：曲线取起点（在原点时取范围中心），文字取范围中心，块取插入点
             Near(P(5, 0), CAcadEntity.getEntPoint(line));
