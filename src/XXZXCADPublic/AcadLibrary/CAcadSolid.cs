@@ -60,6 +60,7 @@ namespace AcEdPublicDll
                         id = pDict.GetAt(mMaterial.Name);
                         Autodesk.AutoCAD.DatabaseServices.Material eMaterial = pTran.GetObject(id, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Material;
                         eMaterial.CopyFrom(mMaterial);
+                        mMaterial.Dispose();//新建的材质未入库，已复制，释放
                     }
                     else
                     {

@@ -524,6 +524,7 @@ namespace AcEdPublicDll
                         Entity ent = (Entity)acTrans.GetObject(objid, OpenMode.ForWrite);
                     }
                     acTrans.Commit();
+                    acTrans.Dispose();
                 }
                 catch (System.Exception ex)
                 {
