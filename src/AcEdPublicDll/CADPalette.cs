@@ -31,8 +31,9 @@ namespace AcEdPublicDll
                     {
                         ShowPaletteSetDic[name].Visible = false;
                         ShowPaletteSetDic[name].Close();
-                        ShowPaletteSetDic.Remove(name);
                     }
+                    //窗口已关闭（句柄为0）时也移除旧记录
+                    ShowPaletteSetDic.Remove(name);
                 }
             }
             Palette = new PaletteSet(name);
@@ -70,10 +71,10 @@ namespace AcEdPublicDll
             {
                 if (ShowPaletteSetDic.ContainsKey(name))
                 {
-                    if (ShowPaletteSetDic[name].Handle.ToInt32() != 0)
+                    PaletteSet ps = ShowPaletteSetDic[name];
+                    ShowPaletteSetDic.Remove(name);
+                    if (ps.Handle.ToInt32() != 0)
                     {
-                        PaletteSet ps = ShowPaletteSetDic[name];
-                        ShowPaletteSetDic.Remove(name);
                         ps.Visible = false;
                         ps.Close();
                     }
@@ -99,8 +100,9 @@ namespace AcEdPublicDll
                     {
                         ShowPaletteSetDic[name].Visible = false;
                         ShowPaletteSetDic[name].Close();
-                        ShowPaletteSetDic.Remove(name);
                     }
+                    //窗口已关闭（句柄为0）时也移除旧记录
+                    ShowPaletteSetDic.Remove(name);
                 }
             }
             Palette = new PaletteSet(name);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace AcEdPublicDll
 {
@@ -15,14 +16,15 @@ namespace AcEdPublicDll
         {
             try
             {
-                ProcessStartInfo info = new ProcessStartInfo("net", "use " + path + " " + pwd + " /user:" + user);
+                ProcessStartInfo info = new ProcessStartInfo("net", "use " + Quote(path) + " " + Quote(pwd) + " " + Quote("/user:" + user));
                 info.UseShellExecute = false;
                 info.CreateNoWindow = true;
                 info.RedirectStandardOutput = true;
                 info.RedirectStandardError = true;
                 using (Process proc = Process.Start(info))
                 {
-                    proc.WaitForExit(15000);
+                    if (!proc.WaitForExit(15000))
+                        proc.Kill();
                     return proc.HasExited && proc.ExitCode == 0;
                 }
             }
@@ -30,6 +32,15 @@ namespace AcEdPublicDll
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 按 Windows 命令行规则给一个参数加引号，含空格、引号的值不被拆开
+        /// </summary>
+        private static string Quote(string arg)
+        {
+            arg = Regex.Replace(arg, @"(\\*)""", @"$1$1\""");
+            return "\"" + Regex.Replace(arg, @"(\\+)$", "$1$1") + "\"";
         }
     }
 }

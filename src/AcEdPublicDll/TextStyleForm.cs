@@ -55,6 +55,9 @@ namespace AcEdPublicDll
 
         private void button1_Click(object sender, EventArgs e)
         {
+            //没有可选的大字体时不替换
+            if (listBox2.SelectedItem == null)
+                return;
             string bfonts = listBox2.SelectedItem.ToString();
             string sfonts = notxtstyle[notxtstyle.Count - 1];
             Autodesk.AutoCAD.DatabaseServices.Database getWorkingDatabase = CAcadDb.CurrentDB;

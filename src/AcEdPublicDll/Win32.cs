@@ -20,7 +20,7 @@ namespace AcEdPublicDll
         public const uint SHGFI_ICON = 0x100;
         public const uint SHGFI_LARGEICON = 0x0;
         public const uint SHGFI_SMALLICON = 0x1;
-        [DllImport("shell32.dll", EntryPoint = "SHGetFileInfo")]
+        [DllImport("shell32.dll", EntryPoint = "SHGetFileInfo", CharSet = CharSet.Auto)]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributers, ref SHFILEINFO psfi, uint cbSizeFileInfo, uint uFlags);
     }
 }

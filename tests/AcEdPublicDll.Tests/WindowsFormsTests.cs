@@ -134,6 +134,7 @@ namespace AcEdPublicDll.Tests
                 }
                 dt.Rows.Add("名称", "0", "文本", "", "1", "名称");
                 dt.Rows.Add("编号", "1", "小数", "2", "0", "编号");
+                dt.Rows.Add("类型", null, "文本", "", null, "类型");
                 bool flag = true;
                 Assert.Equal("编号属性为必填项！", MessageBoxOf(() => frmAddCtr.IsRequest(form, dt, ref flag)));
                 Assert.False(flag);
@@ -161,6 +162,7 @@ namespace AcEdPublicDll.Tests
                 dt.Columns.Add("IsRequired");
                 dt.Columns.Add("XdataDemo");
                 dt.Rows.Add("0", "建筑编号");
+                dt.Rows.Add(null, "楼层名称");
                 bool flag = true;
                 Assert.Equal("建筑编号属性为必填项！", MessageBoxOf(() => frmAddCtr.IsRequestEx(form, dt, ref flag)));
                 Assert.False(flag);
@@ -204,6 +206,15 @@ namespace AcEdPublicDll.Tests
             {
                 form.Close();
             }
+
+            // 没有大于 100 KB 的 SHX：大字体列表为空，按确定不替换
+            File.Delete(Path.Combine(fonts, "gbcbig.shx"));
+            using (TextStyleForm none = new TextStyleForm(new List<string> { "other.shx" }, fonts))
+            {
+                none.Show();
+                none.Controls.OfType<Button>().Single(b => b.Text == "确定").PerformClick();
+                Assert.Equal("other.shx", BigFont("OK"));
+            }
         }
 
         private static string BigFont(string style)
@@ -242,6 +253,18 @@ namespace AcEdPublicDll.Tests
                 CADPalette.ClosePaletteSet("工具");
                 Assert.False(CADPalette.ShowPaletteSetDic.ContainsKey("工具"));
                 Assert.Equal(0, second.Handle.ToInt32());
+
+                // 同名面板的窗口已关闭（句柄为0）：两种方式都换上新面板并记下，关闭时也移除记录
+                CADPalette.ShowPaletteSet2("工具", new List<Control> { new Label() }, DockSides.Left, new Size(300, 400));
+                CADPalette.Palette.Close();
+                CADPalette.ShowPaletteSet2("工具", new List<Control> { new Label() }, DockSides.Left, new Size(300, 400));
+                Assert.Same(CADPalette.Palette, CADPalette.ShowPaletteSetDic["工具"]);
+                CADPalette.Palette.Close();
+                CADPalette.ShowPaletteSet("工具", new List<Control> { new Label() }, DockSides.Bottom, new Size(400, 200));
+                Assert.Same(CADPalette.Palette, CADPalette.ShowPaletteSetDic["工具"]);
+                CADPalette.Palette.Close();
+                CADPalette.ClosePaletteSet("工具");
+                Assert.False(CADPalette.ShowPaletteSetDic.ContainsKey("工具"));
             }
             finally
             {
@@ -296,9 +319,16 @@ namespace AcEdPublicDll.Tests
                 Assert.Equal(top.Nodes.Cast<TreeNode>().Single(n => n.Text == "a.dwg").ImageIndex,
                     drawings.Nodes.Cast<TreeNode>().Single(n => n.Text == "d.dwg").ImageIndex);
                 Assert.Equal(4, tree.ImageList.Images.Count);
+
+                // 展开时文件夹已被删除：不再列出内容
+                drawings.Collapse();
+                Directory.Delete(drawings.Tag.ToString(), true);
+                drawings.Expand();
+                Assert.Empty(drawings.Nodes);
                 form.Close();
             }
 
+            Tree();
             TreeView shown = new TreeView();
             new windowsExplorer(root, shown, true, new List<string> { ".dwg" }).InitExplorer();
             Assert.Equal(new[] { "a.dwg", "图纸", "空目录" }, Names(shown.Nodes[0]));
@@ -320,6 +350,22 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { "a.dwg", "b.txt", "c.bak", "图纸", "空目录" }, Listing(root, Environment.UserName));
             Assert.Equal(new string[0], Listing(root, "no_such_user_7"));
             Assert.Null(Listing(@"\\fileserver\share", Environment.UserName));
+
+            // net use 的各值含空格或引号时仍各为一个参数
+            string bin = Path.Combine(TestDrawing.Folder, "bin"), args = Path.Combine(bin, "args"), oldPath = Environment.GetEnvironmentVariable("PATH");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "net"), "#!/bin/sh\nprintf '%s\\n' \"$@\" > '" + args + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "net")).WaitForExit();
+            try
+            {
+                Environment.SetEnvironmentVariable("PATH", bin + ":" + oldPath);
+                Assert.True(CConnNetShare.ConnectNetUse("//fileserver/my share", "Zhang San", "p w\"d"));
+                Assert.Equal(new[] { "use", "//fileserver/my share", "p w\"d", "/user:Zhang San" }, File.ReadAllLines(args));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", oldPath);
+            }
         }
     }
 }

@@ -84,14 +84,15 @@ namespace AcEdPublicDll
             frm = form;
             arr = dic;
 
-            //清除按钮以外的控件
+            //清除按钮以外的控件（上次添加的“..”按钮也清除）
             for (int c = 0; c < form.Controls.Count; c++)
             {
                 Control ctrl = form.Controls[c];
                 Type ctrlType = ctrl.GetType();
-                if (ctrlType.Name.ToUpper() != "BUTTON")
+                if (ctrlType.Name.ToUpper() != "BUTTON" || ctrl.Text == "..")
                 {
                     form.Controls.Remove(ctrl);
+                    ctrl.Dispose();
                     c--;
                 }
             }
@@ -1050,7 +1051,7 @@ namespace AcEdPublicDll
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    if (dr["IsRequired"] != null)
+                    if (dr["IsRequired"] != DBNull.Value)
                     {
                         if (Convert.ToInt32(dr["IsRequired"]) == 0)
                         {
@@ -1103,7 +1104,7 @@ namespace AcEdPublicDll
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    if (dr["IfNull"] != null)
+                    if (dr["IfNull"] != DBNull.Value)
                     {
                         if (Convert.ToInt32(dr["IfNull"]) == 1)
                         {

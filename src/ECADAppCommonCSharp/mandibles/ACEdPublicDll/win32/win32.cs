@@ -79,7 +79,7 @@ namespace AcEdPublicDll
             shinfo = new SHFILEINFO();//初始化icon类
             TreeNode rootNode = new TreeNode();
             rootNode.Tag = rootPath;
-            string text = Path.GetFileNameWithoutExtension(rootPath);
+            string text = Path.GetFileName(rootPath);
             //1
             if (serverName == "" || string.IsNullOrEmpty(serverName))
             {
@@ -281,7 +281,15 @@ namespace AcEdPublicDll
 
                
                
-                 string[] fileArry = Directory.GetFiles(node.Tag.ToString());
+                 //无权访问或已删除的文件夹不列文件
+                 string[] fileArry = new string[0];
+                 try
+                 {
+                     fileArry = Directory.GetFiles(node.Tag.ToString());
+                 }
+                 catch (Exception e)
+                 {
+                 }
                     List<string> luSource = new List<string>();
                     for (int i = 0; i < fileArry.Length; i++)
                     {
@@ -440,7 +448,14 @@ namespace AcEdPublicDll
                             }
 
 
-                            string[] fileArry = Directory.GetFiles(node.Tag.ToString());
+                            string[] fileArry = new string[0];
+                            try
+                            {
+                                fileArry = Directory.GetFiles(node.Tag.ToString());
+                            }
+                            catch (Exception e)
+                            {
+                            }
                             List<string> luSource = new List<string>();
                             for (int i = 0; i < fileArry.Length; i++)
                             {
