@@ -245,6 +245,7 @@ namespace AcEdPublicDll
                 RegistryKey uKey = vKey.OpenSubKey(AcadSubVersion, false);
                 path = uKey.GetValue("Location").ToString();
                 path += @"\acad.exe";
+                uKey.Close(); vKey.Close(); wKey.Close(); zKey.Close(); yKey.Close();
 
             }
             catch
@@ -349,7 +350,8 @@ namespace AcEdPublicDll
 
                     Bitmapheader.bfReserved1 = 0;
                     Bitmapheader.bfReserved2 = 0;
-                    Bitmapheader.bfOffBits = 14 + 40 + 1024;
+                    //像素数据在文件头、信息头和调色板（8位及以下才有）之后
+                    Bitmapheader.bfOffBits = 14 + 40 + (BitCount < 9 ? 4 * (int)Math.Pow(2, BitCount) : 0);
 
                     //构造内存流
                     writer.Write(Bitmapheader.bfType);
@@ -361,8 +363,11 @@ namespace AcEdPublicDll
 
                     //流长度和当前位置初始化为0
                     stream.Seek(0, SeekOrigin.Begin);
-                    //创建Image对象
-                    image = System.Drawing.Image.FromStream(stream);
+                    //创建Image对象（复制一份，关闭流后仍可用）
+                    using (System.Drawing.Image streamImage = System.Drawing.Image.FromStream(stream))
+                    {
+                        image = new System.Drawing.Bitmap(streamImage);
+                    }
                     writer.Close();
                     stream.Close();
                 }
@@ -371,6 +376,11 @@ namespace AcEdPublicDll
             catch (Exception ex)
             {
                 throw new Exception(ex.Message);
+            }
+            finally
+            {
+                if (DwgFile != null)
+                    DwgFile.Close();
             }
         }
 
