@@ -467,7 +467,7 @@ namespace AcEdPublicDll
             PromptSelectionOptions selOpt = new PromptSelectionOptions();
             TypedValue[] filterlist = new TypedValue[3] {
 					  new TypedValue( (int) DxfCode.Operator, "<or" ),
-					  new TypedValue( (int)DxfCode.Start, "CURVE" ),
+					  new TypedValue( (int)DxfCode.Start, "LINE,ARC,CIRCLE,ELLIPSE,LWPOLYLINE,POLYLINE,SPLINE,RAY,XLINE,LEADER" ),
 					  new TypedValue( (int) DxfCode.Operator, "or>" ) };
             SelectionFilter filter = new SelectionFilter(filterlist);
             PromptSelectionResult acSSPrompt = acDocEditor.GetSelection(selOpt, filter);
@@ -507,7 +507,7 @@ namespace AcEdPublicDll
 
             ptRes = CAcadDb.acDoc.Editor.GetPoint(opts);
 
-            if (ptRes.Status != PromptStatus.Cancel)
+            if (ptRes.Status == PromptStatus.OK)
             {
                 //得到选点
                 ptStart = ptRes.Value;

@@ -22,7 +22,7 @@ namespace AcEdPublicDll.Tests
             "(2, 'JZ', '建筑轮廓', 3, 'DASHED', 0.5, 1, '', 5, 'Continuous', 50)," +
             "(3, 'TR', '建筑退让线', 2, 'Continuous', 0.13, 3, '', null, null, 0)," +
             "(4, 'TR', '道路退让线', 4, 'DASHED', 35, 4, '退让_道路退让', null, null, 0);" +
-            "insert into tbECAD_DT_Layer (LayerName, LayerDesc, LayerColor, LayerLineStyle, LayerLineWidth) values ('DL', '道路', 6, 'DASHED', 0.5), ('SX', '水系', 150, 'Continuous', 0.25);" +
+            "insert into tbECAD_DT_Layer (LayerName, LayerDesc, LayerColor, LayerLineStyle, LayerLineWidth) values ('DL', '道路', 6, 'DASHED', 0.5), ('SX', '水系', 150, 'Continuous', 0.25), ('LD', '绿地', 3, 'Continuous', null);" +
             "insert into Enty_Xdata_Cmb2016 (xdata, LayerID, XdataID, OrderID) values " +
             "('退后五米', 4, '4902', 2), ('退后三米', 4, '4902', 1), ('退后十米', 4, '4902', 3), ('其它', 4, '4901', 0), ('贴线', 1, '4902', 1);";
 
@@ -73,6 +73,8 @@ namespace AcEdPublicDll.Tests
             Assert.Equal("1 DASHED LineWeight030", Layer("建筑"));
             Assert.Equal("道路", CAcadLayer.CreDtlay("DL"));
             Assert.Equal("6 DASHED LineWeight050", Layer("道路"));
+            Assert.Equal("绿地", CAcadLayer.CreDtlay("LD"));
+            Assert.Equal("3 Continuous LineWeight000", Layer("绿地"));
             Assert.Equal("道路退让线", CAcadLayer.CrelayByname("TR", zt, "道路"));
             Assert.Equal("4 DASHED LineWeight035", Layer("道路退让线"));
             Assert.Null(Layer("建筑退让线"));

@@ -160,7 +160,8 @@ namespace AcEdPublicDll.Tests
                 TestDrawing.LineOn("墙", 0), TestDrawing.LineOn("墙线", 5), TestDrawing.LineOn("0", 10), TestDrawing.LineOn("墙", 15) + "|67|1");
             var output = TestDrawing.CaptureOutput();
 
-            // 只清模型空间里图层名含"墙"的实体
+            // 只清模型空间里图层名含"墙"的实体；别的锁定图层上的实体不妨碍
+            CAcadLayer.setLayLock("0");
             CAcadLayer.RemoveLayersEntity("墙");
             Assert.Equal(new[] { "0" }, Layers(CAcadDb.itorDb(doc)));
 
@@ -201,6 +202,11 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new[] { text }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "Text")));
             Assert.Equal(new[] { road, lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt(db, "路", "CURVE")));
             Assert.Empty(TestDrawing.Handles(CAcadLayer.getLayEnt(db, "")));
+            // 所给的另一个数据库
+            Database side = new Database(false, true);
+            side.ReadDwgFile(TestDrawing.WriteDxf("side.dxf", "0|LAYER|2|路|62|1|70|0|", "LINE|5|ABC|8|路|10|0|20|0|11|1|21|0"), System.IO.FileShare.ReadWrite, true, "");
+            Assert.Equal(new[] { 0xABCL }, TestDrawing.Handles(CAcadLayer.getLayEnt(side, "路")));
+            Assert.Equal(new[] { 0xABCL }, TestDrawing.Handles(CAcadLayer.getLayEnt(side, "路", "CURVE")));
             Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt(new List<string> { "路" })));
             Assert.Equal(new[] { road, text }, TestDrawing.Handles(CAcadLayer.getLayEnt("路")));
             Assert.Equal(new[] { lamp }, TestDrawing.Handles(CAcadLayer.getLayEnt("路灯")));

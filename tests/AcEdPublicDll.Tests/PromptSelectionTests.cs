@@ -89,6 +89,9 @@ namespace AcEdPublicDll.Tests
             SelectionFilter orGroup = new SelectionFilter(new[] { new TypedValue(-4, "<or"), new TypedValue(0, "CIRCLE,LW*"), new TypedValue(8, "门"), new TypedValue(-4, "or>") });
             Assert.Equal(new long[] { 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadGet.getDbObjCollection(doc.Editor, orGroup)));
             Assert.Empty(TestDrawing.Handles(CAcadGet.getDbObjCollection(doc, new SelectionFilter(new[] { new TypedValue(0, "TEXT") }))));
+            // 选择曲线：直线、圆与多段线都是曲线
+            TestDrawing.Input("ALL", "");
+            Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadGet.GetSelection()));
 
             // 全选也取关闭图层上的实体
             CAcadLayer.setLayOff("门");

@@ -70,6 +70,7 @@ namespace AcEdPublicDll.Tests
             Entity ent = CAcadEntity.OpenObject(null, line, OpenMode.ForRead);
             Assert.Equal("墙", CAcadXdata.GetProVal(ent, "所属图层"));
             Assert.Equal("墙", CAcadXdata.GetProVal(new Handle(0x1F), "所属图层"));
+            Assert.Equal("墙", CAcadXdata.GetProVal("1F", "所属图层"));
             Assert.Equal("", CAcadXdata.GetProVal(line, "无此应用"));
             Assert.Equal(2, CAcadXdata.GetXData(line, "所属图层").AsArray().Length);
             Assert.Null(CAcadXdata.GetXData(line, "无此应用"));

@@ -183,7 +183,7 @@ namespace AcEdPublicDll
             ppo1.Message = "\n请输入点: ";
             ppr1 = doc.Editor.GetPoint(ppo1);
             Point3d p1 = ppr1.Value;
-            if (ppr1.Status == PromptStatus.Cancel)
+            if (ppr1.Status != PromptStatus.OK)
                 return pts;           
             #endregion
             #region 交互获取点
@@ -195,7 +195,7 @@ namespace AcEdPublicDll
             ppo2.BasePoint = p1;
             ppr2 = doc.Editor.GetPoint(ppo2);
             Point3d p2 = ppr2.Value;
-            if (ppr2.Status == PromptStatus.Cancel)
+            if (ppr2.Status != PromptStatus.OK)
                 return pts;
             string xlenstr = "";
             string ylenstr = "";
@@ -253,7 +253,7 @@ namespace AcEdPublicDll
             ppo2.BasePoint = p1;
             ppr2 = doc.Editor.GetPoint(ppo2);
             Point3d p2 = ppr2.Value;
-            if (ppr2.Status == PromptStatus.Cancel)
+            if (ppr2.Status != PromptStatus.OK)
                 return pts;
             string xlenstr = "";
             string ylenstr = "";

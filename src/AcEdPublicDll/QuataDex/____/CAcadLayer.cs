@@ -704,7 +704,7 @@ namespace AcEdPublicDll
                 using (Transaction acTran = db.TransactionManager.StartTransaction())
                 {
                     BlockTable acBlkTbl;
-                    acBlkTbl = acTran.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead) as BlockTable;
+                    acBlkTbl = acTran.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
 
                     BlockTableRecord acBlkTblRec;
                     acBlkTblRec = acTran.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForRead) as BlockTableRecord;
@@ -750,7 +750,7 @@ namespace AcEdPublicDll
                 using (Transaction acTran = db.TransactionManager.StartTransaction())
                 {
                     BlockTable acBlkTbl;
-                    acBlkTbl = acTran.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead) as BlockTable;
+                    acBlkTbl = acTran.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
 
                     BlockTableRecord acBlkTblRec;
                     acBlkTblRec = acTran.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForRead) as BlockTableRecord;
@@ -985,11 +985,12 @@ namespace AcEdPublicDll
                             //判断每一个实体的图层ID是否指定图层的ID，如果是则删除
                             foreach (ObjectId entId in blkTbl)
                             {
-                                Entity ent = acTran.GetObject(entId, OpenMode.ForWrite) as Entity;
+                                Entity ent = acTran.GetObject(entId, OpenMode.ForRead) as Entity;
                                 if (ent != null)
                                 {
                                     if (ent.LayerId == acLyrTblRec.ObjectId)
                                     {
+                                        ent.UpgradeOpen();
                                         ent.Erase();
                                         blnRes = true;
                                     }
@@ -1018,11 +1019,12 @@ namespace AcEdPublicDll
                     {
                         foreach (ObjectId objId in objIds)
                         {
-                            Entity objEnt = tran.GetObject(objId, OpenMode.ForWrite) as Entity;
-                            if (objEnt.Layer.ToString().Contains(layerName))
+                            Entity objEnt = tran.GetObject(objId, OpenMode.ForRead) as Entity;
+                            if (objEnt != null && objEnt.Layer.ToString().Contains(layerName))
                             {
+                                objEnt.UpgradeOpen();
                                 objEnt.Erase();                            }
-                            objEnt.Dispose();
+                            objEnt?.Dispose();
                         }
 
                         tran.Commit();
@@ -1570,7 +1572,10 @@ namespace AcEdPublicDll
                     ycolor = Convert.ToInt32(subTable.Rows[0]["LayerColor"]);
                 }
                 xxs = subTable.Rows[0]["LayerLineStyle"].ToString();
-                xkd =  Convert.ToDouble(subTable.Rows[0]["LayerLineWidth"]);
+                if (!string.IsNullOrEmpty(subTable.Rows[0]["LayerLineWidth"].ToString()))
+                {
+                    xkd = Convert.ToDouble(subTable.Rows[0]["LayerLineWidth"]);
+                }
                 if (!CAcadLayer.hasLay(null, CName))
                 {
                     CAcadLayer.creatLay(null, CName, ycolor, xxs, CAcadLayer.DoubleToLineW(xkd));
@@ -1620,7 +1625,10 @@ namespace AcEdPublicDll
                     ycolor = Convert.ToInt32(subTable.Rows[0]["LayColor"]);
                 }
                 xxs = subTable.Rows[0]["LayLineT"].ToString();
-                xkd = Convert.ToDouble(subTable.Rows[0]["LayLineW"]);
+                if (!string.IsNullOrEmpty(subTable.Rows[0]["LayLineW"].ToString()))
+                {
+                    xkd = Convert.ToDouble(subTable.Rows[0]["LayLineW"]);
+                }
                 if (!CAcadLayer.hasLay(null, CName))
                 {
                     CAcadLayer.creatLay(null, CName, ycolor, xxs, CAcadLayer.DoubleToLineW(xkd));
@@ -1656,7 +1664,10 @@ namespace AcEdPublicDll
                             ycolor = Convert.ToInt32(subTable.Rows[i]["LayerColor"]);
                         }
                         xxs = subTable.Rows[i]["LayerLineStyle"].ToString();
-                        xkd = Convert.ToDouble(subTable.Rows[i]["LayerLineWidth"]);
+                        if (!string.IsNullOrEmpty(subTable.Rows[i]["LayerLineWidth"].ToString()))
+                        {
+                            xkd = Convert.ToDouble(subTable.Rows[i]["LayerLineWidth"]);
+                        }
                         if (!CAcadLayer.hasLay(null, CName))
                         {
                             CAcadLayer.creatLay(null, CName, ycolor, xxs, CAcadLayer.DoubleToLineW(xkd));

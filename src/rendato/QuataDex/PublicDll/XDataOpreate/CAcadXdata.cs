@@ -154,7 +154,7 @@ namespace AcEdPublicDll
         }
         public static string GetProVal(string strHandle, string regN)
         {
-            int iHand = Convert.ToInt32(strHandle);
+            long iHand = Convert.ToInt64(strHandle, 16);
             Handle hand = new Handle(iHand);
             Entity ent = CAcadEntity.GetEntByHandle(hand);
             return GetProVal(ent, regN);
