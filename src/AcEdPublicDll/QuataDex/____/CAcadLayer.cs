@@ -1291,24 +1291,26 @@ namespace AcEdPublicDll
         {
             bool bRes = false;
             //锁定文档
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, layName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, layName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    Color acLyrColor = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)iColorIndex);
-                    acLyrTblRec.Color = acLyrColor;//设置图层的颜色
-                    iColorIndex = acLyrColor.ColorIndex;//返回当前颜色
-                    acTran.Commit();
-                    bRes = true;
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        Color acLyrColor = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)iColorIndex);
+                        acLyrTblRec.Color = acLyrColor;//设置图层的颜色
+                        iColorIndex = acLyrColor.ColorIndex;//返回当前颜色
+                        acTran.Commit();
+                        bRes = true;
+                    }
                 }
             }
             return bRes;
@@ -1323,22 +1325,24 @@ namespace AcEdPublicDll
         {
             double dblWid = -1;
             //锁定文档
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, layName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, layName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    LineWeight emLinWei = acLyrTblRec.LineWeight;//获取图层当前线宽
-                    dblWid = LineWToDouble(emLinWei);
-                    acTran.Commit();
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        LineWeight emLinWei = acLyrTblRec.LineWeight;//获取图层当前线宽
+                        dblWid = LineWToDouble(emLinWei);
+                        acTran.Commit();
+                    }
                 }
             }
             return dblWid;
@@ -1353,27 +1357,29 @@ namespace AcEdPublicDll
         {
             bool bRes = false;
             //锁定文档
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, layName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, layName))
                 {
-                    try
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                     {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                        try
+                        {
+                            LayerTable acLyrTbl;
+                            acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                            LayerTableRecord acLyrTblRec;
+                            acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        acLyrTblRec.LineWeight = DoubleToLineW(flineW);//设置图层线宽
-                        acTran.Commit();
-                        bRes = true;
-                    }
-                    catch (System.Exception)
-                    {
+                            acLyrTbl.UpgradeOpen();//升级为写状态
+                            acLyrTblRec.LineWeight = DoubleToLineW(flineW);//设置图层线宽
+                            acTran.Commit();
+                            bRes = true;
+                        }
+                        catch (System.Exception)
+                        {
+                        }
                     }
                 }
             }
@@ -1388,27 +1394,29 @@ namespace AcEdPublicDll
         public static string getLayLineTypeStr(string layName)
         {
             string strLt = "";
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, layName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, layName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    ObjectId id = acLyrTblRec.LinetypeObjectId;//获取线型id
-                    LinetypeTable acLinTbl;
-                    acLinTbl = acTran.GetObject(acCurDb.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        ObjectId id = acLyrTblRec.LinetypeObjectId;//获取线型id
+                        LinetypeTable acLinTbl;
+                        acLinTbl = acTran.GetObject(acCurDb.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
 
-                    LinetypeTableRecord pLinetypeTableRecord;
-                    pLinetypeTableRecord = acTran.GetObject(id, OpenMode.ForRead) as LinetypeTableRecord;
-                    strLt = pLinetypeTableRecord.Name;//根据此id获取线型名
-                    acTran.Commit();
+                        LinetypeTableRecord pLinetypeTableRecord;
+                        pLinetypeTableRecord = acTran.GetObject(id, OpenMode.ForRead) as LinetypeTableRecord;
+                        strLt = pLinetypeTableRecord.Name;//根据此id获取线型名
+                        acTran.Commit();
+                    }
                 }
             }
             return strLt;
@@ -1421,21 +1429,23 @@ namespace AcEdPublicDll
         public static ObjectId getLayLineTypeId(string layName)
         {
             ObjectId strID = new ObjectId();
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, layName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, layName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
-                    acTran.Commit();
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
+                        acTran.Commit();
+                    }
                 }
             }
             return strID;
@@ -1449,25 +1459,27 @@ namespace AcEdPublicDll
         public static bool setLayLineTypeStr(string strLayName, string strLineType)
         {
             bool bRes = false;
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, strLayName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, strLayName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    ObjectId id;
-                    id = new ObjectId();
-                    id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
-                    acLyrTblRec.LinetypeObjectId = id;//设置线型
-                    acTran.Commit();
-                    bRes = true;
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        ObjectId id;
+                        id = new ObjectId();
+                        id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
+                        acLyrTblRec.LinetypeObjectId = id;//设置线型
+                        acTran.Commit();
+                        bRes = true;
+                    }
                 }
             }
             return bRes;
@@ -1482,22 +1494,24 @@ namespace AcEdPublicDll
         public static bool setLayLineTypeId(string strLayName, ObjectId idLineType)
         {
             bool bRes = false;
-            Application.DocumentManager.MdiActiveDocument.LockDocument();
-            Database acCurDb;
-            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-            if (hasLay(acCurDb, strLayName))
+            using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                Database acCurDb;
+                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+                if (hasLay(acCurDb, strLayName))
                 {
-                    LayerTable acLyrTbl;
-                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                    LayerTableRecord acLyrTblRec;
-                    acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
+                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
-                    acLyrTbl.UpgradeOpen();//升级为写状态
-                    acLyrTblRec.LinetypeObjectId = idLineType;//设置线型
-                    acTran.Commit();
-                    bRes = true;
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        acLyrTblRec.LinetypeObjectId = idLineType;//设置线型
+                        acTran.Commit();
+                        bRes = true;
+                    }
                 }
             }
             return bRes;
@@ -1530,7 +1544,7 @@ namespace AcEdPublicDll
                 }
                 else
                 {
-                    iLineW = (LineWeight)(int)(fLineW * 100);
+                    iLineW = (LineWeight)(int)Math.Round(fLineW * 100);
                 }
             }
             catch (System.Exception)

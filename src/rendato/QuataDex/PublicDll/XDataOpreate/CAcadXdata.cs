@@ -206,7 +206,7 @@ namespace AcEdPublicDll
                     //系统变量
                     Xrecord vx = new Xrecord();
                     //定义对象
-                    Entity ent = Trans.GetObject(id, OpenMode.ForRead, true) as Entity;
+                    DBObject ent = Trans.GetObject(id, OpenMode.ForRead, true);
                     if (ent != null)
                     {
                         reBuf = ent.XData;
@@ -236,7 +236,7 @@ namespace AcEdPublicDll
                     //系统变量
                     Xrecord vx = new Xrecord();
                     //定义对象
-                    Entity ent = Trans.GetObject(id, OpenMode.ForRead, true) as Entity;
+                    DBObject ent = Trans.GetObject(id, OpenMode.ForRead, true);
                     if (ent != null)
                     {
                         reBuf = ent.GetXDataForApplication(regAppName);
@@ -359,20 +359,21 @@ namespace AcEdPublicDll
             }
             Editor ed = doc.Editor;
             Database db = doc.Database;
-            Transaction trans = doc.TransactionManager.StartTransaction();
-            RegAppTable regTable = (RegAppTable)trans.GetObject(db.RegAppTableId, OpenMode.ForRead, false);//"只读" 易操作
-            if (!regTable.Has(regAppName))//如不存在进入循环加入Appname
+            using (Transaction trans = doc.TransactionManager.StartTransaction())
             {
-                regTable.UpgradeOpen();//易操作变读写
-                RegAppTableRecord regRec = new RegAppTableRecord();
-                regRec.Name = regAppName;
-                regTable.Add(regRec);
-                trans.AddNewlyCreatedDBObject(regRec, true);
-                re = true;
+                RegAppTable regTable = (RegAppTable)trans.GetObject(db.RegAppTableId, OpenMode.ForRead, false);//"只读" 易操作
+                if (!regTable.Has(regAppName))//如不存在进入循环加入Appname
+                {
+                    regTable.UpgradeOpen();//易操作变读写
+                    RegAppTableRecord regRec = new RegAppTableRecord();
+                    regRec.Name = regAppName;
+                    regTable.Add(regRec);
+                    trans.AddNewlyCreatedDBObject(regRec, true);
+                    re = true;
 
+                }
+                trans.Commit();
             }
-            trans.Commit();
-            trans.Dispose();
 
             return re;
         }
@@ -404,7 +405,7 @@ namespace AcEdPublicDll
                             for (int i = 0; i < resBufARR.Length; i++)
                             {
                                 //判断扩展属性
-                                if (resBufARR[i].TypeCode == 1001 && resBufARR[i].Value.ToString().ToUpper() == regName)
+                                if (resBufARR[i].TypeCode == 1001 && resBufARR[i].Value.ToString().ToUpper() == regName.ToUpper())
                                 {
                                     ResultBuffer resBufNew = new ResultBuffer(NewTypedValue);
                                     ent.UpgradeOpen();           // 转换为可写
