@@ -1293,25 +1293,25 @@ namespace AcEdPublicDll
             //锁定文档
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, layName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, layName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        Color acLyrColor = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)iColorIndex);
-                        acLyrTblRec.Color = acLyrColor;//设置图层的颜色
-                        iColorIndex = acLyrColor.ColorIndex;//返回当前颜色
-                        acTran.Commit();
-                        bRes = true;
-                    }
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    Color acLyrColor = Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, (short)iColorIndex);
+                    acLyrTblRec.Color = acLyrColor;//设置图层的颜色
+                    iColorIndex = acLyrColor.ColorIndex;//返回当前颜色
+                    acTran.Commit();
+                    bRes = true;
                 }
+            }
             }
             return bRes;
         }
@@ -1327,23 +1327,23 @@ namespace AcEdPublicDll
             //锁定文档
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, layName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, layName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        LineWeight emLinWei = acLyrTblRec.LineWeight;//获取图层当前线宽
-                        dblWid = LineWToDouble(emLinWei);
-                        acTran.Commit();
-                    }
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    LineWeight emLinWei = acLyrTblRec.LineWeight;//获取图层当前线宽
+                    dblWid = LineWToDouble(emLinWei);
+                    acTran.Commit();
                 }
+            }
             }
             return dblWid;
         }
@@ -1359,29 +1359,29 @@ namespace AcEdPublicDll
             //锁定文档
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, layName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, layName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
+                    try
                     {
-                        try
-                        {
-                            LayerTable acLyrTbl;
-                            acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                            LayerTableRecord acLyrTblRec;
-                            acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                        LayerTable acLyrTbl;
+                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                        LayerTableRecord acLyrTblRec;
+                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                            acLyrTbl.UpgradeOpen();//升级为写状态
-                            acLyrTblRec.LineWeight = DoubleToLineW(flineW);//设置图层线宽
-                            acTran.Commit();
-                            bRes = true;
-                        }
-                        catch (System.Exception)
-                        {
-                        }
+                        acLyrTbl.UpgradeOpen();//升级为写状态
+                        acLyrTblRec.LineWeight = DoubleToLineW(flineW);//设置图层线宽
+                        acTran.Commit();
+                        bRes = true;
+                    }
+                    catch (System.Exception)
+                    {
                     }
                 }
+            }
             }
             return bRes;
         }
@@ -1396,28 +1396,28 @@ namespace AcEdPublicDll
             string strLt = "";
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, layName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, layName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        ObjectId id = acLyrTblRec.LinetypeObjectId;//获取线型id
-                        LinetypeTable acLinTbl;
-                        acLinTbl = acTran.GetObject(acCurDb.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    ObjectId id = acLyrTblRec.LinetypeObjectId;//获取线型id
+                    LinetypeTable acLinTbl;
+                    acLinTbl = acTran.GetObject(acCurDb.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
 
-                        LinetypeTableRecord pLinetypeTableRecord;
-                        pLinetypeTableRecord = acTran.GetObject(id, OpenMode.ForRead) as LinetypeTableRecord;
-                        strLt = pLinetypeTableRecord.Name;//根据此id获取线型名
-                        acTran.Commit();
-                    }
+                    LinetypeTableRecord pLinetypeTableRecord;
+                    pLinetypeTableRecord = acTran.GetObject(id, OpenMode.ForRead) as LinetypeTableRecord;
+                    strLt = pLinetypeTableRecord.Name;//根据此id获取线型名
+                    acTran.Commit();
                 }
+            }
             }
             return strLt;
         }
@@ -1431,22 +1431,22 @@ namespace AcEdPublicDll
             ObjectId strID = new ObjectId();
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, layName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, layName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
-                        acTran.Commit();
-                    }
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
+                    acTran.Commit();
                 }
+            }
             }
             return strID;
         }
@@ -1461,26 +1461,26 @@ namespace AcEdPublicDll
             bool bRes = false;
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, strLayName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, strLayName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        ObjectId id;
-                        id = new ObjectId();
-                        id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
-                        acLyrTblRec.LinetypeObjectId = id;//设置线型
-                        acTran.Commit();
-                        bRes = true;
-                    }
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    ObjectId id;
+                    id = new ObjectId();
+                    id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
+                    acLyrTblRec.LinetypeObjectId = id;//设置线型
+                    acTran.Commit();
+                    bRes = true;
                 }
+            }
             }
             return bRes;
         }
@@ -1496,23 +1496,23 @@ namespace AcEdPublicDll
             bool bRes = false;
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
-                Database acCurDb;
-                acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
-                if (hasLay(acCurDb, strLayName))
+            Database acCurDb;
+            acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            if (hasLay(acCurDb, strLayName))
+            {
+                using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
                 {
-                    using (Transaction acTran = acCurDb.TransactionManager.StartTransaction())
-                    {
-                        LayerTable acLyrTbl;
-                        acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
-                        LayerTableRecord acLyrTblRec;
-                        acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
+                    LayerTable acLyrTbl;
+                    acLyrTbl = acTran.GetObject(acCurDb.LayerTableId, OpenMode.ForRead) as LayerTable;
+                    LayerTableRecord acLyrTblRec;
+                    acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
-                        acLyrTbl.UpgradeOpen();//升级为写状态
-                        acLyrTblRec.LinetypeObjectId = idLineType;//设置线型
-                        acTran.Commit();
-                        bRes = true;
-                    }
+                    acLyrTbl.UpgradeOpen();//升级为写状态
+                    acLyrTblRec.LinetypeObjectId = idLineType;//设置线型
+                    acTran.Commit();
+                    bRes = true;
                 }
+            }
             }
             return bRes;
         }

@@ -361,18 +361,18 @@ namespace AcEdPublicDll
             Database db = doc.Database;
             using (Transaction trans = doc.TransactionManager.StartTransaction())
             {
-                RegAppTable regTable = (RegAppTable)trans.GetObject(db.RegAppTableId, OpenMode.ForRead, false);//"只读" 易操作
-                if (!regTable.Has(regAppName))//如不存在进入循环加入Appname
-                {
-                    regTable.UpgradeOpen();//易操作变读写
-                    RegAppTableRecord regRec = new RegAppTableRecord();
-                    regRec.Name = regAppName;
-                    regTable.Add(regRec);
-                    trans.AddNewlyCreatedDBObject(regRec, true);
-                    re = true;
+            RegAppTable regTable = (RegAppTable)trans.GetObject(db.RegAppTableId, OpenMode.ForRead, false);//"只读" 易操作
+            if (!regTable.Has(regAppName))//如不存在进入循环加入Appname
+            {
+                regTable.UpgradeOpen();//易操作变读写
+                RegAppTableRecord regRec = new RegAppTableRecord();
+                regRec.Name = regAppName;
+                regTable.Add(regRec);
+                trans.AddNewlyCreatedDBObject(regRec, true);
+                re = true;
 
-                }
-                trans.Commit();
+            }
+            trans.Commit();
             }
 
             return re;
