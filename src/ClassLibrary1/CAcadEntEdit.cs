@@ -87,7 +87,7 @@ namespace AcEdPublicDll
                 Polyline ply = objs[0] as Polyline;
                 if (ply.Area > curent.Area)
                 {
-                    objs.Clear(); objs = curent.GetOffsetCurves(-0.1);
+                    ply.Dispose(); objs.Clear(); objs = curent.GetOffsetCurves(-0.1);
                     ply = objs[0] as Polyline;
                 }
                 objs.Clear();
@@ -95,9 +95,10 @@ namespace AcEdPublicDll
                 curent = objs[0] as Polyline;
                 if (curent.Area < ply.Area)
                 {
-                    objs.Clear(); objs = ply.GetOffsetCurves(-0.1);
+                    curent.Dispose(); objs.Clear(); objs = ply.GetOffsetCurves(-0.1);
                     curent = objs[0] as Polyline;
                 }
+                ent = curent;//整理后的曲线交回调用者
                 ply.Dispose();
             }
             catch (System.Exception)
@@ -576,6 +577,7 @@ namespace AcEdPublicDll
                         }
 
                     }
+                    trans.Commit();//在调用者的事务中时，组随之保持打开，供调用者使用
                 }
             return glist001;
         }

@@ -504,6 +504,7 @@ namespace AcEdPublicDll
             if (ent is Arc)
             {
                 Arc arc = ent as Arc;
+                pc.Add(arc.StartPoint);//起点，其后每隔二十分之一弧长取一点
                 for (int i = 0; i < 20; i++)
                 {
                     double len = arc.Length / 20 * (i + 1);
@@ -522,6 +523,7 @@ namespace AcEdPublicDll
             if (ent is Arc)
             {
                 Arc arc = ent as Arc;
+                pc.Add(arc.StartPoint);//起点，其后每隔二十分之一弧长取一点
                 for (int i = 0; i < 20; i++)
                 {
                     double len = arc.Length / 20 * (i + 1);

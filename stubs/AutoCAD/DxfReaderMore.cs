@@ -242,7 +242,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     }
                     else if (kind == 3)
                     {
-                        // 椭圆弧（此处的 API 中无对应的 2d 曲线）以 16 段直线近似
+                        // 椭圆弧：11 为长轴端点（相对中心），40 为短长轴之比，顺时针（73 为 0）时短轴在长轴右侧
                         Point2d center = c.Point(10);
                         Point2d major = c.Point(11);
                         double ratio = c.Next(40);
@@ -250,12 +250,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         double sweep = c.Next(51) * Math.PI / 180 - start;
                         sweep = sweep <= 0 ? sweep + 2 * Math.PI : sweep;
                         double sign = c.Next(73) == 0 ? -1 : 1;
-                        Func<double, Point2d> at = t => new Point2d(center.X + major.X * Math.Cos(t) - major.Y * ratio * Math.Sin(t) * sign,
-                            center.Y + major.Y * Math.Cos(t) + major.X * ratio * Math.Sin(t) * sign);
-                        for (int j = 0; j < 16; j++)
-                        {
-                            curves.Add(new LineSegment2d(at(start + sweep * j / 16), at(start + sweep * (j + 1) / 16)));
-                        }
+                        curves.Add(new EllipticalArc2d(center, new Point2d(center.X + major.X, center.Y + major.Y),
+                            new Point2d(center.X - major.Y * ratio * sign, center.Y + major.X * ratio * sign), start, start + sweep));
                     }
                 }
                 hatch.Loops.Add(new HatchLoop(type, null, curves));

@@ -844,6 +844,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         LineSegment2d l = c as LineSegment2d;
                         CircularArc2d a = c as CircularArc2d;
                         NurbCurve2d n = c as NurbCurve2d;
+                        EllipticalArc2d e = c as EllipticalArc2d;
                         if (l != null)
                         {
                             curves.Add(new LineSegment2d(move(l.StartPoint), move(l.EndPoint)));
@@ -866,6 +867,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                                 points.Add(move(p));
                             }
                             curves.Add(new NurbCurve2d(d.Degree, d.Knots, points, d.Weights, d.Periodic));
+                        }
+                        else if (e != null)
+                        {
+                            curves.Add(e.Moved(move));
                         }
                     }
                 }
@@ -893,8 +898,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         LineSegment2d l = c as LineSegment2d;
                         CircularArc2d a = c as CircularArc2d;
                         SplineEntity2d s = c as SplineEntity2d;
-                        Point2d p = l != null ? l.StartPoint : a != null ? a.StartPoint : s.StartPoint;
-                        Point2d q = l != null ? l.EndPoint : a != null ? a.EndPoint : s.EndPoint;
+                        EllipticalArc2d e = c as EllipticalArc2d;
+                        Point2d p = l != null ? l.StartPoint : a != null ? a.StartPoint : e != null ? e.StartPoint : s.StartPoint;
+                        Point2d q = l != null ? l.EndPoint : a != null ? a.EndPoint : e != null ? e.EndPoint : s.EndPoint;
                         yield return new Point3d(p.X, p.Y, Elevation);
                         yield return new Point3d(q.X, q.Y, Elevation);
                     }

@@ -836,7 +836,7 @@ namespace Autodesk.AutoCAD.Geometry
         private readonly Point2d startPoint;
         private readonly Point2d endPoint;
 
-        internal LineSegment2d(Point2d start, Point2d end)
+        public LineSegment2d(Point2d start, Point2d end)
         {
             startPoint = start;
             endPoint = end;
@@ -906,6 +906,62 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d EndPoint
         {
             get { return new Point2d(center.X + radius * Math.Cos(endAngle), center.Y + (isClockWise ? -radius : radius) * Math.Sin(endAngle)); }
+        }
+    }
+
+    // An elliptical arc in the plane (a HATCH's ellipse edge): the point at parameter t is
+    // center + (majorEnd - center) cos t + (minorEnd - center) sin t, for t from the start to the end
+    // parameter. The minor axis lies left of the major one when the arc runs counter-clockwise, right
+    // of it when clockwise. An affine map moves the arc by moving the three points.
+    public class EllipticalArc2d : Curve2d
+    {
+        internal readonly Point2d Center;
+        internal readonly Point2d MajorEnd;
+        internal readonly Point2d MinorEnd;
+        private readonly double startAngle;
+        private readonly double endAngle;
+
+        internal EllipticalArc2d(Point2d center, Point2d majorEnd, Point2d minorEnd, double startAngle, double endAngle)
+        {
+            Center = center;
+            MajorEnd = majorEnd;
+            MinorEnd = minorEnd;
+            this.startAngle = startAngle;
+            this.endAngle = endAngle;
+        }
+
+        internal EllipticalArc2d Moved(Func<Point2d, Point2d> move)
+        {
+            return new EllipticalArc2d(move(Center), move(MajorEnd), move(MinorEnd), startAngle, endAngle);
+        }
+
+        private Point2d At(double t)
+        {
+            double c = Math.Cos(t);
+            double s = Math.Sin(t);
+            return new Point2d(Center.X + (MajorEnd.X - Center.X) * c + (MinorEnd.X - Center.X) * s,
+                Center.Y + (MajorEnd.Y - Center.Y) * c + (MinorEnd.Y - Center.Y) * s);
+        }
+
+        public Point2d StartPoint
+        {
+            get { return At(startAngle); }
+        }
+
+        public Point2d EndPoint
+        {
+            get { return At(endAngle); }
+        }
+
+        // numSample points evenly spaced in the parameter, the first at the start and the last at the end.
+        public Point2d[] GetSamplePoints(int numSample)
+        {
+            Point2d[] points = new Point2d[numSample];
+            for (int i = 0; i < numSample; i++)
+            {
+                points[i] = At(startAngle + (endAngle - startAngle) * i / (numSample - 1));
+            }
+            return points;
         }
     }
 

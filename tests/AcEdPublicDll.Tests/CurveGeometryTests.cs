@@ -47,7 +47,14 @@ namespace AcEdPublicDll.Tests
                 "HATCH|5|F1|8|0|2|SOLID|70|1|71|0|91|2|92|1|93|4|72|2|10|10|20|5|40|5|50|270|51|90|73|0"
                 + "|72|1|10|10|20|0|11|0|21|0|72|1|10|0|20|0|11|0|21|10|72|1|10|0|20|10|11|10|21|10|97|0"
                 + "|92|16|93|2|72|4|94|3|73|0|74|0|95|8|96|4|40|0|40|0|40|0|40|0|40|1|40|1|40|1|40|1"
-                + "|10|0|20|0|10|0|20|10|10|10|20|10|10|10|20|0|72|1|10|10|20|0|11|0|21|0|97|0|75|0|76|1|98|0");
+                + "|10|0|20|0|10|0|20|10|10|10|20|10|10|10|20|0|72|1|10|10|20|0|11|0|21|0|97|0|75|0|76|1|98|0",
+                // 正方形加上凸的半圆：半圆弧 (0,10)→(5,15)→(10,10) 先接不上、后反向接上；第二个环是整个椭圆
+                "HATCH|5|F2|8|0|2|SOLID|70|1|71|0|91|2|92|1|93|4|72|1|10|0|20|0|11|10|21|0|72|2|10|5|20|10|40|5|50|180|51|0|73|0"
+                + "|72|1|10|10|20|0|11|10|21|10|72|1|10|0|20|10|11|0|21|0|97|0"
+                + "|92|1|93|1|72|3|10|30|20|0|11|10|21|0|40|0.5|50|0|51|360|73|1|97|0|75|0|76|1|98|0",
+                // 样条拟合的二维多段线：两个控制点、三个拟合点
+                "POLYLINE|5|FA|8|0|66|1|70|4|75|6|0|VERTEX|8|0|10|0|20|6|70|16|0|VERTEX|8|0|10|10|20|6|70|16"
+                + "|0|VERTEX|8|0|10|0|20|0|70|8|0|VERTEX|8|0|10|5|20|3|70|8|0|VERTEX|8|0|10|10|20|0|70|8|0|SEQEND");
             Polyline arc = CAcadEntity.CrueToPl(doc, Id("A1"));
             Assert.Equal(new Point3d(10, 0, 0), arc.StartPoint);
             Assert.True(arc.EndPoint.DistanceTo(new Point3d(0, 10, 0)) < 1e-9);
@@ -66,6 +73,8 @@ namespace AcEdPublicDll.Tests
             Polyline p2d = CAcadEntity.CrueToPl(doc, Id("D1"));
             Assert.True(p2d.Closed);
             Assert.Equal(8 + 2 * Math.PI, p2d.Area, 6);
+            Polyline fit = CAcadEntity.CrueToPl(doc, Id("FA"));
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5, 3, 0), new Point3d(10, 0, 0) }, Enumerable.Range(0, fit.NumberOfVertices).Select(fit.GetPoint3dAt));
 
             Spline spline = (Spline)CAcadEntity.OpenObject(doc, Id("E1"), OpenMode.ForRead);
             Polyline sampled = CAcadEntity.CrueToPl(doc, spline);
@@ -78,9 +87,11 @@ namespace AcEdPublicDll.Tests
             }
 
             Point3dCollection arcPts = CAcadEntity.ArcToPtArr(CAcadEntity.OpenObject(doc, Id("A1"), OpenMode.ForRead));
-            Assert.Equal(20, arcPts.Count);
+            Assert.Equal(21, arcPts.Count);
             Assert.All(arcPts.Cast<Point3d>(), p => Assert.Equal(10, p.DistanceTo(Point3d.Origin), 9));
-            Assert.True(arcPts[19].DistanceTo(new Point3d(0, 10, 0)) < 1e-9);
+            Assert.Equal(new Point3d(10, 0, 0), arcPts[0]);
+            Assert.True(arcPts[20].DistanceTo(new Point3d(0, 10, 0)) < 1e-9);
+            Assert.Equal(new Point3d(10, 0, 0), CAcadEntity.ArcToPL(CAcadEntity.OpenObject(doc, Id("A1"), OpenMode.ForRead)).StartPoint);
             Assert.True(CAcadEntity.CreatPline(pts, new DoubleCollection()).GetBulgeAt(0) == 0);
 
             Polyline major = CAcadEntity.CrueToPl(doc, new Arc(Point3d.Origin, 10, 0, 1.5 * Math.PI));
@@ -90,6 +101,10 @@ namespace AcEdPublicDll.Tests
             List<Polyline> loops = CAcadEntity.hatchToPtArr(hatch);
             Assert.Equal(2, loops.Count);
             Assert.Equal(100 + 12.5 * Math.PI, loops[0].Area, 6);
+            Assert.Equal(7.5, loops[1].GeometricExtents.MaxPoint.Y, 2);
+            List<Polyline> arcAndEllipse = CAcadEntity.hatchToPtArr(CAcadEntity.OpenObject(doc, Id("F2"), OpenMode.ForRead));
+            Assert.Equal(100 + 12.5 * Math.PI, arcAndEllipse[0].Area, 6);
+            Assert.InRange(arcAndEllipse[1].Area, 0.99 * 50 * Math.PI, 50 * Math.PI);
             Point3dCollection onSpline = new Point3dCollection();
             Polyline edge = CAcadEntity.getSplineSamplePoints((SplineEntity2d)hatch.GetLoopAt(1).Curves[0], ref onSpline);
             Assert.Equal(new Point3d(10, 0, 0), edge.EndPoint);
@@ -266,6 +281,12 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(4, pl.NumberOfVertices);
             Assert.True(pl.Closed);
             Assert.Equal(12, pl.Area, 9);
+
+            // 偏移出去再偏移回来：重复的顶点去掉，传入的实体换成整理后的多段线
+            Entity twice = Pl(true, 0, 0, 10, 0, 10, 0, 10, 10, 0, 10);
+            CAcadEntEdit.ClearLY(ref twice);
+            Assert.Equal(4, ((Polyline)twice).NumberOfVertices);
+            Assert.Equal(100, ((Polyline)twice).Area, 9);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace AcEdPublicDll
                 PtArrList.Add(pts);
                 bugArrList.Add(Bugs);
                 if (pts.Count < 2)
-                    return null;
+                    continue;//这个环转不出多段线，跳过，不丢弃其他环
                 Polyline pl = new Polyline();
                 pl = CreatPline(pts, Bugs);
                 pl.LayerId = ent.LayerId;
@@ -134,11 +134,28 @@ namespace AcEdPublicDll
                         endPt = arc2d.EndPoint;
                         isArc = true;
                     }
-                    else if (curveTmp is SplineEntity2d)
+                    else if (curveTmp is SplineEntity2d || curveTmp is EllipticalArc2d)
                     {
+                        //样条、椭圆弧用折线逼近：换成依次相连的直线段（终点接在链尾时倒过来），再逐段按直线段连接
                         SplineEntity2d spl2d = curveTmp as SplineEntity2d;
-                        stPt = spl2d.StartPoint;
-                        endPt = spl2d.EndPoint;
+                        Point3dCollection smpPts = new Point3dCollection();
+                        if (spl2d != null)
+                            getSplineSamplePoints(spl2d, ref smpPts);
+                        else
+                            foreach (Point2d smpPt in (curveTmp as EllipticalArc2d).GetSamplePoints(50))
+                                smpPts.Add(new Point3d(smpPt.X, smpPt.Y, 0));
+                        int n = smpPts.Count;
+                        bool isBack = mx > 0 && n > 0 && CAcadMath.isSamePt(preEndPt, new Point2d(smpPts[n - 1].X, smpPts[n - 1].Y));
+                        curveColl.RemoveAt(i);
+                        iWhileCount -= n - 1;//逼近出的直线段不计入防死循环的次数
+                        for (int k = 1; k < n; k++)
+                        {
+                            Point3d p0 = smpPts[isBack ? n - k : k - 1];
+                            Point3d p1 = smpPts[isBack ? n - k - 1 : k];
+                            curveColl.Insert(i + k - 1, new LineSegment2d(new Point2d(p0.X, p0.Y), new Point2d(p1.X, p1.Y)));
+                        }
+                        i--;
+                        continue;
                     }
                     if (mx == 0 && !isArc)//先加入一条线段
                     {
@@ -192,7 +209,7 @@ namespace AcEdPublicDll
                     }
                     else if (mx > 0 & isArc)//弧线段
                     {
-                        pLine.SetBulgeAt(mx - 1, arcBulge);
+                        pLine.SetBulgeAt(mx - 1, CAcadMath.isSamePt(preEndPt, stPt) ? arcBulge : CAcadMath.isSamePt(preEndPt, endPt) ? -arcBulge : 0);//反向接上时凸度取反，接不上时仍为 0（稍后再接）
                         if (CAcadMath.isSamePt(preEndPt, stPt))
                         {
                             pLine.AddVertexAt(mx++, new Point2d(endPt.X, endPt.Y), 0, 0, 0);
@@ -662,7 +679,7 @@ namespace AcEdPublicDll
                     AttributeReference attbRef = (AttributeReference)trans.GetObject(id, OpenMode.ForRead);
                     if (attbRef.Tag.ToUpper() == strTag.ToUpper())
                     {
-                        res = attbRef;
+                        res = attbRef.Clone() as AttributeReference;//事务结束后对象即关闭，返回不在图中的副本，如分解出的其他实体
                         break;
                     }
                 }

@@ -94,7 +94,7 @@ namespace AcEdPublicDll
                     foreach (ObjectId objid in pl2)
                     {
                         Vertex2d ver2d = OpenObject(null, objid, OpenMode.ForRead) as Vertex2d;
-                        if (ver2d.VertexType == Vertex2dType.CurveFitVertex) continue;
+                        if (ver2d.VertexType != Vertex2dType.SplineFitVertex) continue;//只取曲线经过的拟合点，控制点只是框架
                         pl.AddVertexAt(i++, new Point2d(ver2d.Position.X, ver2d.Position.Y), 0, 0, 0);
                     }
                 }
@@ -463,7 +463,7 @@ namespace AcEdPublicDll
                 Hatch hat = new Hatch();
                 hat.Elevation = 0;
                 hat.HatchStyle = HatchStyle.Normal;
-                hat.HatchObjectType = HatchObjectType.GradientObject;
+                hat.HatchObjectType = HatchObjectType.HatchObject;
                 hat.GradientOneColorMode = true;
                 if (colorindex < 0 || colorindex > 256)
                 {
