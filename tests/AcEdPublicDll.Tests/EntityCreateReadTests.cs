@@ -98,7 +98,8 @@ namespace AcEdPublicDll.Tests
             TestDrawing.OpenWith(Layers);
             Line line = CAcadEntity.CreaLine(P(0, 0), P(3, 4), "红", 2);
             Assert.True(CAcadEntity.CreaLines(P(0, 0), P(3, 4)).ObjectId.IsNull);
-            Assert.True(CAcadEntity.CreaLine(P(0, 0), P(3, 4), true).ObjectId.IsNull);
+            Line added = CAcadEntity.CreaLine(P(0, 0), P(3, 4), true);
+            Assert.True(CAcadEntity.CreaLine(P(0, 0), P(3, 4), false).ObjectId.IsNull);
             Assert.Equal(9 * Math.PI, CAcadEntity.CreaCir(P(1, 2), 3).Area, 9);
             Near(P(0, 2), CAcadEntity.CreatArc(P(0, 0), 2, 0, Math.PI / 2).EndPoint);
             Arc byPoints = CAcadEntity.CreatArc(P(1, 1), P(3, 1), P(1, 3), 0);
@@ -110,12 +111,12 @@ namespace AcEdPublicDll.Tests
             CAcadEntity.AddLightweightPolyline(new Point2d(0, 0), new Point2d(10, 0), 5);
             CAcadEntity.AddLightweightPolyline(new Point2d(0, 0), new Point2d(0, 10), 0, "蓝");
             List<Entity> model = TestDrawing.Space();
-            Assert.Equal(new object[] { line, "红", 2 }, new object[] { model[0], line.Layer, line.ColorIndex });
-            Polyline wide = (Polyline)model[1];
-            Polyline thin = (Polyline)model[2];
+            Assert.Equal(new object[] { line, "红", 2, added }, new object[] { model[0], line.Layer, line.ColorIndex, model[1] });
+            Polyline wide = (Polyline)model[2];
+            Polyline thin = (Polyline)model[3];
             Near(P(10, 0), wide.StartPoint);
             Near(P(0, 10), thin.StartPoint);
-            Assert.Equal(new object[] { 3, 5.0, "0", 0.0, "蓝" }, new object[] { model.Count, wide.ConstantWidth, wide.Layer, thin.ConstantWidth, thin.Layer });
+            Assert.Equal(new object[] { 4, 5.0, "0", 0.0, "蓝" }, new object[] { model.Count, wide.ConstantWidth, wide.Layer, thin.ConstantWidth, thin.Layer });
         }
 
         private static string Props(DBText t)
@@ -294,7 +295,8 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J52_DeletesByIdEntityCollectionAndTheCurrentLayout()
         {
-            OpenInLayout("LINE|8|0|10|0|20|0|11|10|21|0", "LINE|8|0|67|1|10|0|20|0|11|5|21|5", "CIRCLE|8|0|67|1|10|0|20|0|40|1");
+            TestDrawing.OpenWith("0|LAYER|2|锁|70|4|0|ENDSEC|0|SECTION|2|HEADER|9|$TILEMODE|70|0|",
+                "LINE|8|0|10|0|20|0|11|10|21|0", "LINE|8|0|67|1|10|0|20|0|11|5|21|5", "CIRCLE|8|0|67|1|10|0|20|0|40|1");
             Database db = CAcadDb.CurrentDB;
             ObjectId[] ids = Enumerable.Range(0, 4).Select(i => CAcadEntity.AddToModelSpace(new Line(P(i, 0), P(i, 1)))).ToArray();
             Assert.True(CAcadEntity.delEnt(null, ids[0]));
@@ -315,6 +317,14 @@ namespace AcEdPublicDll.Tests
             Assert.True(CAcadEntity.delEntByLayOut());
             Assert.Empty(TestDrawing.Space("*Paper_Space"));
             Assert.Single(TestDrawing.Space());
+
+            // 锁定图层上的实体删不掉：其余的照删，结果为 false
+            Line locked = new Line(P(0, 0), P(1, 1));
+            locked.Layer = "锁";
+            CAcadEntity.AddToPaperSpace(locked);
+            CAcadEntity.AddToPaperSpace(new Line(P(0, 0), P(2, 2)));
+            Assert.False(CAcadEntity.delEntByLayOut());
+            Assert.Equal(new[] { locked.ObjectId }, TestDrawing.Space("*Paper_Space").Select(e => e.ObjectId));
         }
     }
 }

@@ -36,6 +36,7 @@ namespace AcEdPublicDll
                     // 更新缓存
                     tmpTrans.AddNewlyCreatedDBObject(ent, true);
                     trans.Commit();
+                    trans.Dispose();
 
                 }
                 catch (System.Exception ex)
@@ -77,6 +78,7 @@ namespace AcEdPublicDll
                     // 更新缓存
                     tmpTrans.AddNewlyCreatedDBObject(ent, true);
                     trans.Commit();
+                    trans.Dispose();
 
                 }
                 catch (System.Exception ex)
@@ -114,6 +116,7 @@ namespace AcEdPublicDll
                 // 更新缓存
                 tmpTrans.AddNewlyCreatedDBObject(ent, true);
                 trans.Commit();
+                trans.Dispose();
 
             }
             catch (System.Exception ex)
@@ -209,6 +212,7 @@ namespace AcEdPublicDll
                 using (Transaction trans = db.TransactionManager.StartTransaction())
                 {
                     ent = trans.GetObject(id, opMode) as DBObject;
+                    trans.Commit();
                 } // 关闭事物
             } // 解锁文档
             return ent;
@@ -417,6 +421,7 @@ namespace AcEdPublicDll
             Line line = new Line();
             line.StartPoint = sPt;
             line.EndPoint = ePt;
+            if (isaddtodb) AddToModelSpace(line);
             return line;
 
         }
@@ -642,7 +647,7 @@ namespace AcEdPublicDll
         /// <param name="idArr">实体的ID集合</param>
         public static bool delEnt(Database acCurDb, ObjectIdCollection idArr)
         {
-            bool bret = false;
+            bool bret = idArr.Count > 0;//全部删掉才为 true
             if (acCurDb == null)
             {
                 acCurDb = AcadApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
@@ -660,7 +665,7 @@ namespace AcEdPublicDll
                             // 打开实体
                             Entity ent = trans.GetObject(id, OpenMode.ForWrite) as Entity;
                             ent.Erase(true);
-                            bret = true;
+                            bret = bret && id.IsErased;
                         }
                         catch (System.Exception )
                         {
@@ -692,12 +697,13 @@ namespace AcEdPublicDll
                     BlockTableRecord paperSpace = trans.GetObject(layout.BlockTableRecordId, OpenMode.ForWrite, false) as BlockTableRecord;
                     foreach (ObjectId ents in paperSpace)
                     {
-                        Entity entity = trans.GetObject(ents, OpenMode.ForWrite) as Entity;
+                        Entity entity = trans.GetObject(ents, OpenMode.ForRead) as Entity;
                         if (entity != null)
                         {
-                            //添加对删除操作的容错处理
+                            //添加对删除操作的容错处理：锁定图层上的实体不能以写方式打开，跳过它
                             try
                             {
+                                trans.GetObject(ents, OpenMode.ForWrite);
                                 entity.Erase();
                             }
                             catch (System.Exception )
