@@ -108,7 +108,7 @@ namespace AcEdPublicDll
                 {
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction transaction = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable blockTable = (BlockTable)transaction.GetObject(Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable blockTable = (BlockTable)transaction.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                         ObjectId id = acDoc.Database.Insert(blockName, database, true);
                         result = new BlockReference(point, id);
@@ -164,7 +164,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }
@@ -191,7 +191,7 @@ namespace AcEdPublicDll
                 string blockname = String.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
                 if (strName == "" || strName == null)
                 {
-                    blockname = strName;
+                    strName = path.Split(new char[] { '\\' }).GetValue(path.Split(new char[] { '\\' }).Length - 1).ToString().Replace(".dwg", "");//未给名称时图框块以文件名命名
                 }
                 if (layername == "" || layername == null)
                 {
@@ -512,6 +512,7 @@ namespace AcEdPublicDll
                         result.Rotation = 0;
                         result.Layer = layername;
                         ObjectId id2 = blockTableRecord.AppendEntity(result);
+                        acTrans.AddNewlyCreatedDBObject(result, true);
                         if (pinsert.Equals(Point3d.Origin))
                         {
                             BlockTableRecord blockTableRecord2 = acTrans.GetObject(blockTable[blockName], OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
@@ -539,6 +540,7 @@ namespace AcEdPublicDll
                     catch (System.Exception exc)
                     {
                         ECADPubDll.WriteLog.CreateLog(exc);
+                        result = null;
                     }
 
                     blockTableRecord.Dispose();
@@ -699,6 +701,7 @@ namespace AcEdPublicDll
                     result.Rotation = dRotation;
                     result.Layer = layername;
                     ObjectId id2 = blockTableRecord.AppendEntity(result);
+                    acTrans.AddNewlyCreatedDBObject(result, true);
                     if (point.Equals(Point3d.Origin))
                     {
                         BlockTableRecord blockTableRecord2 = acTrans.GetObject(blockTable[blockName], OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
@@ -731,7 +734,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }
@@ -772,7 +775,7 @@ namespace AcEdPublicDll
                 {
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction acTrans = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         BlockTableRecord acBlkTblRec = (BlockTableRecord)acTrans.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                         ObjectId id = acDoc.Database.Insert(blockName, database, true);
                         result = new Autodesk.AutoCAD.DatabaseServices.BlockReference(point, id);
@@ -804,7 +807,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }

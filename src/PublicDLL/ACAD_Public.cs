@@ -216,14 +216,18 @@ namespace AcEdPublicDll
         {
             Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             bool isSucess = false;
+            DocumentLock docLock = null;
             if (acCurDb == null)
             {
                 acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 acCurDb = acDoc.Database;
-                acDoc.LockDocument();
+                docLock = acDoc.LockDocument();
 
             }
-            acDoc.Editor.Regen();
+            using (docLock)
+            {
+                acDoc.Editor.Regen();
+            }
             isSucess = true;
 
             return isSucess;
@@ -298,12 +302,14 @@ namespace AcEdPublicDll
         {
             ObjectId StyleID = new ObjectId();//文字样式编号
             Document acDoc = null;
+            DocumentLock docLock = null;
             if (acCurDb == null)
             {
                 acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 acCurDb = acDoc.Database;
-                acDoc.LockDocument();//此处锁定当前图档
+                docLock = acDoc.LockDocument();//此处锁定当前图档，用完释放
             }
+            using (docLock)
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
             {
                 TextStyleTable TxtStyleTbl = acTrans.GetObject(acCurDb.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;//打开文字样式表
@@ -417,11 +423,12 @@ namespace AcEdPublicDll
         {
             ObjectId StyleId = new ObjectId();//文字样式编号
             Document acDoc = null;
+            DocumentLock docLock = null;
             if (acCurDb == null)
             {
                 acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 acCurDb = acDoc.Database;
-                acDoc.LockDocument();//此处锁定当前图档
+                docLock = acDoc.LockDocument();//此处锁定当前图档，用完释放
             }
             if (TextSize == 0)
             {
@@ -435,6 +442,7 @@ namespace AcEdPublicDll
             {
                 FontName = CWinFun.GetCADPath() + "\\Fonts\\txt.shx";
             }
+            using (docLock)
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
             {
                 TextStyleTable TxtStyleTbl = acTrans.GetObject(acCurDb.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;//打开文字样式表
@@ -479,7 +487,6 @@ namespace AcEdPublicDll
             {
                 acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 acCurDb = acDoc.Database;
-                acDoc.LockDocument();//此处锁定当前图档
             }
             using (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.LockDocument())//此处锁定当前图档
             {
@@ -524,6 +531,7 @@ namespace AcEdPublicDll
         ///
         public static void MyToolTip()
         {
+            Editor.PointMonitor -= new PointMonitorEventHandler(ed_PointFilter);//已挂上的先去掉，每个编辑器只挂一次
             Editor.PointMonitor += new PointMonitorEventHandler(ed_PointFilter);
 
         }
@@ -559,7 +567,7 @@ namespace AcEdPublicDll
                                    {
                                        if (!htAppName.ContainsKey(entdxgrps[j].Value.ToString()))
                                        {
-                                           if (entdxgrps[j + 1].Value != null)
+                                           if (j + 1 < entdxgrps.Length && entdxgrps[j + 1].Value != null)
                                            {
                                                htAppName.Add(entdxgrps[j].Value.ToString(), entdxgrps[j + 1].Value.ToString());
                                            }
@@ -643,7 +651,7 @@ namespace AcEdPublicDll
                 {
                     using (Transaction trans = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable bt = (BlockTable)trans.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable bt = (BlockTable)trans.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         //加下面这句，以写的方式打开块表
                         BlockTableRecord modelSpace = (BlockTableRecord)trans.GetObject
                             (bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
@@ -664,7 +672,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception e)
             {
-                return abref;
+                return null;
             }
             return abref;
         }
@@ -702,6 +710,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception d)
             {
+                throw;
             }
             finally
             {
@@ -742,7 +751,7 @@ namespace AcEdPublicDll
                 {
                     using (Transaction trans = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable bt = (BlockTable)trans.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable bt = (BlockTable)trans.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         //加下面这句，以写的方式打开块表
                         BlockTableRecord modelSpace = (BlockTableRecord)trans.GetObject
                             (bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
@@ -798,7 +807,7 @@ namespace AcEdPublicDll
                 {
                     using (Transaction trans = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable bt = (BlockTable)trans.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable bt = (BlockTable)trans.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         //加下面这句，以写的方式打开块表
                         BlockTableRecord modelSpace = (BlockTableRecord)trans.GetObject
                             (bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
@@ -849,7 +858,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception e)
             {
-                return abref;
+                return null;
             }
             return abref;
         }
@@ -904,7 +913,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception e)
             {
-
+                isSucess = false;
             }
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
@@ -35,7 +36,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J26_InsertBlockFromFileFillsAttributesAndMissingFileFails()
         {
-            TestDrawing.Open();
+            Document doc = TestDrawing.Open();
             string sym = Symbol();
             BlockReference br = CAcadDb.InsertBlock(null, sym, "", Math.PI / 2, new Point3d(10, 20, 0), 2, "", new Dictionary<string, string> { { "NO", "K1" } });
             Assert.Equal("sym", br.Name);
@@ -61,14 +62,24 @@ namespace AcEdPublicDll.Tests
             Assert.Null(CAcadDb.InsertBlock(null, Missing, "", 0, Point3d.Origin, 1, ""));
             Assert.Null(CAcadDb.InsertBlock(null, Missing, "", 0, Point3d.Origin, 1, "", null));
             Assert.True(CAcadDb.InsertBlockEx(null, Missing, "", 0, Point3d.Origin, 1, "").IsNull);
-            CAcadDb.InsertBlock_db(side, Missing, "", 0, Point3d.Origin, 1);
+            Assert.ThrowsAny<Exception>(() => CAcadDb.InsertBlock_db(side, Missing, "", 0, Point3d.Origin, 1));
+            // 图层不存在：插入失败，不返回未加入图纸的块参照
+            Assert.Null(CAcadDb.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "无此层"));
+            Assert.Null(CAcadDb.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "无此层", null));
             Assert.Equal(count, TestDrawing.Space().Count);
+
+            // 给的不是当前图纸：块参照加在给的图纸里
+            CAcadDb.OpenDWG(TestDrawing.WriteDxf("other.dxf", null));
+            Assert.Same(doc.Database, CAcadDb.InsertBlock(doc, sym, "", 0, Point3d.Origin, 1, "").Database);
+            Assert.Same(doc.Database, CAcadDb.InsertBlock(doc, sym, "", 0, Point3d.Origin, 1, "", null).Database);
+            Assert.Same(doc.Database, TestDrawing.Get<BlockReference>(CAcadDb.InsertBlockEx(doc, sym, "", 0, Point3d.Origin, 1, "")).Database);
+            Assert.Empty(TestDrawing.Space());
         }
 
         [Fact]
         public void J27_DraggedBlockLandsAtThePointAndCancelLeavesNothing()
         {
-            TestDrawing.Open();
+            Document doc = TestDrawing.Open();
             string sym = Symbol();
             TestDrawing.Input("30,40");
             BlockReference br = CAcadJig.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "", new Dictionary<string, string> { { "NO", "J1" } });
@@ -78,8 +89,16 @@ namespace AcEdPublicDll.Tests
 
             TestDrawing.Input("*Cancel*");
             Assert.Null(CAcadJig.InsertBlock(null, sym, "other", 0, Point3d.Origin, 1, ""));
+            Assert.Null(CAcadJig.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "无此层"));
+            Assert.Null(CAcadJig.InsertBlock(null, sym, "", 0, Point3d.Origin, 1, "无此层", null));
             Assert.Single(TestDrawing.Space());
             Assert.False(TestDrawing.Get<BlockTable>(br.Database.BlockTableId).Has("other"));
+
+            CAcadDb.OpenDWG(TestDrawing.WriteDxf("other.dxf", null));
+            TestDrawing.Input("1,1", "2,2");
+            Assert.Same(doc.Database, CAcadJig.InsertBlock(doc, sym, "", 0, Point3d.Origin, 1, "").Database);
+            Assert.Same(doc.Database, CAcadJig.InsertBlock(doc, sym, "", 0, Point3d.Origin, 1, "", null).Database);
+            Assert.Empty(TestDrawing.Space());
         }
 
         [Fact]
@@ -115,6 +134,11 @@ namespace AcEdPublicDll.Tests
             Line line = def.OfType<Line>().Single();
             Near(0, 48, line.StartPoint);
             Near(564, 48, line.EndPoint);
+
+            // 不给名称：图框块以文件名命名
+            TestDrawing.Input("0,0");
+            BlockReference unnamed = TestDrawing.Get<BlockReference>(CAcadJig.InsertBlock_TK(path, "", Point3d.Origin, 1, "", new double[] { 420, 297 }, new double[] { 25, 5, 5, 5 }));
+            Assert.Equal("frame", TestDrawing.Contents(unnamed.BlockTableRecord).OfType<BlockReference>().Single().Name);
 
             int count = TestDrawing.Space().Count;
             File.Delete(ECADPubDll.WriteLog.LogPath);
@@ -157,6 +181,7 @@ namespace AcEdPublicDll.Tests
             Assert.IsType<Circle>(TestDrawing.Contents(legend["A1"].BlockTableRecord).Single());
 
             Assert.Null(CAcadJig.InsertBlock_tl(Missing, "", Point3d.Origin, "", 200, items, Point3d.Origin, 8, 1, 1, new Point3d(1, 1, 0)));
+            Assert.Null(CAcadJig.InsertBlock_tl(template, "", Point3d.Origin, "无此层", 200, new List<string>(), Point3d.Origin, 8, 1, 1, new Point3d(1, 1, 0)));
         }
 
         [Fact]
@@ -189,6 +214,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(5, def.OfType<Circle>().Single().Radius);
 
             Assert.Null(CAcadJig.InsertBlock_zb(Missing, "", 0, new Point3d(1, 1, 0), 1, "", items));
+            Assert.Null(CAcadJig.InsertBlock_zb(template, "", 0, new Point3d(1, 1, 0), 1, "无此层", items));
         }
 
         [Fact]
@@ -203,6 +229,7 @@ namespace AcEdPublicDll.Tests
 
             Assert.True(CAcadDb.unLoadBlockRef(br.BlockTableRecord));
             Assert.False(TestDrawing.Get<BlockTable>(br.Database.BlockTableId).Has("xr"));
+            Assert.False(CAcadDb.unLoadBlockRef(br.BlockTableRecord));
 
             BlockReference unresolved = TestDrawing.Get<BlockReference>(CAcadDb.InsertBlockREID(Point3d.Origin, Missing, "none"));
             Assert.Equal(Missing, CAcadDb.getXrefPath(unresolved.BlockTableRecord));

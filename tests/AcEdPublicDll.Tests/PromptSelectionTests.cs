@@ -37,10 +37,11 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J19_SessionCallsReadTheActiveDrawingAndQueueCommands()
         {
-            TestDrawing.Open(Wall);
+            Document doc = TestDrawing.Open(Wall);
             var output = TestDrawing.CaptureOutput();
             Assert.Equal(1250, CAcadDb.DBTextHeight, 6);
             Assert.True(CAcadDb.refresh(null));
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
 
             // 视图 VIEWCTR (6,4.5)、VIEWSIZE 9、屏幕 1024x768：宽 12
             Point2dCollection corners = CAcadDb.getCadExt();
@@ -280,7 +281,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J24_ToolTipPrintsTheXDataUnderThePointAlsoInANewlyActivatedDrawing()
         {
-            TestDrawing.Open(Wall + "|1001|建筑高度|1000|12|1001|建筑编号|1000|7号", Ring);
+            Document first = TestDrawing.Open(Wall + "|1001|建筑高度|1000|12|1001|建筑编号|1000|7号", Ring);
             var output = TestDrawing.CaptureOutput();
             CAcadDb.MyToolTip();
             CAcadDb.DocumentActiva();
@@ -298,6 +299,12 @@ namespace AcEdPublicDll.Tests
             TestDrawing.Input("0,5");
             CAcadGet.getpoint("点", ref pt);
             Assert.Contains("[所属图层]   墙", output.ToString());
+
+            // 切回第一张图纸：提示不重复挂上
+            CAcadDb.DocumentManager.MdiActiveDocument = first;
+            TestDrawing.Input("5,0");
+            CAcadGet.getpoint("点", ref pt);
+            Assert.Equal(2, output.ToString().Split(new[] { "[ID]" }, StringSplitOptions.None).Length - 1);
         }
 
         [Fact]

@@ -48,11 +48,12 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J25_TextStylesAreCreatedFoundAndGivenTheCadFontsFromTheRegistry()
         {
-            TestDrawing.Open();
+            Document doc = TestDrawing.Open();
             string cad = FakeCadInstall();
 
             Assert.False(CAcadDb.FindTextStyle(null, "Standard").IsNull);
             Assert.True(CAcadDb.FindTextStyle(null, "黑体").IsNull);
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
             ObjectId hei = CAcadDb.getTextStyleId("黑体");
             Assert.Equal("simhei.ttf", TestDrawing.Get<TextStyleTableRecord>(hei).FileName);
             Assert.Equal(hei, CAcadDb.getTextStyleId("黑体"));
@@ -67,7 +68,9 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(note, CAcadDb.ModTextStyle(null, "说明", "", true));
             Assert.Equal(cad + "\\Fonts\\txt.shx", style.FileName);
             Assert.Equal(cad + "\\Fonts\\gbcbig.shx", style.BigFontFileName);
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
             Assert.Equal(hei, CAcadDb.ModTextStyle(null, "黑体", null, 0, 0, true));
+            Assert.Equal(DocumentLockMode.NotLocked, doc.LockMode());
             style = TestDrawing.Get<TextStyleTableRecord>(hei);
             Assert.Equal(new object[] { cad + "\\Fonts\\txt.shx", CAcadDb.DBTextHeight, 1.0, cad + "\\Fonts\\gbcbig.shx" },
                 new object[] { style.FileName, style.TextSize, style.XScale, style.BigFontFileName });
