@@ -136,6 +136,7 @@ namespace AcEdPublicDll
                                 {
                                     AttributeReference attributeReference = new AttributeReference();
                                     AttributeDefinition attributeDefienition = (AttributeDefinition)_Entity;
+                                    string attributeValue = null;//属性值只给块参照，不改块定义的缺省值
                                     if (dicVal!=null && dicVal.Count > 0)
                                     {
                                         //循环属性键值对
@@ -144,13 +145,15 @@ namespace AcEdPublicDll
                                             //匹配tag
                                             if (attributeDefienition.Tag == kv.Key.ToString())
                                             {
-                                                attributeDefienition.TextString = kv.Value.ToString();
+                                                attributeValue = kv.Value.ToString();
                                                 break;
                                             }
                                         }
                                     }
                                     attributeReference.SetPropertiesFrom(attributeDefienition);
                                     attributeReference.SetAttributeFromBlock(attributeDefienition, result.BlockTransform);
+                                    if (attributeValue != null)
+                                        attributeReference.TextString = attributeValue;
                                     result.AttributeCollection.AppendAttribute(attributeReference);
                                     transaction.AddNewlyCreatedDBObject(attributeReference, true);
                                 }
@@ -356,11 +359,13 @@ namespace AcEdPublicDll
                         {
                             newId = result.ObjectId;
                         }
-                        result.Dispose();
+                        if (result != null)
+                            result.Dispose();
                         blockTableRecord2.Dispose();
                         blockTableRecord.Dispose();
                         blockTable.Dispose();
-                        acTrans.Commit();
+                        if (result != null)
+                            acTrans.Commit();
                     }
 
                     database.CloseInput(true);

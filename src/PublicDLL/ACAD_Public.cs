@@ -207,8 +207,11 @@ namespace AcEdPublicDll
 
         public static void OpenDwgBYDataBase(string path)
         {
-            Database database = new Database();
-            database.ReadDwgFile(path, FileShare.ReadWrite, true, "");
+            using (Database database = new Database())
+            {
+                database.ReadDwgFile(path, FileShare.ReadWrite, true, "");
+                database.CloseInput(true);
+            }
         }
 
         //刷新图纸布局
@@ -832,18 +835,21 @@ namespace AcEdPublicDll
                                 {
                                     AttributeReference atrr = new AttributeReference();
                                     AttributeDefinition atd = (AttributeDefinition)ent;
+                                    string atrrVal = null;//属性值只给块参照，不改块定义的缺省值
 
                                     if (dicVal != null)
                                     {
                                         foreach (KeyValuePair<string, string> ksv in dicVal)
                                         {
                                             if (atd.Tag == ksv.Key.ToString())
-                                                atd.TextString = ksv.Value.ToString();
+                                                atrrVal = ksv.Value.ToString();
                                         }
                                     }
 
                                     atrr.SetPropertiesFrom(atd);
                                     atrr.SetAttributeFromBlock(atd, abref.BlockTransform);
+                                    if (atrrVal != null)
+                                        atrr.TextString = atrrVal;
                                     abref.AttributeCollection.AppendAttribute(atrr);
                                     trans.AddNewlyCreatedDBObject(atrr, true);
                                 }

@@ -40,7 +40,7 @@ namespace AcEdPublicDll
         {
             m_CurrPolyLine = new Polyline();
             m_CurrPolyLine.AddVertexAt(0, sPt.Convert2d(new Plane()), 0, 0, 0);
-            m_CurrPolyLine.AddVertexAt(0, m_StartPoint.Convert2d(new Plane()), 0, 0, 0);
+            m_CurrPolyLine.AddVertexAt(0, sPt.Convert2d(new Plane()), 0, 0, 0);
             m_Count++;
             m_StartPoint = sPt;
             m_FirstPoint = sPt;
