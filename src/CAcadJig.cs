@@ -108,7 +108,7 @@ namespace AcEdPublicDll
                 {
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction transaction = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable blockTable = (BlockTable)transaction.GetObject(Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable blockTable = (BlockTable)transaction.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                         ObjectId id = acDoc.Database.Insert(blockName, database, true);
                         result = new BlockReference(point, id);
@@ -136,6 +136,7 @@ namespace AcEdPublicDll
                                 {
                                     AttributeReference attributeReference = new AttributeReference();
                                     AttributeDefinition attributeDefienition = (AttributeDefinition)_Entity;
+                                    string attributeValue = null;//属性值只给块参照，不改块定义的缺省值
                                     if (dicVal!=null && dicVal.Count > 0)
                                     {
                                         //循环属性键值对
@@ -144,13 +145,15 @@ namespace AcEdPublicDll
                                             //匹配tag
                                             if (attributeDefienition.Tag == kv.Key.ToString())
                                             {
-                                                attributeDefienition.TextString = kv.Value.ToString();
+                                                attributeValue = kv.Value.ToString();
                                                 break;
                                             }
                                         }
                                     }
                                     attributeReference.SetPropertiesFrom(attributeDefienition);
                                     attributeReference.SetAttributeFromBlock(attributeDefienition, result.BlockTransform);
+                                    if (attributeValue != null)
+                                        attributeReference.TextString = attributeValue;
                                     result.AttributeCollection.AppendAttribute(attributeReference);
                                     transaction.AddNewlyCreatedDBObject(attributeReference, true);
                                 }
@@ -164,7 +167,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }
@@ -191,7 +194,7 @@ namespace AcEdPublicDll
                 string blockname = String.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
                 if (strName == "" || strName == null)
                 {
-                    blockname = strName;
+                    strName = path.Split(new char[] { '\\' }).GetValue(path.Split(new char[] { '\\' }).Length - 1).ToString().Replace(".dwg", "");//未给名称时图框块以文件名命名
                 }
                 if (layername == "" || layername == null)
                 {
@@ -356,11 +359,13 @@ namespace AcEdPublicDll
                         {
                             newId = result.ObjectId;
                         }
-                        result.Dispose();
+                        if (result != null)
+                            result.Dispose();
                         blockTableRecord2.Dispose();
                         blockTableRecord.Dispose();
                         blockTable.Dispose();
-                        acTrans.Commit();
+                        if (result != null)
+                            acTrans.Commit();
                     }
 
                     database.CloseInput(true);
@@ -512,6 +517,7 @@ namespace AcEdPublicDll
                         result.Rotation = 0;
                         result.Layer = layername;
                         ObjectId id2 = blockTableRecord.AppendEntity(result);
+                        acTrans.AddNewlyCreatedDBObject(result, true);
                         if (pinsert.Equals(Point3d.Origin))
                         {
                             BlockTableRecord blockTableRecord2 = acTrans.GetObject(blockTable[blockName], OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
@@ -539,6 +545,7 @@ namespace AcEdPublicDll
                     catch (System.Exception exc)
                     {
                         ECADPubDll.WriteLog.CreateLog(exc);
+                        result = null;
                     }
 
                     blockTableRecord.Dispose();
@@ -699,6 +706,7 @@ namespace AcEdPublicDll
                     result.Rotation = dRotation;
                     result.Layer = layername;
                     ObjectId id2 = blockTableRecord.AppendEntity(result);
+                    acTrans.AddNewlyCreatedDBObject(result, true);
                     if (point.Equals(Point3d.Origin))
                     {
                         BlockTableRecord blockTableRecord2 = acTrans.GetObject(blockTable[blockName], OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
@@ -731,7 +739,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }
@@ -772,7 +780,7 @@ namespace AcEdPublicDll
                 {
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction acTrans = acDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForWrite);
+                        BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(acDoc.Database.BlockTableId, OpenMode.ForWrite);
                         BlockTableRecord acBlkTblRec = (BlockTableRecord)acTrans.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                         ObjectId id = acDoc.Database.Insert(blockName, database, true);
                         result = new Autodesk.AutoCAD.DatabaseServices.BlockReference(point, id);
@@ -804,7 +812,7 @@ namespace AcEdPublicDll
             }
             catch (System.Exception ex)
             {
-                return result;
+                return null;
             }
             return result;
         }
