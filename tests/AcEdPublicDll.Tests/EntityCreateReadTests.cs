@@ -310,8 +310,7 @@ namespace AcEdPublicDll.Tests
         [Fact]
         public void J52_DeletesByIdEntityCollectionAndTheCurrentLayout()
         {
-            TestDrawing.OpenWith("0|LAYER|2|锁|70|4|0|ENDSEC|0|SECTION|2|HEADER|9|$TILEMODE|70|0|",
-                "LINE|8|0|10|0|20|0|11|10|21|0", "LINE|8|0|67|1|10|0|20|0|11|5|21|5", "CIRCLE|8|0|67|1|10|0|20|0|40|1");
+            OpenInLayout("LINE|8|0|10|0|20|0|11|10|21|0", "LINE|8|0|67|1|10|0|20|0|11|5|21|5", "CIRCLE|8|0|67|1|10|0|20|0|40|1");
             Database db = CAcadDb.CurrentDB;
             ObjectId[] ids = Enumerable.Range(0, 4).Select(i => CAcadEntity.AddToModelSpace(new Line(P(i, 0), P(i, 1)))).ToArray();
             Assert.True(CAcadEntity.delEnt(null, ids[0]));
@@ -334,6 +333,8 @@ namespace AcEdPublicDll.Tests
             Assert.Single(TestDrawing.Space());
 
             // 锁定图层上的实体删不掉：其余的照删，结果为 false
+            CAcadLayer.creaLay(null, "锁");
+            CAcadLayer.setLayLock("锁");
             Line locked = new Line(P(0, 0), P(1, 1));
             locked.Layer = "锁";
             CAcadEntity.AddToPaperSpace(locked);
