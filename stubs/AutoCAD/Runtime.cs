@@ -88,7 +88,7 @@ namespace Autodesk.AutoCAD.Runtime
 
 namespace Autodesk.AutoCAD.Internal
 {
-    // ACAD_Public.cs imports this namespace without using anything in it.
+    // CAcadDb.cs imports this namespace without using anything in it.
     internal static class Placeholder
     {
     }
@@ -96,7 +96,7 @@ namespace Autodesk.AutoCAD.Internal
 
 namespace Autodesk.AutoCAD.BoundaryRepresentation
 {
-    // cadComs/CAcadEntity.cs imports this namespace without using anything in it.
+    // CAcadEntity.Hatch.cs imports this namespace without using anything in it.
     internal static class Placeholder
     {
     }

@@ -3,7 +3,7 @@
  * on Mono under Linux, where Windows' own DLLs do not exist:
  *
  *   shell32.dll   SHGetFileInfo  (src/AcEdPublicDll/Win32.cs)
- *   advapi32.dll  LogonUser      (src/QuataDex/CWinFun.cs)
+ *   advapi32.dll  LogonUser      (src/AcEdPublicDll/CWinFun.cs)
  *
  * Mono finds this code through its ordinary DllImport name probing: build.sh
  * puts the same shared object under the two names that Mono 6.8 tries for the
