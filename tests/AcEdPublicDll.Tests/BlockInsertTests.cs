@@ -10,7 +10,7 @@ using Xunit;
 namespace AcEdPublicDll.Tests
 {
     /// <summary>
-    /// 从图纸文件插入块、图框、图例、目录与外部参照（J26–J31）
+    /// 从图纸文件插入块、图框、图例、目录与外部参照
     /// </summary>
     public class BlockInsertTests
     {
@@ -34,7 +34,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J26_InsertBlockFromFileFillsAttributesAndMissingFileFails()
+        public void InsertBlockFromFileFillsAttributesAndMissingFileFails()
         {
             Document doc = TestDrawing.Open();
             string sym = Symbol();
@@ -77,7 +77,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J27_DraggedBlockLandsAtThePointAndCancelLeavesNothing()
+        public void DraggedBlockLandsAtThePointAndCancelLeavesNothing()
         {
             Document doc = TestDrawing.Open();
             string sym = Symbol();
@@ -102,7 +102,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J28_TitleFrameIsResizedToTheSheet()
+        public void TitleFrameIsResizedToTheSheet()
         {
             TestDrawing.Open();
             string tb = "0|BLOCK|2|TB|10|0|20|0|"
@@ -150,7 +150,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J29_LegendSheetPutsItemsInTheirColumns()
+        public void LegendSheetPutsItemsInTheirColumns()
         {
             TestDrawing.Open();
             string template = Dwg("tl.dwg", null, null, "LINE|8|0|10|0|20|0|11|100|21|0", "LINE|8|0|10|0|20|-10|11|60|21|-10",
@@ -185,7 +185,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J30_CatalogueSheetDrawsItsEntities()
+        public void CatalogueSheetDrawsItsEntities()
         {
             TestDrawing.Open();
             string template = Dwg("ml.dwg", null, null, "TEXT|8|0|10|70|20|90|40|5|1|图纸目录");
@@ -218,7 +218,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J31_XrefIsAttachedLocatedAndDetached()
+        public void XrefIsAttachedLocatedAndDetached()
         {
             TestDrawing.Open();
             string path = Dwg("xr.dwg", "0|LAYER|2|WALL|62|3|", null, "LINE|8|WALL|10|0|20|0|11|10|21|0");

@@ -34,7 +34,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J14_CurvesAndHatchLoopsBecomePolylinesAndVertexArrays()
+        public void CurvesAndHatchLoopsBecomePolylinesAndVertexArrays()
         {
             Document doc = TestDrawing.Open(
                 "ARC|5|A1|8|0|10|0|20|0|40|10|50|0|51|90",
@@ -113,7 +113,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J15_OverlapAndContainmentOfClosedPolylines()
+        public void OverlapAndContainmentOfClosedPolylines()
         {
             TestDrawing.Open();
             Polyline a = Square(0, 0, 10);
@@ -133,7 +133,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J16_JoinSplitAndPointOnCurve()
+        public void JoinSplitAndPointOnCurve()
         {
             Document doc = TestDrawing.Open();
             Polyline pl = Pl(false, 0, 0, 10, 0, 10, 10);
@@ -164,7 +164,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J17_CopyMoveRotateScale()
+        public void CopyMoveRotateScale()
         {
             // 块参照的副本带着自己的属性
             Document doc = TestDrawing.OpenWith("0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|B|10|0|20|0|0|ENDBLK|",
@@ -193,7 +193,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J18_ExplodeBlocksSubEntitiesAndAttributes()
+        public void ExplodeBlocksSubEntitiesAndAttributes()
         {
             string blocks = "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|B|10|0|20|0"
                 + "|0|LINE|8|0|10|0|20|0|11|1|21|0"
@@ -234,7 +234,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J55_RegionsAndSolidFills()
+        public void RegionsAndSolidFills()
         {
             Document doc = TestDrawing.Open(
                 "LWPOLYLINE|5|1A|8|0|62|3|90|3|70|0|10|0|20|0|10|4|20|0|10|4|20|3",
@@ -263,7 +263,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J56_CloseAndClearRepeatedVertices()
+        public void CloseAndClearRepeatedVertices()
         {
             Document doc = TestDrawing.Open(
                 "LWPOLYLINE|5|1A|8|0|90|3|70|0|10|0|20|0|10|4|20|0|10|4|20|3",

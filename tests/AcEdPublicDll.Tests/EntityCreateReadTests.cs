@@ -11,7 +11,7 @@ using Xunit;
 
 namespace AcEdPublicDll.Tests
 {
-    // 实体的添加、查找、创建、文字、表格、登记表、颜色线型线宽与删除（J44-J46、J48-J52）
+    // 实体的添加、查找、创建、文字、表格、登记表、颜色线型线宽与删除
     public class EntityCreateReadTests
     {
         private const string Layers = "0|LTYPE|2|DASHED|0|LAYER|2|红|62|1|6|DASHED|370|30|0|LAYER|2|蓝|62|5|0|STYLE|2|仿宋|3|fsdb.shx|";
@@ -51,7 +51,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J44_AddsToModelSpaceAndToTheCurrentLayout()
+        public void AddsToModelSpaceAndToTheCurrentLayout()
         {
             OpenInLayout();
             var output = TestDrawing.CaptureOutput();
@@ -70,7 +70,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J45_LooksUpByHandleOrIdAndReadsLayerExtentsArea()
+        public void LooksUpByHandleOrIdAndReadsLayerExtentsArea()
         {
             TestDrawing.Open("LWPOLYLINE|5|2A|8|墙|90|4|70|1|10|0|20|0|10|10|20|0|10|10|20|10|10|0|20|10", "TEXT|5|2B|8|0|10|0|20|0|40|2|1|T");
             ObjectId pl = CAcadEntity.GetobjByHandle(new Handle(0x2A));
@@ -94,7 +94,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J46_CreatesGeometryAndOnlyTheLineAndPolylinesGoIntoTheDrawing()
+        public void CreatesGeometryAndOnlyTheLineAndPolylinesGoIntoTheDrawing()
         {
             TestDrawing.OpenWith(Layers);
             Line line = CAcadEntity.CreaLine(P(0, 0), P(3, 4), "红", 2);
@@ -126,7 +126,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J48_SingleLineTextIsCentredOnOrStartsAtThePoint()
+        public void SingleLineTextIsCentredOnOrStartsAtThePoint()
         {
             TestDrawing.OpenWith(Layers);
             ObjectId style = Style();
@@ -181,7 +181,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J49_TablesAreDrawnAtTheTypedPoint()
+        public void TablesAreDrawnAtTheTypedPoint()
         {
             Document doc = TestDrawing.OpenWith(Layers);
             string[] rows = { "住宅", "A", "1234.5", "45%", "商业用房", "B", "12", "5%", "车库", "C", "3456", "50%" };
@@ -228,7 +228,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J50_RegistrationFormsAreFilledFromTheTablesAtTheBasePoint()
+        public void RegistrationFormsAreFilledFromTheTablesAtTheBasePoint()
         {
             DataTable roll = Table(new[] { "RollID", "OpYear", "ComName" }, c => c == "RollID" ? " R001 " : "v" + c);
             DataTable project = Table(("TotalArea UnderConstructArea Project TotalMapTarget FrameKind Height ConstructKind ProjectKind OverGroundLayer UnderGroundLayer "
@@ -266,7 +266,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J51_ColourLinetypeAndLineweightComeFromTheLayerWhenByLayer()
+        public void ColourLinetypeAndLineweightComeFromTheLayerWhenByLayer()
         {
             // 块 BOX 写在 TABLES 段之后的 BLOCKS 段里
             TestDrawing.OpenWith(Layers + "0|ENDSEC|0|SECTION|2|BLOCKS|0|BLOCK|2|BOX|10|0|20|0|0|LINE|8|0|10|0|20|0|11|2|21|0|0|ENDBLK|",
@@ -308,7 +308,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J52_DeletesByIdEntityCollectionAndTheCurrentLayout()
+        public void DeletesByIdEntityCollectionAndTheCurrentLayout()
         {
             OpenInLayout("LINE|8|0|10|0|20|0|11|10|21|0", "LINE|8|0|67|1|10|0|20|0|11|5|21|5", "CIRCLE|8|0|67|1|10|0|20|0|40|1");
             Database db = CAcadDb.CurrentDB;

@@ -61,7 +61,6 @@ namespace AcEdPublicDll.Tests
             }
         }
 
-        // J39
         [Fact]
         public void LayerStandardsMapNamesAndCreateTheLayersFromTheTables()
         {
@@ -98,7 +97,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(2, map.Count);
         }
 
-        // J39 未查到：空名、空表、不建层；缺表与缺库时查询为 null
+        // 未查到：空名、空表、不建层；缺表与缺库时查询为 null
         [Fact]
         public void AbsentNamesAndMissingTablesGiveEmptyResultsAndNoLayer()
         {
@@ -122,7 +121,7 @@ namespace AcEdPublicDll.Tests
             Assert.False(File.Exists(SQLHelper.DbPath));
         }
 
-        // J3 退让类型 → 退让属性
+        // 退让类型 → 退让属性
         [Fact]
         public void ChoosingASetbackTypeFillsTheSetbackAttributesInOrder()
         {

@@ -29,7 +29,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J33_LayersAreQueriedByStateAndTheWatermarkLayerIsLeftOut()
+        public void LayersAreQueriedByStateAndTheWatermarkLayerIsLeftOut()
         {
             Document doc = Open(new[] { "墙:1:0", "关:-3:0", "锁:5:4", "水印加密:7:0" }, TestDrawing.LineOn("墙", 0));
             ObjectId line = CAcadDb.itorDb(doc)[0];
@@ -49,7 +49,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J34_LayersAreSwitchedLockedFrozenAndMadeCurrentButProtectedOnesStayOn()
+        public void LayersAreSwitchedLockedFrozenAndMadeCurrentButProtectedOnesStayOn()
         {
             Document doc = Open(new[] { "甲:1:0", "冻:2:1", "HM-红:1:0", "HM-蓝:5:0", "印章:1:0", "水印:1:0" },
                 TestDrawing.LineOn("甲", 0) + "|60|1", TestDrawing.LineOn("冻", 5));
@@ -92,7 +92,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J35_LayersAreCreatedWithColourLinetypeFromAcadLinAndLineweight()
+        public void LayersAreCreatedWithColourLinetypeFromAcadLinAndLineweight()
         {
             Open(new string[0]);
             Assert.True(CAcadLayer.creatLay(null, "虚线", 1, "DASHED", LineWeight.LineWeight030));
@@ -124,7 +124,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J36_LayerColourLineweightAndLinetypeAreReadAndChanged()
+        public void LayerColourLineweightAndLinetypeAreReadAndChanged()
         {
             Open(new[] { "红:1:0" });
             Assert.Equal(1, CAcadLayer.getLayColor("红"));
@@ -154,7 +154,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J37_DeletingALayerErasesItsEntitiesInEverySpaceButNotTheCurrentLayer()
+        public void DeletingALayerErasesItsEntitiesInEverySpaceButNotTheCurrentLayer()
         {
             Document doc = Open(new[] { "墙:1:0", "墙线:2:0", "空:3:0" },
                 TestDrawing.LineOn("墙", 0), TestDrawing.LineOn("墙线", 5), TestDrawing.LineOn("0", 10), TestDrawing.LineOn("墙", 15) + "|67|1");
@@ -188,7 +188,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J38_EntitiesAreCollectedByLayerNameTypeListAndSortTable()
+        public void EntitiesAreCollectedByLayerNameTypeListAndSortTable()
         {
             Document doc = Open(new[] { "路:1:0", "路灯:-2:0" },
                 TestDrawing.LineOn("路", 0) + "|1001|分类|1000|甲,乙", TestDrawing.LineOn("路灯", 5),

@@ -35,7 +35,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J19_SessionCallsReadTheActiveDrawingAndQueueCommands()
+        public void SessionCallsReadTheActiveDrawingAndQueueCommands()
         {
             Document doc = TestDrawing.Open(Wall);
             var output = TestDrawing.CaptureOutput();
@@ -67,7 +67,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J20_J41_SelectionsTakeExactlyWhatTheirWindowPolygonOrFilterTakes()
+        public void SelectionsTakeExactlyWhatTheirWindowPolygonOrFilterTakes()
         {
             Document doc = TestDrawing.Open(Wall, Door, Ring, Square);
             Assert.Equal(new long[] { 0xF00, 0xF10, 0xF20, 0xF30 }, TestDrawing.Handles(CAcadDb.itorDb(doc)));
@@ -128,7 +128,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J21_SinglePromptsReturnTypedAnswersAndHandleEnterAndCancel()
+        public void SinglePromptsReturnTypedAnswersAndHandleEnterAndCancel()
         {
             Document doc = TestDrawing.Open(Wall, Ring);
             var output = TestDrawing.CaptureOutput();
@@ -179,7 +179,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J22_BoundaryCaptureReturnsThePickedCurvesVerticesAndBulges()
+        public void BoundaryCaptureReturnsThePickedCurvesVerticesAndBulges()
         {
             Document doc = TestDrawing.Open(Wall, Ring, Square, Bow);
             Point3dCollection pts = new Point3dCollection();
@@ -258,7 +258,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J23_PolyLineJigDrivenThroughDragGivesVerticesAndBulges()
+        public void PolyLineJigDrivenThroughDragGivesVerticesAndBulges()
         {
             TestDrawing.Open();
             TestDrawing.Input("0,0", "10,0", "A", "20,10", "L", "20,30", "U", "0,20", "C");
@@ -282,7 +282,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J24_ToolTipPrintsTheXDataUnderThePointAlsoInANewlyActivatedDrawing()
+        public void ToolTipPrintsTheXDataUnderThePointAlsoInANewlyActivatedDrawing()
         {
             Document first = TestDrawing.Open(Wall + "|1001|建筑高度|1000|12|1001|建筑编号|1000|7号", Ring);
             var output = TestDrawing.CaptureOutput();
@@ -311,7 +311,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J47_LeaderPointsFollowTheLabelLengthAndTheLeaderIsAdded()
+        public void LeaderPointsFollowTheLabelLengthAndTheLeaderIsAdded()
         {
             TestDrawing.Open();
             TestDrawing.Input("0,0", "10,5");
@@ -334,7 +334,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J53_HighlightAndZoomSetTheViewAroundTheEntity()
+        public void HighlightAndZoomSetTheViewAroundTheEntity()
         {
             Document doc = TestDrawing.Open(Wall, Ring, Square);
             CAcadLayer.setLayOff("墙");

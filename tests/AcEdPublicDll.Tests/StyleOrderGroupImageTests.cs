@@ -46,7 +46,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J25_TextStylesAreCreatedFoundAndGivenTheCadFontsFromTheRegistry()
+        public void TextStylesAreCreatedFoundAndGivenTheCadFontsFromTheRegistry()
         {
             Document doc = TestDrawing.Open();
             string cad = FakeCadInstall();
@@ -82,7 +82,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J54_EntitiesMoveToTheTopOrBottomOfTheDrawOrder()
+        public void EntitiesMoveToTheTopOrBottomOfTheDrawOrder()
         {
             Document doc = TestDrawing.Open(TestDrawing.LineOn("0", 0), TestDrawing.LineOn("0", 1), TestDrawing.LineOn("0", 2));
             ObjectId[] e = ModelSpace(doc);
@@ -105,7 +105,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J57_AGroupIsMadeFoundFromAMemberAndRecolouredTogether()
+        public void AGroupIsMadeFoundFromAMemberAndRecolouredTogether()
         {
             Document doc = TestDrawing.Open(TestDrawing.LineOn("0", 0), TestDrawing.LineOn("0", 1), TestDrawing.LineOn("0", 2), TestDrawing.LineOn("组", 3));
             ObjectId[] e = ModelSpace(doc);
@@ -129,7 +129,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J58_AMaterialIsCreatedOnceAndFoundAgain()
+        public void AMaterialIsCreatedOnceAndFoundAgain()
         {
             TestDrawing.Open();
             ObjectId brick = CAcadSolid.CreaMaterial("砖墙", "brick.jpg", 1.0);
@@ -147,7 +147,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J32_AJpgIsInsertedAsARasterImageOfTheGivenSize()
+        public void AJpgIsInsertedAsARasterImageOfTheGivenSize()
         {
             string folder = Path.Combine(TestDrawing.Folder, "复核");
             Directory.CreateDirectory(folder);

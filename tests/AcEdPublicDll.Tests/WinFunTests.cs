@@ -12,7 +12,7 @@ using Xunit;
 
 namespace AcEdPublicDll.Tests
 {
-    // CWinFun：路径、中文、数字、全角半角、DWG 缩略图、字体、文件、注册表和网络（issue 9）
+    // CWinFun：路径、中文、数字、全角半角、DWG 缩略图、字体、文件、注册表和网络
     public class WinFunTests
     {
         private const string CadKey = @"SOFTWARE\Autodesk\AutoCAD\R17.1\ACAD-6001:804";
@@ -24,7 +24,6 @@ namespace AcEdPublicDll.Tests
             return dir;
         }
 
-        // J8
         [Fact]
         public void PathHelpersSplitWindowsPaths()
         {
@@ -39,7 +38,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal("", CWinFun.getExtInPath("README"));
         }
 
-        // J9：拼音首字母经 GB2312 区位码求得，非汉字原样保留
+        // 拼音首字母经 GB2312 区位码求得，非汉字原样保留
         [Fact]
         public void ChineseHelpersGiveInitialsAndCounts()
         {
@@ -52,7 +51,6 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(new object[] { 3, 2, 5 }, CWinFun.GetNum("1号楼Ab二单元12").ToArray());
         }
 
-        // J10
         [Fact]
         public void NumberHelpersAndConversionsFallBackToDefaults()
         {
@@ -81,7 +79,7 @@ namespace AcEdPublicDll.Tests
             Assert.Equal(-1.0, CWinFun.StrToInt("4.2", -1));
         }
 
-        // J11：ISSBC/ISDBC 比较 Encoding.Default 的字节数；Mono 上它是 UTF-8（全角字符 3 字节），
+        // ISSBC/ISDBC 比较 Encoding.Default 的字节数；Mono 上它是 UTF-8（全角字符 3 字节），
         // 所以全角串只在双字节 ANSI 代码页（中文 Windows 936）上判为全角
         [Fact]
         public void FullWidthAndHalfWidthConvertBothWays()
@@ -138,7 +136,6 @@ namespace AcEdPublicDll.Tests
             return file;
         }
 
-        // J13
         [Fact]
         public void DwgImageIsThePreviewBitmapInTheHeader()
         {
@@ -161,7 +158,7 @@ namespace AcEdPublicDll.Tests
             }
         }
 
-        // J59：CAD 路径取自注册表（写入后还原），字体为 <CAD>\Fonts 下含子文件夹的 .shx
+        // CAD 路径取自注册表（写入后还原），字体为 <CAD>\Fonts 下含子文件夹的 .shx
         [Fact]
         public void CadFontsAndFileListingsComeFromRegistryAndFolders()
         {
@@ -215,7 +212,7 @@ namespace AcEdPublicDll.Tests
             }
         }
 
-        // J59：系统字体、本机 IPv4 地址、TEMP 文件夹
+        // 系统字体、本机 IPv4 地址、TEMP 文件夹
         [Fact]
         public void SystemQueriesListFontsAddressesAndTemp()
         {

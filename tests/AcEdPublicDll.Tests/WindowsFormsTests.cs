@@ -13,7 +13,7 @@ using TextBox = System.Windows.Forms.TextBox;
 
 namespace AcEdPublicDll.Tests
 {
-    // J3..J7: 窗体在 Xvfb 下真实打开；测试结束时关掉打开的窗口，消息框由定时器关掉
+    // 窗体在 Xvfb 下真实打开；测试结束时关掉打开的窗口，消息框由定时器关掉
     public class WindowsFormsTests
     {
         // 运行 action，期间弹出的消息框由定时器记下文字并关掉；返回消息文字（没有消息框时为 null）
@@ -59,7 +59,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J3_SetFormSizeLaysOutTheFieldsAndTheDotButtonWritesTheFoldedAngle()
+        public void SetFormSizeLaysOutTheFieldsAndTheDotButtonWritesTheFoldedAngle()
         {
             TestDrawing.Open();
             TestDrawing.CaptureOutput();
@@ -94,7 +94,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J3_ComboRulesEnableOtherCombosAndFillTheResidentialCommercialKind()
+        public void ComboRulesEnableOtherCombosAndFillTheResidentialCommercialKind()
         {
             TestDrawing.Open();
             Form form = AttributeForm(
@@ -114,7 +114,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J4_GetFormDataReadsTheFieldsAndTheChecksStopAtAMissingOrMalformedValue()
+        public void GetFormDataReadsTheFieldsAndTheChecksStopAtAMissingOrMalformedValue()
         {
             TestDrawing.Open();
             using (Form form = FourFields())
@@ -170,7 +170,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J5_BigFontDialogListsTheShxFilesAndGivesTheChosenFontToStylesThatLackedIt()
+        public void BigFontDialogListsTheShxFilesAndGivesTheChosenFontToStylesThatLackedIt()
         {
             string fonts = Path.Combine(TestDrawing.Folder, "fonts");
             if (Directory.Exists(fonts))
@@ -228,7 +228,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J6_PaletteSetShowsATabPerControlIsReplacedByNameAndClosesByName()
+        public void PaletteSetShowsATabPerControlIsReplacedByNameAndClosesByName()
         {
             TestDrawing.Open();
             TreeView layers = new TreeView { Tag = "图层" };
@@ -294,7 +294,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J7_ExplorerShowsFoldersAndFilesWithIconsHidesTheFilteredAndExpandsOnDemand()
+        public void ExplorerShowsFoldersAndFilesWithIconsHidesTheFilteredAndExpandsOnDemand()
         {
             TestDrawing.Open();
             string root = Tree();
@@ -335,7 +335,7 @@ namespace AcEdPublicDll.Tests
         }
 
         [Fact]
-        public void J7_ExplorerOnAShareListsAsTheLoggedOnUserAndShowsNothingWhenUnreachable()
+        public void ExplorerOnAShareListsAsTheLoggedOnUserAndShowsNothingWhenUnreachable()
         {
             TestDrawing.Open();
             string root = Tree();
