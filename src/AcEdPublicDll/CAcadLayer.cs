@@ -293,7 +293,7 @@ namespace AcEdPublicDll
         /// <returns>图层名字符串的List列表</returns> 
         public static List<string> getLayIsOn(Database acCurDb)
         {
-            List<string> offLayerList = new List<string>();
+            List<string> onLayerList = new List<string>();
             if (acCurDb == null)
             {
                 acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
@@ -311,12 +311,12 @@ namespace AcEdPublicDll
                         lay = acTran.GetObject(layId, OpenMode.ForRead) as LayerTableRecord;
                         string sName = lay.Name;
                         if (!lay.IsOff)
-                            offLayerList.Add(sName);
+                            onLayerList.Add(sName);
                     }
                     acTran.Commit();
                 }
             }
-            return offLayerList;
+            return onLayerList;
         }
         /// <summary> 
         /// 取得关闭图层
@@ -1941,7 +1941,7 @@ namespace AcEdPublicDll
         /// <returns>图层名字符串的List列表</returns> 
         public static List<string> getLayIsLock2(Document doc)
         {
-            List<string> offLayerList = new List<string>();
+            List<string> lockedLayerList = new List<string>();
             Database acCurDb = doc.Database;
             using (doc.LockDocument())
             {
@@ -1957,12 +1957,12 @@ namespace AcEdPublicDll
 
                         string sName = Lay.Name;
                         if (Lay.IsLocked)
-                            offLayerList.Add(sName);
+                            lockedLayerList.Add(sName);
                     }
                     tran.Commit();
                 }
             }
-            return offLayerList;
+            return lockedLayerList;
         }
     }
 }
