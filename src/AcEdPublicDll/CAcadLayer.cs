@@ -919,7 +919,7 @@ namespace AcEdPublicDll
         public static ObjectIdCollection getLayEnt(string layName)
         {
             TypedValue[] acTypValAr = new TypedValue[1];
-            acTypValAr.SetValue(new TypedValue(8, layName), 0);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, layName), 0);
             SelectionFilter filter = new SelectionFilter(acTypValAr);
             ObjectIdCollection ss = new ObjectIdCollection();
             ss = CAcadGet.getDbObjCollection(Application.DocumentManager.MdiActiveDocument.Editor, filter);
