@@ -681,8 +681,7 @@ namespace AcEdPublicDll
             {
                 doc = Application.DocumentManager.MdiActiveDocument;
             }
-            Database db = doc.Database;
-            return getLayEnt(db, layName);
+            return getLayEnt(doc.Database, layName);
         }
 
         /// <summary>
@@ -921,9 +920,7 @@ namespace AcEdPublicDll
             TypedValue[] acTypValAr = new TypedValue[1];
             acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, layName), 0);
             SelectionFilter filter = new SelectionFilter(acTypValAr);
-            ObjectIdCollection ss = new ObjectIdCollection();
-            ss = CAcadGet.getDbObjCollection(Application.DocumentManager.MdiActiveDocument.Editor, filter);
-            return ss;
+            return CAcadGet.getDbObjCollection(Application.DocumentManager.MdiActiveDocument.Editor, filter);
         }
 
         /// <summary>
@@ -1133,10 +1130,7 @@ namespace AcEdPublicDll
                         { }
                         if (strLineType != "")
                         {
-                            ObjectId linId;
-                            linId = new ObjectId();
-                            linId = loadLineType(acCurDb, "", strLineType);
-                            acLyrTblRec.LinetypeObjectId = linId;
+                            acLyrTblRec.LinetypeObjectId = loadLineType(acCurDb, "", strLineType);
 
                         }
                         acLyrTbl.UpgradeOpen();//升级为写状态
@@ -1473,10 +1467,7 @@ namespace AcEdPublicDll
                     acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
                     acLyrTbl.UpgradeOpen();//升级为写状态
-                    ObjectId id;
-                    id = new ObjectId();
-                    id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
-                    acLyrTblRec.LinetypeObjectId = id;//设置线型
+                    acLyrTblRec.LinetypeObjectId = loadLineType(null, "", strLineType);//调入指定的线型并设为图层线型
                     acTran.Commit();
                     bRes = true;
                 }
