@@ -1422,7 +1422,7 @@ namespace AcEdPublicDll
         /// <returns>指定图层的线型id</returns> 
         public static ObjectId getLayLineTypeId(string layName)
         {
-            ObjectId strID = new ObjectId();
+            ObjectId lineTypeId = new ObjectId();
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
             Database acCurDb;
@@ -1437,12 +1437,12 @@ namespace AcEdPublicDll
                     acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
                     acLyrTbl.UpgradeOpen();//升级为写状态
-                    strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
+                    lineTypeId = acLyrTblRec.LinetypeObjectId;//获取线型id                 
                     acTran.Commit();
                 }
             }
             }
-            return strID;
+            return lineTypeId;
         }
         /// <summary> 
         /// 设置图层线型,线型名字符串 
