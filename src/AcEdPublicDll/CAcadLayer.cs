@@ -293,7 +293,7 @@ namespace AcEdPublicDll
         /// <returns>图层名字符串的List列表</returns> 
         public static List<string> getLayIsOn(Database acCurDb)
         {
-            List<string> offLayerList = new List<string>();
+            List<string> onLayerList = new List<string>();
             if (acCurDb == null)
             {
                 acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
@@ -311,12 +311,12 @@ namespace AcEdPublicDll
                         lay = acTran.GetObject(layId, OpenMode.ForRead) as LayerTableRecord;
                         string sName = lay.Name;
                         if (!lay.IsOff)
-                            offLayerList.Add(sName);
+                            onLayerList.Add(sName);
                     }
                     acTran.Commit();
                 }
             }
-            return offLayerList;
+            return onLayerList;
         }
         /// <summary> 
         /// 取得关闭图层
@@ -681,8 +681,7 @@ namespace AcEdPublicDll
             {
                 doc = Application.DocumentManager.MdiActiveDocument;
             }
-            Database db = doc.Database;
-            return getLayEnt(db, layName);
+            return getLayEnt(doc.Database, layName);
         }
 
         /// <summary>
@@ -919,11 +918,9 @@ namespace AcEdPublicDll
         public static ObjectIdCollection getLayEnt(string layName)
         {
             TypedValue[] acTypValAr = new TypedValue[1];
-            acTypValAr.SetValue(new TypedValue(8, layName), 0);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, layName), 0);
             SelectionFilter filter = new SelectionFilter(acTypValAr);
-            ObjectIdCollection ss = new ObjectIdCollection();
-            ss = CAcadGet.getDbObjCollection(Application.DocumentManager.MdiActiveDocument.Editor, filter);
-            return ss;
+            return CAcadGet.getDbObjCollection(Application.DocumentManager.MdiActiveDocument.Editor, filter);
         }
 
         /// <summary>
@@ -1133,10 +1130,7 @@ namespace AcEdPublicDll
                         { }
                         if (strLineType != "")
                         {
-                            ObjectId linId;
-                            linId = new ObjectId();
-                            linId = loadLineType(acCurDb, "", strLineType);
-                            acLyrTblRec.LinetypeObjectId = linId;
+                            acLyrTblRec.LinetypeObjectId = loadLineType(acCurDb, "", strLineType);
 
                         }
                         acLyrTbl.UpgradeOpen();//升级为写状态
@@ -1428,7 +1422,7 @@ namespace AcEdPublicDll
         /// <returns>指定图层的线型id</returns> 
         public static ObjectId getLayLineTypeId(string layName)
         {
-            ObjectId strID = new ObjectId();
+            ObjectId lineTypeId = new ObjectId();
             using (Application.DocumentManager.MdiActiveDocument.LockDocument())
             {
             Database acCurDb;
@@ -1443,12 +1437,12 @@ namespace AcEdPublicDll
                     acLyrTblRec = acTran.GetObject(acLyrTbl[layName], OpenMode.ForWrite) as LayerTableRecord;
 
                     acLyrTbl.UpgradeOpen();//升级为写状态
-                    strID = acLyrTblRec.LinetypeObjectId;//获取线型id                 
+                    lineTypeId = acLyrTblRec.LinetypeObjectId;//获取线型id                 
                     acTran.Commit();
                 }
             }
             }
-            return strID;
+            return lineTypeId;
         }
         /// <summary> 
         /// 设置图层线型,线型名字符串 
@@ -1473,10 +1467,7 @@ namespace AcEdPublicDll
                     acLyrTblRec = acTran.GetObject(acLyrTbl[strLayName], OpenMode.ForWrite) as LayerTableRecord;
 
                     acLyrTbl.UpgradeOpen();//升级为写状态
-                    ObjectId id;
-                    id = new ObjectId();
-                    id = loadLineType(null, "", strLineType);//调入指定的线型，并返回线型ID                                             
-                    acLyrTblRec.LinetypeObjectId = id;//设置线型
+                    acLyrTblRec.LinetypeObjectId = loadLineType(null, "", strLineType);//调入指定的线型并设为图层线型
                     acTran.Commit();
                     bRes = true;
                 }
@@ -1941,7 +1932,7 @@ namespace AcEdPublicDll
         /// <returns>图层名字符串的List列表</returns> 
         public static List<string> getLayIsLock2(Document doc)
         {
-            List<string> offLayerList = new List<string>();
+            List<string> lockedLayerList = new List<string>();
             Database acCurDb = doc.Database;
             using (doc.LockDocument())
             {
@@ -1957,12 +1948,12 @@ namespace AcEdPublicDll
 
                         string sName = Lay.Name;
                         if (Lay.IsLocked)
-                            offLayerList.Add(sName);
+                            lockedLayerList.Add(sName);
                     }
                     tran.Commit();
                 }
             }
-            return offLayerList;
+            return lockedLayerList;
         }
     }
 }
