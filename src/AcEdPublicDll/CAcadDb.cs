@@ -31,9 +31,8 @@ namespace AcEdPublicDll
             get
             {
                 //获取当前DWG图的对象(有多个图，可设置活动图)
-                Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.
+                return Autodesk.AutoCAD.ApplicationServices.Core.Application.
                                                  DocumentManager.MdiActiveDocument;
-                return acDoc;
             }
         }
 
@@ -271,8 +270,7 @@ namespace AcEdPublicDll
             {
                 doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            Database database = doc.Database;
-            return itorDb(database);
+            return itorDb(doc.Database);
         }
 
         public static ObjectIdCollection itorDb(Database db)
