@@ -108,9 +108,9 @@ namespace AcEdPublicDll
             object ViewBoxHeight = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWSIZE");
             double edy = Convert.ToDouble(ViewBoxHeight.ToString());
             object strsreensize = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("SCREENSIZE");//(1049.0, 663.0)
-            double hb = ((Point2d)strsreensize).X;
-            double wb = ((Point2d)strsreensize).Y;
-            double edx = edy / wb * hb;
+            double scrW = ((Point2d)strsreensize).X;
+            double scrH = ((Point2d)strsreensize).Y;
+            double edx = edy / scrH * scrW;
 
             edy = edy / 2;
             edx = edx / 2;
