@@ -31,9 +31,8 @@ namespace AcEdPublicDll
             get
             {
                 //获取当前DWG图的对象(有多个图，可设置活动图)
-                Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.
+                return Autodesk.AutoCAD.ApplicationServices.Core.Application.
                                                  DocumentManager.MdiActiveDocument;
-                return acDoc;
             }
         }
 
@@ -109,9 +108,9 @@ namespace AcEdPublicDll
             object ViewBoxHeight = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWSIZE");
             double edy = Convert.ToDouble(ViewBoxHeight.ToString());
             object strsreensize = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("SCREENSIZE");//(1049.0, 663.0)
-            double hb = ((Point2d)strsreensize).X;
-            double wb = ((Point2d)strsreensize).Y;
-            double edx = edy / wb * hb;
+            double scrW = ((Point2d)strsreensize).X;
+            double scrH = ((Point2d)strsreensize).Y;
+            double edx = edy / scrH * scrW;
 
             edy = edy / 2;
             edx = edx / 2;
@@ -271,8 +270,7 @@ namespace AcEdPublicDll
             {
                 doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            Database database = doc.Database;
-            return itorDb(database);
+            return itorDb(doc.Database);
         }
 
         public static ObjectIdCollection itorDb(Database db)
