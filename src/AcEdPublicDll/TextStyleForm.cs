@@ -60,12 +60,12 @@ namespace AcEdPublicDll
                 return;
             string bfonts = listBox2.SelectedItem.ToString();
             string sfonts = notxtstyle[notxtstyle.Count - 1];
-            Autodesk.AutoCAD.DatabaseServices.Database getWorkingDatabase = CAcadDb.CurrentDB;
+            Autodesk.AutoCAD.DatabaseServices.Database db = CAcadDb.CurrentDB;
             using (CAcadDb.acDoc.LockDocument())
             {
-                using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = getWorkingDatabase.TransactionManager.StartTransaction())
+                using (Autodesk.AutoCAD.DatabaseServices.Transaction trans = db.TransactionManager.StartTransaction())
                 {
-                    var tstbl = trans.GetObject(getWorkingDatabase.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                    var tstbl = trans.GetObject(db.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
                     foreach (ObjectId item in tstbl)
                     {
                         TextStyleTableRecord tstr = item.GetObject(OpenMode.ForWrite, true) as Autodesk.AutoCAD.DatabaseServices.TextStyleTableRecord;
