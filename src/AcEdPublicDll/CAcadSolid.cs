@@ -111,14 +111,14 @@ namespace AcEdPublicDll
             if (bCopy)
             {
                 Solid3d pNode = mSolid.Clone() as Solid3d;
-                Vector3d v = new Vector3d(0, 0.0, 1.0);
+                Vector3d v = Vector3d.ZAxis;
                 Matrix3d m = Matrix3d.Displacement(v * vZ);
                 pNode.TransformBy(m);
                 return pNode;
             }
             else
             {
-                Vector3d v = new Vector3d(0, 0.0, 1.0);
+                Vector3d v = Vector3d.ZAxis;
                
                 Matrix3d m = Matrix3d.Displacement(v * vZ);  //创建一个移动矩阵
                 mSolid.TransformBy(m);
