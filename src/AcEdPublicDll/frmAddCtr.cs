@@ -107,12 +107,12 @@ namespace AcEdPublicDll
             int iTextBoxH = 21;//TextBox高度
             int iCmbH = 20;//ComboBox高度
             int iLblH = 12;//Label高度
-            int iJianjuX = 10;
+            int iRowGap = 10;
             if (arr.Count > 8)
             {
-                iJianjuX = 2;
+                iRowGap = 2;
             }
-            int iJianjuY = 0;
+            int iColGap = 0;
 
             int iTB = 13;//每个字符的宽度
             int iCW = 180;//图名的宽度
@@ -223,7 +223,7 @@ namespace AcEdPublicDll
                             }
                             else
                             {
-                                p1.Y = p1.Y + iOutY + iJianjuX + iLblH;
+                                p1.Y = p1.Y + iOutY + iRowGap + iLblH;
                             }
                             lab.Location = p1;
                             form.Controls.Add(lab);
@@ -232,9 +232,9 @@ namespace AcEdPublicDll
                             TextBox tb = new TextBox();
 
                             tb.Name = "txb_" + key;
-                            p2.X = p1.X + iLen + iJianjuY;
+                            p2.X = p1.X + iLen + iColGap;
                             if (i != 0)
-                                p2.Y = p2.Y + iJianjuX + iTextBoxH;
+                                p2.Y = p2.Y + iRowGap + iTextBoxH;
                             else
                                 p2.Y = p2.Y + 5;
                             tb.Location = p2;
@@ -266,7 +266,7 @@ namespace AcEdPublicDll
                             }
                             else
                             {
-                                p1.Y = p1.Y + iInY + iJianjuX + iLblH;
+                                p1.Y = p1.Y + iInY + iRowGap + iLblH;
                             }
                             lab.Location = p1;
                             form.Controls.Add(lab);
@@ -275,9 +275,9 @@ namespace AcEdPublicDll
                             if (isDDL)
                                 cmb.DropDownStyle = ComboBoxStyle.DropDownList;
                             cmb.Name = "cmb_" + key;
-                            p2.X = p1.X + iLen + iJianjuY;
+                            p2.X = p1.X + iLen + iColGap;
                             if (i != 0)
-                                p2.Y = p2.Y + iJianjuX + iCmbH;
+                                p2.Y = p2.Y + iRowGap + iCmbH;
                             cmb.Location = p2;
                             cmb.Width = iCW;
                             cmb.Tag = key;
@@ -340,7 +340,7 @@ namespace AcEdPublicDll
             }
             Size sz = new Size();
             sz.Height = p2.Y + iTextBoxH + iFrmDown + iMaxHeit;
-            sz.Width = iLeftMargin + iLen + iJianjuY + iCW + iInterval + 10;
+            sz.Width = iLeftMargin + iLen + iColGap + iCW + iInterval + 10;
             form.Size = sz;
             //调整窗口大小后调整按钮的位置            
             foreach (Control item in form.Controls)
