@@ -359,7 +359,7 @@ namespace AcEdPublicDll
                     writer.Write(Bitmapheader.bfReserved1);
                     writer.Write(Bitmapheader.bfReserved2);
                     writer.Write(Bitmapheader.bfOffBits);
-                    writer.Write((byte[])Data);
+                    writer.Write(Data);
 
                     //流长度和当前位置初始化为0
                     stream.Seek(0, SeekOrigin.Begin);
