@@ -862,8 +862,8 @@ namespace AcEdPublicDll
                 int num = 0;
                 for (int i = 0; i < ipstr.Length; i++)
                 {
-                    char aaa = ipstr[i];
-                    if (aaa == '.')
+                    char ch = ipstr[i];
+                    if (ch == '.')
                     {
                         num += 1;
                     }
