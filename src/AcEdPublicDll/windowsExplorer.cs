@@ -97,7 +97,7 @@ namespace AcEdPublicDll
                         hImgSmall = Win32.SHGetFileInfo("", 0,
           ref shinfo,
           (uint)Marshal.SizeOf(shinfo),
-       (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+       Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                         Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                         imgList.Images.Add(iconSmall);
                         nIndex++;
@@ -144,7 +144,7 @@ namespace AcEdPublicDll
                             hImgSmall = Win32.SHGetFileInfo("", 0,
               ref shinfo,
               (uint)Marshal.SizeOf(shinfo),
-           (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+           Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                             imgList.Images.Add(iconSmall);
                             nIndex++;
@@ -232,7 +232,7 @@ namespace AcEdPublicDll
                             hImgSmall = Win32.SHGetFileInfo("", 0,
               ref shinfo,
               (uint)Marshal.SizeOf(shinfo),
-           (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+           Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                             imgList.Images.Add(iconSmall);
                             nIndex++;
@@ -336,7 +336,7 @@ namespace AcEdPublicDll
                             hImgSmall = Win32.SHGetFileInfo(path, 0,
               ref shinfo,
               (uint)Marshal.SizeOf(shinfo),
-           (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+           Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                             imgList.Images.Add(iconSmall);
                             nIndex++;
@@ -400,7 +400,7 @@ namespace AcEdPublicDll
                                         hImgSmall = Win32.SHGetFileInfo("", 0,
                       ref shinfo,
                       (uint)Marshal.SizeOf(shinfo),
-                   (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+                   Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                                         Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                                         imgList.Images.Add(iconSmall);
                                         nIndex++;
@@ -502,7 +502,7 @@ namespace AcEdPublicDll
                                     hImgSmall = Win32.SHGetFileInfo(path, 0,
                   ref shinfo,
                   (uint)Marshal.SizeOf(shinfo),
-               (uint)(Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON));
+               Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                                     Icon iconSmall = Icon.FromHandle(shinfo.hIcon);
                                     imgList.Images.Add(iconSmall);
                                     nIndex++;
