@@ -63,8 +63,8 @@ namespace AcEdPublicDll
         {
             if (string.IsNullOrEmpty(rootPath))
                 return;
-            int len = rootPath.LastIndexOf("\\");
-            if (len == rootPath.Length - 1)
+            int lastSlash = rootPath.LastIndexOf("\\");
+            if (lastSlash == rootPath.Length - 1)
             {
                 rootPath = rootPath.Substring(0, rootPath.Length - 1);
             }
