@@ -359,7 +359,7 @@ namespace AcEdPublicDll
                     writer.Write(Bitmapheader.bfReserved1);
                     writer.Write(Bitmapheader.bfReserved2);
                     writer.Write(Bitmapheader.bfOffBits);
-                    writer.Write((byte[])Data);
+                    writer.Write(Data);
 
                     //流长度和当前位置初始化为0
                     stream.Seek(0, SeekOrigin.Begin);
@@ -862,8 +862,8 @@ namespace AcEdPublicDll
                 int num = 0;
                 for (int i = 0; i < ipstr.Length; i++)
                 {
-                    char aaa = ipstr[i];
-                    if (aaa == '.')
+                    char ch = ipstr[i];
+                    if (ch == '.')
                     {
                         num += 1;
                     }
