@@ -449,7 +449,7 @@ namespace AcEdPublicDll
             {
                 using (Transaction pTr = doc.TransactionManager.StartTransaction())
                 {
-                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite) as DBObject;
+                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite);
                     ResultBuffer resBuf = ent.XData;
 
                     if (resBuf != null)
@@ -493,7 +493,7 @@ namespace AcEdPublicDll
             {
                 using (Transaction pTr = doc.TransactionManager.StartTransaction())
                 {
-                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite) as DBObject;
+                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite);
                     ResultBuffer resBuf = ent.XData;
 
                     if (resBuf != null)
