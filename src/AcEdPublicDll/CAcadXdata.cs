@@ -267,8 +267,7 @@ namespace AcEdPublicDll
             {
                 pDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            ResultBuffer resB = new ResultBuffer(values);
-            AddXData(ent, resB, regName, pDocument);
+            AddXData(ent, new ResultBuffer(values), regName, pDocument);
         }
         public static void AddXData(Entity ent, ResultBuffer resBuf, string regName, Document pDocument)
         {
@@ -322,8 +321,7 @@ namespace AcEdPublicDll
             {
                 pDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            ResultBuffer resB = new ResultBuffer(values);
-            AddXData(objId, resB, regName, pDocument);
+            AddXData(objId, new ResultBuffer(values), regName, pDocument);
         }
         public static void AddXData(ObjectId objId, ResultBuffer resBuf, string regName, Document pDocument)
         {
