@@ -433,10 +433,10 @@ namespace AcEdPublicDll
                                 {
                                     //居中
                                     double len = lin.Length;
-                                    double middleRight = (tl_w - len) / 2;
-                                    double middleLeft = (tl_w + len) / 2;
-                                    lin.StartPoint = new Point3d(middleRight, lin.StartPoint.Y, 0);
-                                    lin.EndPoint = new Point3d(middleLeft, lin.StartPoint.Y, 0);
+                                    double leftX = (tl_w - len) / 2;
+                                    double rightX = (tl_w + len) / 2;
+                                    lin.StartPoint = new Point3d(leftX, lin.StartPoint.Y, 0);
+                                    lin.EndPoint = new Point3d(rightX, lin.StartPoint.Y, 0);
                                 }
                                 lin.Dispose();
                             }
