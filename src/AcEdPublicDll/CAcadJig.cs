@@ -261,10 +261,10 @@ namespace AcEdPublicDll
                                                 bkr2.Position = new Point3d(_tkWidth - py[0] - py[2], 0, 0);
 
                                                 //遍历属性
-                                                foreach (ObjectId aPurgeableObjId in bkr2.AttributeCollection)
+                                                foreach (ObjectId attId in bkr2.AttributeCollection)
                                                 {
                                                     AttributeReference pieceObj =
-                                                        acTrans.GetObject(aPurgeableObjId, OpenMode.ForWrite) as AttributeReference;
+                                                        acTrans.GetObject(attId, OpenMode.ForWrite) as AttributeReference;
                                                     try
                                                     {
                                                         if (pieceObj.Tag.Equals("工程名称"))
