@@ -443,9 +443,9 @@ namespace AcEdPublicDll
                             else if (ent is DBText)
                             {
                                 //居中对齐
-                                DBText db = ent as DBText;
-                                db.AlignmentPoint = new Point3d(tl_w * 0.5, db.AlignmentPoint.Y, 0);
-                                db.Dispose();
+                                DBText dbText = ent as DBText;
+                                dbText.AlignmentPoint = new Point3d(tl_w * 0.5, dbText.AlignmentPoint.Y, 0);
+                                dbText.Dispose();
                             }
                             ent.Dispose();
                             #endregion 图框块定义
