@@ -261,10 +261,10 @@ namespace AcEdPublicDll
                                                 bkr2.Position = new Point3d(_tkWidth - py[0] - py[2], 0, 0);
 
                                                 //遍历属性
-                                                foreach (ObjectId aPurgeableObjId in bkr2.AttributeCollection)
+                                                foreach (ObjectId attId in bkr2.AttributeCollection)
                                                 {
                                                     AttributeReference pieceObj =
-                                                        acTrans.GetObject(aPurgeableObjId, OpenMode.ForWrite) as AttributeReference;
+                                                        acTrans.GetObject(attId, OpenMode.ForWrite) as AttributeReference;
                                                     try
                                                     {
                                                         if (pieceObj.Tag.Equals("工程名称"))
@@ -433,19 +433,19 @@ namespace AcEdPublicDll
                                 {
                                     //居中
                                     double len = lin.Length;
-                                    double middleRight = (tl_w - len) / 2;
-                                    double middleLeft = (tl_w + len) / 2;
-                                    lin.StartPoint = new Point3d(middleRight, lin.StartPoint.Y, 0);
-                                    lin.EndPoint = new Point3d(middleLeft, lin.StartPoint.Y, 0);
+                                    double leftX = (tl_w - len) / 2;
+                                    double rightX = (tl_w + len) / 2;
+                                    lin.StartPoint = new Point3d(leftX, lin.StartPoint.Y, 0);
+                                    lin.EndPoint = new Point3d(rightX, lin.StartPoint.Y, 0);
                                 }
                                 lin.Dispose();
                             }
                             else if (ent is DBText)
                             {
                                 //居中对齐
-                                DBText db = ent as DBText;
-                                db.AlignmentPoint = new Point3d(tl_w * 0.5, db.AlignmentPoint.Y, 0);
-                                db.Dispose();
+                                DBText dbText = ent as DBText;
+                                dbText.AlignmentPoint = new Point3d(tl_w * 0.5, dbText.AlignmentPoint.Y, 0);
+                                dbText.Dispose();
                             }
                             ent.Dispose();
                             #endregion 图框块定义

@@ -267,8 +267,7 @@ namespace AcEdPublicDll
             {
                 pDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            ResultBuffer resB = new ResultBuffer(values);
-            AddXData(ent, resB, regName, pDocument);
+            AddXData(ent, new ResultBuffer(values), regName, pDocument);
         }
         public static void AddXData(Entity ent, ResultBuffer resBuf, string regName, Document pDocument)
         {
@@ -322,8 +321,7 @@ namespace AcEdPublicDll
             {
                 pDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             }
-            ResultBuffer resB = new ResultBuffer(values);
-            AddXData(objId, resB, regName, pDocument);
+            AddXData(objId, new ResultBuffer(values), regName, pDocument);
         }
         public static void AddXData(ObjectId objId, ResultBuffer resBuf, string regName, Document pDocument)
         {
@@ -449,7 +447,7 @@ namespace AcEdPublicDll
             {
                 using (Transaction pTr = doc.TransactionManager.StartTransaction())
                 {
-                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite) as DBObject;
+                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite);
                     ResultBuffer resBuf = ent.XData;
 
                     if (resBuf != null)
@@ -493,7 +491,7 @@ namespace AcEdPublicDll
             {
                 using (Transaction pTr = doc.TransactionManager.StartTransaction())
                 {
-                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite) as DBObject;
+                    DBObject ent = pTr.GetObject(objId, OpenMode.ForWrite);
                     ResultBuffer resBuf = ent.XData;
 
                     if (resBuf != null)
