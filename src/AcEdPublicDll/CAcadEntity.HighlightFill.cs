@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using HatchLoopType = Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes;
 
 
 namespace AcEdPublicDll
@@ -432,7 +431,7 @@ namespace AcEdPublicDll
                             ids.Add(pl.ObjectId);
                             if (ids.Count > 0)
                             {
-                                hat.AppendLoop(HatchLoopType.Default, ids);
+                                hat.AppendLoop(HatchLoopTypes.Default, ids);
                                 hat.EvaluateHatch(true);
                                 hat.LayerId = pl.LayerId;
                                 AddToModelSpace(hat);
@@ -481,7 +480,7 @@ namespace AcEdPublicDll
                     ids.Clear();
 
                     ids.Add(objcol[j]);
-                    hat.AppendLoop(HatchLoopType.Outermost, ids);
+                    hat.AppendLoop(HatchLoopTypes.Outermost, ids);
                 }
                 hat.EvaluateHatch(true);
                 AddToModelSpace(hat);
@@ -539,12 +538,12 @@ namespace AcEdPublicDll
                 ObjectIdCollection sunents = new ObjectIdCollection();
                 sunents.Clear();
                 sunents.Add(entids[0]);
-                hat.AppendLoop(HatchLoopType.Outermost, sunents);
+                hat.AppendLoop(HatchLoopTypes.Outermost, sunents);
                 for (int i = 1; i < entids.Count; i++)
                 {
                     sunents.Clear();
                     sunents.Add(entids[i]);
-                    hat.AppendLoop(HatchLoopType.Default, sunents);
+                    hat.AppendLoop(HatchLoopTypes.Default, sunents);
                 }
 
 
