@@ -561,7 +561,7 @@ namespace AcEdPublicDll
             Editor ed = doc.Editor;
             Database db = doc.Database;
             List<Group> glist001 = new List<Group>();
-            DBObject dbo = (DBObject)ent;
+            DBObject dbo = ent;
                 ObjectIdCollection rIds = dbo.GetPersistentReactorIds();
                 using (Transaction trans = db.TransactionManager.StartTransaction())
                 {
