@@ -560,7 +560,7 @@ namespace AcEdPublicDll
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Editor ed = doc.Editor;
             Database db = doc.Database;
-            List<Group> glist001 = new List<Group>();
+            List<Group> groups = new List<Group>();
             DBObject dbo = ent;
                 ObjectIdCollection rIds = dbo.GetPersistentReactorIds();
                 using (Transaction trans = db.TransactionManager.StartTransaction())
@@ -573,13 +573,13 @@ namespace AcEdPublicDll
                         if ((temobj.GetType().ToString().Replace("Autodesk.AutoCAD.DatabaseServices.", "")) == "Group")
                         {
                             Group group = (Group)temobj;
-                            glist001.Add(group);
+                            groups.Add(group);
                         }
 
                     }
                     trans.Commit();//在调用者的事务中时，组随之保持打开，供调用者使用
                 }
-            return glist001;
+            return groups;
         }
  
 
