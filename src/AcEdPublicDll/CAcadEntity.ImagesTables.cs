@@ -554,8 +554,7 @@ namespace AcEdPublicDll
             string lineType = ent.Linetype;
             if (lineType.ToUpper() == "ByLayer".ToUpper())
             {
-                string layStr = ent.Layer;
-                lineType = CAcadLayer.getLayLineTypeStr(layStr);
+                lineType = CAcadLayer.getLayLineTypeStr(ent.Layer);
             }
             ent.Dispose();
             return lineType;
@@ -587,8 +586,7 @@ namespace AcEdPublicDll
             double entw = 0;
             if (ent.LineWeight.ToString() == "ByLayer")
             {
-                string layName = ent.Layer;
-                entw = CAcadLayer.getLayLineW(layName);
+                entw = CAcadLayer.getLayLineW(ent.Layer);
             }
             else if (ent.LineWeight >= LineWeight.LineWeight000)
             {
