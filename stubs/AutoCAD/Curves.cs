@@ -840,7 +840,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             return ids.Select(id =>
             {
-                Entity v = (Entity)((Entity)id.Object).Clone();
+                Entity v = (Entity)id.Object.Clone();
                 return id.Database.Add(v);
             }).ToList();
         }
