@@ -670,8 +670,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal void Forget(DBObject obj)
         {
             objects.Remove(obj.HandleValue);
-            DBObject owner = obj.OwnerId.Object;
-            BlockTableRecord btr = owner as BlockTableRecord;
+            BlockTableRecord btr = obj.OwnerId.Object as BlockTableRecord;
             if (btr != null)
             {
                 btr.EntityIds.Remove(obj.ObjectId);
