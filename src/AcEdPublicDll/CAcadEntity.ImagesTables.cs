@@ -227,25 +227,25 @@ namespace AcEdPublicDll
 
             double tableHeight = (dt.Rows.Count + 1) * 400;
             double _tattableWidth = 0;
-            double cellXWidth_191 = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][0].ToString()).Length * 180;//按第二行文字长，只有一行时按第一行
-            double cellXWidth_192 = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][1].ToString()).Length * 180;
-            List<double>cellXWidths_191=new List<double>();
-            List<double> cellXWidths_192 = new List<double>();
-            cellXWidths_191.Add(pt3dValue.X);
-            cellXWidths_191.Add(pt3dValue.X + cellXWidth_191);
-            cellXWidths_191.Add(pt3dValue.X + cellXWidth_191 + cellXWidth_192);
+            double firstColWidth = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][0].ToString()).Length * 180;//按第二行文字长，只有一行时按第一行
+            double secondColWidth = (dt.Rows[Math.Min(1, dt.Rows.Count - 1)][1].ToString()).Length * 180;
+            List<double>colLineXs=new List<double>();
+            List<double> otherColWidths = new List<double>();
+            colLineXs.Add(pt3dValue.X);
+            colLineXs.Add(pt3dValue.X + firstColWidth);
+            colLineXs.Add(pt3dValue.X + firstColWidth + secondColWidth);
             for (int i = 2; i < dt.Columns.Count; i++)
             {
 
                 string text = dt.Columns[i].Caption.ToString();
                 double width = text.Length * 180;//每个列的宽度
 
-                cellXWidths_192.Add(width);
+                otherColWidths.Add(width);
             }
-            double total=pt3dValue.X + cellXWidth_191 + cellXWidth_192;
-            for (int i = 0; i < cellXWidths_192.Count; i++)
+            double total=pt3dValue.X + firstColWidth + secondColWidth;
+            for (int i = 0; i < otherColWidths.Count; i++)
             {
-                cellXWidths_191.Add(total += cellXWidths_192[i]);
+                colLineXs.Add(total += otherColWidths[i]);
             }
             List<double>cellYWidths=new List<double>();
             for (int i = 0; i <dt.Rows.Count+2; i++)
@@ -253,11 +253,11 @@ namespace AcEdPublicDll
                 cellYWidths.Add(pt3dValue.Y - (i * 400));//每一行的纵坐标
             }
             //创建纵线
-            for (int i = 0; i < cellXWidths_191.Count; i++)
+            for (int i = 0; i < colLineXs.Count; i++)
             {
-                Point2d pt1 = new Point2d(cellXWidths_191[i], pt3dValue.Y);
-                Point2d pt2 = new Point2d(cellXWidths_191[i], pt3dValue.Y - tableHeight);
-                if (i == 0 || i == cellXWidths_191.Count - 1)
+                Point2d pt1 = new Point2d(colLineXs[i], pt3dValue.Y);
+                Point2d pt2 = new Point2d(colLineXs[i], pt3dValue.Y - tableHeight);
+                if (i == 0 || i == colLineXs.Count - 1)
                 {
                     AddLightweightPolyline(pt1, pt2, 10);
                 }
@@ -267,12 +267,12 @@ namespace AcEdPublicDll
                 }
 
             }
-            _tattableWidth = cellXWidths_191[dt.Columns.Count];
+            _tattableWidth = colLineXs[dt.Columns.Count];
             //创建横线
             for (int i = 0; i < cellYWidths.Count; i++)
             {
                 Point2d pt1 = new Point2d(pt3dValue.X, cellYWidths[i]);
-                Point2d pt2 = new Point2d(cellXWidths_191[dt.Columns.Count], cellYWidths[i]);
+                Point2d pt2 = new Point2d(colLineXs[dt.Columns.Count], cellYWidths[i]);
                 if (i == 0 || i == cellYWidths.Count - 1)
                 {
                     AddLightweightPolyline(pt1, pt2, 10);
@@ -289,7 +289,7 @@ namespace AcEdPublicDll
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 colname.Add(dt.Columns[i].Caption.ToString());
-                char_locx.Add(cellXWidths_191[i]+60);
+                char_locx.Add(colLineXs[i]+60);
             }
             for (int i = 2; i < (dt.Rows.Count + 2); i++)
             {
@@ -353,8 +353,8 @@ namespace AcEdPublicDll
         public static void CreatTable(DataTable dt,string laymemo,ArrayList lsitanno)
         {
             int merRow = 0;
-            string mastTextcell_191 = "";
-            string mastTextcell_192 = "";
+            string mastTextcell1 = "";
+            string mastTextcell2 = "";
             int flag = 0;
             if (dt.Rows.Count > 1)
             {
@@ -363,8 +363,8 @@ namespace AcEdPublicDll
                 {
                     if (dt.Rows[i][0].ToString().Trim() != dt.Rows[i + 1][0].ToString().Trim())
                     {
-                        mastTextcell_191 = dt.Rows[i][0].ToString().Trim();
-                        mastTextcell_192 = dt.Rows[i+1][0].ToString().Trim();
+                        mastTextcell1 = dt.Rows[i][0].ToString().Trim();
+                        mastTextcell2 = dt.Rows[i+1][0].ToString().Trim();
                         merRow = i+1;
                     }
                     else
@@ -375,12 +375,12 @@ namespace AcEdPublicDll
                 }
                 if (flag == dt.Rows.Count - 1)
                 {
-                    mastTextcell_191 = dt.Rows[0][0].ToString().Trim();
+                    mastTextcell1 = dt.Rows[0][0].ToString().Trim();
                 }
             }
             else
             {
-                mastTextcell_191 = dt.Rows[0][0].ToString().Trim();
+                mastTextcell1 = dt.Rows[0][0].ToString().Trim();
 
             }
             
@@ -396,25 +396,25 @@ namespace AcEdPublicDll
 
             double tableHeight = (dt.Rows.Count + 1) * 400;
             double _tattableWidth = 0;
-            double cellXWidth_191 = (dt.Rows[0][0].ToString()).Length * 150;
-            double cellXWidth_192 = 1440;
-            List<double> cellXWidths_191 = new List<double>();
-            List<double> cellXWidths_192 = new List<double>();
-            cellXWidths_191.Add(pt3dValue1.X);
-            cellXWidths_191.Add(pt3dValue1.X + cellXWidth_191);
-            cellXWidths_191.Add(pt3dValue1.X + cellXWidth_191 + cellXWidth_192);
+            double firstColWidth = (dt.Rows[0][0].ToString()).Length * 150;
+            double secondColWidth = 1440;
+            List<double> colLineXs = new List<double>();
+            List<double> otherColWidths = new List<double>();
+            colLineXs.Add(pt3dValue1.X);
+            colLineXs.Add(pt3dValue1.X + firstColWidth);
+            colLineXs.Add(pt3dValue1.X + firstColWidth + secondColWidth);
             for (int i = 2; i < dt.Columns.Count; i++)
             {
 
                 string text = dt.Columns[i].Caption.ToString().Trim();
                 double width = text.Length * 230;//每个列的宽度
 
-                cellXWidths_192.Add(width);
+                otherColWidths.Add(width);
             }
-            double total = pt3dValue1.X + cellXWidth_191 + cellXWidth_192;
-            for (int i = 0; i < cellXWidths_192.Count; i++)
+            double total = pt3dValue1.X + firstColWidth + secondColWidth;
+            for (int i = 0; i < otherColWidths.Count; i++)
             {
-                cellXWidths_191.Add(total += cellXWidths_192[i]);
+                colLineXs.Add(total += otherColWidths[i]);
             }
             List<double> cellYWidths = new List<double>();
             for (int i = 0; i < dt.Rows.Count + 2; i++)
@@ -422,11 +422,11 @@ namespace AcEdPublicDll
                 cellYWidths.Add(pt3dValue1.Y - (i * 400));//每一行的纵坐标
             }
             //创建纵线
-            for (int i = 0; i < cellXWidths_191.Count; i++)
+            for (int i = 0; i < colLineXs.Count; i++)
             {
-                Point2d pt1 = new Point2d(cellXWidths_191[i], pt3dValue1.Y);
-                Point2d pt2 = new Point2d(cellXWidths_191[i], pt3dValue1.Y - tableHeight);
-                if (i == cellXWidths_191.Count - 1)
+                Point2d pt1 = new Point2d(colLineXs[i], pt3dValue1.Y);
+                Point2d pt2 = new Point2d(colLineXs[i], pt3dValue1.Y - tableHeight);
+                if (i == colLineXs.Count - 1)
                 {
                     AddLightweightPolyline(pt1, pt2, 10, laymemo);
                 }
@@ -453,12 +453,12 @@ namespace AcEdPublicDll
             AddLightweightPolyline(p3,p6,0,laymemo);
             AddLightweightPolyline(p4, p7, 0, laymemo);
             AddLightweightPolyline(p2, p8, 10, laymemo);
-            if (!string.IsNullOrEmpty(mastTextcell_192))
+            if (!string.IsNullOrEmpty(mastTextcell2))
             {
                 Point3d pt3dValue2 = new Point3d((p6.X-p3.X)/2+p1.X, (p4.Y-p3.Y)/2+p3.Y - 150, 0);
                 Point3d pt3dValue3 = new Point3d((p6.X - p3.X) / 2 + p1.X, p4.Y + (p2.Y - p4.Y) / 2 - 150, 0);
-                CreatCentDBText(mastTextcell_191, 150, 0, pt3dValue2, laymemo);
-                CreatCentDBText(mastTextcell_192, 150, 0, pt3dValue3, laymemo);
+                CreatCentDBText(mastTextcell1, 150, 0, pt3dValue2, laymemo);
+                CreatCentDBText(mastTextcell2, 150, 0, pt3dValue3, laymemo);
 
             }
             else 
@@ -472,7 +472,7 @@ namespace AcEdPublicDll
                 {
                   pt3dValue3 = new Point3d((p6.X - p3.X) / 2 + p1.X, (p4.Y - p3.Y) / 2 + p3.Y - 300, 0);
                 }
-                CreatCentDBText(mastTextcell_191, 200, 0, pt3dValue3, laymemo);
+                CreatCentDBText(mastTextcell1, 200, 0, pt3dValue3, laymemo);
             }
             List<Point3d> pt3dValue2s = new List<Point3d>();
             for (int i = 0; i < lsitanno.Count; i++)
@@ -486,11 +486,11 @@ namespace AcEdPublicDll
                 CreateText(lsitanno[i].ToString(), pt3dValue2s[i], 150, 0.8, laymemo);
             }
             //创建横线
-            double _tattableWidths = cellXWidths_191[dt.Columns.Count];
+            double _tattableWidths = colLineXs[dt.Columns.Count];
             for (int i = 0; i < cellYWidths.Count; i++)
             {
                 Point2d pt1 = new Point2d(pt3dValue1.X, cellYWidths[i]);
-                Point2d pt2 = new Point2d(cellXWidths_191[dt.Columns.Count], cellYWidths[i]);
+                Point2d pt2 = new Point2d(colLineXs[dt.Columns.Count], cellYWidths[i]);
                 if (i == 0 || i == cellYWidths.Count - 1)
                 {
                     AddLightweightPolyline(pt1, pt2, 10, laymemo);
@@ -507,7 +507,7 @@ namespace AcEdPublicDll
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 colname.Add(dt.Columns[i].Caption.ToString());
-                char_locx.Add(cellXWidths_191[i] + 60);
+                char_locx.Add(colLineXs[i] + 60);
             }
             for (int i = 2; i < (dt.Rows.Count + 2); i++)
             {

@@ -690,8 +690,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum Vertex2dType
     {
-        Vertex = 0,
-        SplineCtlVertex = 1,
+        SimpleVertex = 0,
+        SplineControlVertex = 1,
         SplineFitVertex = 2,
         CurveFitVertex = 3
     }
@@ -804,7 +804,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static bool Frame(Entity vertex)
         {
             Vertex2d v2 = vertex as Vertex2d;
-            return v2 != null ? v2.VertexType == Vertex2dType.SplineCtlVertex : ((PolylineVertex3d)vertex).VertexType == Vertex3dType.ControlVertex;
+            return v2 != null ? v2.VertexType == Vertex2dType.SplineControlVertex : ((PolylineVertex3d)vertex).VertexType == Vertex3dType.ControlVertex;
         }
 
         // 炸开为直线与圆弧

@@ -101,8 +101,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Vertex2d v = new Vertex2d { bulge = r.Num(42, 0) };
                 Point3d p = r.Point(10);
                 v.position = new Point3d(p.X, p.Y, pl2.Elevation);
-                v.vertexType = (flags & 16) != 0 ? Vertex2dType.SplineCtlVertex : (flags & 8) != 0 ? Vertex2dType.SplineFitVertex
-                    : (flags & 1) != 0 ? Vertex2dType.CurveFitVertex : Vertex2dType.Vertex;
+                v.vertexType = (flags & 16) != 0 ? Vertex2dType.SplineControlVertex : (flags & 8) != 0 ? Vertex2dType.SplineFitVertex
+                    : (flags & 1) != 0 ? Vertex2dType.CurveFitVertex : Vertex2dType.SimpleVertex;
                 vertex = v;
                 ids = pl2.VertexIds;
             }
