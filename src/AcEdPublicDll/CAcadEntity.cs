@@ -211,7 +211,7 @@ namespace AcEdPublicDll
                 // 启动事物
                 using (Transaction trans = db.TransactionManager.StartTransaction())
                 {
-                    ent = trans.GetObject(id, opMode) as DBObject;
+                    ent = trans.GetObject(id, opMode);
                     trans.Commit();
                 } // 关闭事物
             } // 解锁文档
