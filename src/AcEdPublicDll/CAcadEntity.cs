@@ -372,8 +372,7 @@ namespace AcEdPublicDll
         {
             try
             {
-                ObjectId id = CAcadDb.CurrentDB.GetObjectId(false, handle, 0);
-                return id;
+                return CAcadDb.CurrentDB.GetObjectId(false, handle, 0);
             }
             catch (System.Exception)
             {
@@ -452,8 +451,7 @@ namespace AcEdPublicDll
         public static Arc CreatArc(Point3d cenPt, double fR, double sAngle, double eAngle)
         {
             Vector3d normal = new Vector3d(0.0, 0.0, 1.0);
-            Arc arc = new Arc(cenPt, fR, sAngle, eAngle);
-            return arc;
+            return new Arc(cenPt, fR, sAngle, eAngle);
         }
         /// <summary>
         /// 生成起止角的Arc
@@ -472,8 +470,7 @@ namespace AcEdPublicDll
             }
             double startAngle = line1.Angle;
             double endAngle = line2.Angle;
-            Arc arc = new Arc(cenPt,r,startAngle,endAngle);
-            return arc;
+            return new Arc(cenPt,r,startAngle,endAngle);
         }
         /// <summary>
         /// 生成Polyline
