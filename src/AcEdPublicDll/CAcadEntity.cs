@@ -692,15 +692,15 @@ namespace AcEdPublicDll
                     Layout layout = trans.GetObject(layoutManager.GetLayoutId(layoutManager.CurrentLayout), OpenMode.ForWrite) as Layout;
                     //打开块表中块空间记录层,写权限
                     BlockTableRecord paperSpace = trans.GetObject(layout.BlockTableRecordId, OpenMode.ForWrite, false) as BlockTableRecord;
-                    foreach (ObjectId ents in paperSpace)
+                    foreach (ObjectId entId in paperSpace)
                     {
-                        Entity entity = trans.GetObject(ents, OpenMode.ForRead) as Entity;
+                        Entity entity = trans.GetObject(entId, OpenMode.ForRead) as Entity;
                         if (entity != null)
                         {
                             //添加对删除操作的容错处理：锁定图层上的实体不能以写方式打开，跳过它
                             try
                             {
-                                trans.GetObject(ents, OpenMode.ForWrite);
+                                trans.GetObject(entId, OpenMode.ForWrite);
                                 entity.Erase();
                             }
                             catch (System.Exception )
