@@ -286,8 +286,7 @@ namespace AcEdPublicDll
             double SplLen = 0;
             if (pSpl.Closed)
             {
-                double rtmp = pSpl.EndParam;
-                SplLen = pSpl.GetDistanceAtParameter(rtmp);
+                SplLen = pSpl.GetDistanceAtParameter(pSpl.EndParam);
             }
             else
                 SplLen = pSpl.GetDistAtPoint(pSpl.EndPoint);
