@@ -291,8 +291,8 @@ namespace AcEdPublicDll
             else
                 SplLen = pSpl.GetDistAtPoint(pSpl.EndPoint);
             long iSampleCount = 50;
-            double iMinDist = 0.025;//控制精度
-            double iMaxDist = 0.04;//控制精度
+            double minAng = 0.025;//控制精度
+            double maxAng = 0.04;//控制精度
             double distStep = SplLen / iSampleCount;
             ptArr.Add(pSpl.StartPoint);
             while (dist < SplLen)
@@ -310,18 +310,18 @@ namespace AcEdPublicDll
                 Vector3d vec2 = midPt - nextPt;
                 vec2 = vec2.GetNormal();
                 double ang = vec1.GetAngleTo(vec2);
-                if (ang < iMinDist)
+                if (ang < minAng)
                 {
                     distStep += distStep / 2;
                 }
-                else if (ang <= iMaxDist)
+                else if (ang <= maxAng)
                 {
                     ptArr.Add(midPt);
                     dist += distStep;
                 }
                 else
                 {
-                    while (ang > iMaxDist)
+                    while (ang > maxAng)
                     {
                         distStep = 2 * distStep / 3;
                         midPt = pSpl.GetPointAtDist(dist + distStep);
@@ -331,7 +331,7 @@ namespace AcEdPublicDll
                         vec2 = midPt - nextPt;
                         vec2 = vec2.GetNormal();
                         ang = vec1.GetAngleTo(vec2);
-                        if (ang < iMaxDist)
+                        if (ang < maxAng)
                         {
                             ptArr.Add(midPt);
                             dist += distStep;
