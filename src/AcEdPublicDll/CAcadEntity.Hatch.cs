@@ -458,20 +458,20 @@ namespace AcEdPublicDll
         /// <param name="mEnt"></param>
         public static double getEntTextH(Entity mEnt)
         {
-            double ang = 0.0;
+            double height = 0.0;
             if (mEnt is DBText)
             {
-                ang = (mEnt as DBText).Height;
+                height = (mEnt as DBText).Height;
             }
             else if (mEnt is MText)
             {
-                ang = (mEnt as MText).TextHeight;
+                height = (mEnt as MText).TextHeight;
             }
             else if (mEnt is AttributeReference)
             {
-                ang = (mEnt as AttributeReference).Height;
+                height = (mEnt as AttributeReference).Height;
             }
-            return ang;
+            return height;
         }
         /// <summary>
         /// 获取多行文本或单行文本的旋转角度
