@@ -491,8 +491,7 @@ namespace AcEdPublicDll
             }
             dbtext.ColorIndex = clorindex;
             SetTextStyle(id, ref dbtext);
-            ObjectId pp=AddToModelSpace(dbtext);
-            return pp;
+            return AddToModelSpace(dbtext);
         }
 
         /// <summary>
