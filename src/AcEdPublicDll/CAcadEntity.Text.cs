@@ -99,9 +99,9 @@ namespace AcEdPublicDll
             {
                 try
                 {
-                    Entity p1 = (Entity)tr.GetObject(objid, OpenMode.ForRead);
-                    layname = p1.Layer;
-                    p1.Dispose();
+                    Entity ent = (Entity)tr.GetObject(objid, OpenMode.ForRead);
+                    layname = ent.Layer;
+                    ent.Dispose();
                 }
                 catch (System.Exception)
                 {
