@@ -426,8 +426,7 @@ namespace AcEdPublicDll
 		public static Entity CopyTo(Entity ent, Point3d sourcePt, Point3d targetPt)
 		{
 			Matrix3d m = Matrix3d.Displacement(targetPt - sourcePt);
-			Entity entCopy = ent.GetTransformedCopy(m);
-			return entCopy;
+			return ent.GetTransformedCopy(m);
 		}
 
 		#endregion
