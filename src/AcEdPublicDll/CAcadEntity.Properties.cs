@@ -542,9 +542,9 @@ namespace AcEdPublicDll
             dbtxt.TextStyleId = styleid;
         }
 
-        private static void SetTextStyle(ObjectId styleid, ref MText dbtxt)
+        private static void SetTextStyle(ObjectId styleid, ref MText mtxt)
         {
-            dbtxt.TextStyleId = styleid;
+            mtxt.TextStyleId = styleid;
         }
         #endregion
     }
