@@ -286,14 +286,13 @@ namespace AcEdPublicDll
             double SplLen = 0;
             if (pSpl.Closed)
             {
-                double rtmp = pSpl.EndParam;
-                SplLen = pSpl.GetDistanceAtParameter(rtmp);
+                SplLen = pSpl.GetDistanceAtParameter(pSpl.EndParam);
             }
             else
                 SplLen = pSpl.GetDistAtPoint(pSpl.EndPoint);
             long iSampleCount = 50;
-            double iMinDist = 0.025;//控制精度
-            double iMaxDist = 0.04;//控制精度
+            double minAng = 0.025;//控制精度
+            double maxAng = 0.04;//控制精度
             double distStep = SplLen / iSampleCount;
             ptArr.Add(pSpl.StartPoint);
             while (dist < SplLen)
@@ -311,18 +310,18 @@ namespace AcEdPublicDll
                 Vector3d vec2 = midPt - nextPt;
                 vec2 = vec2.GetNormal();
                 double ang = vec1.GetAngleTo(vec2);
-                if (ang < iMinDist)
+                if (ang < minAng)
                 {
                     distStep += distStep / 2;
                 }
-                else if (ang <= iMaxDist)
+                else if (ang <= maxAng)
                 {
                     ptArr.Add(midPt);
                     dist += distStep;
                 }
                 else
                 {
-                    while (ang > iMaxDist)
+                    while (ang > maxAng)
                     {
                         distStep = 2 * distStep / 3;
                         midPt = pSpl.GetPointAtDist(dist + distStep);
@@ -332,7 +331,7 @@ namespace AcEdPublicDll
                         vec2 = midPt - nextPt;
                         vec2 = vec2.GetNormal();
                         ang = vec1.GetAngleTo(vec2);
-                        if (ang < iMaxDist)
+                        if (ang < maxAng)
                         {
                             ptArr.Add(midPt);
                             dist += distStep;
@@ -459,20 +458,20 @@ namespace AcEdPublicDll
         /// <param name="mEnt"></param>
         public static double getEntTextH(Entity mEnt)
         {
-            double ang = 0.0;
+            double height = 0.0;
             if (mEnt is DBText)
             {
-                ang = (mEnt as DBText).Height;
+                height = (mEnt as DBText).Height;
             }
             else if (mEnt is MText)
             {
-                ang = (mEnt as MText).TextHeight;
+                height = (mEnt as MText).TextHeight;
             }
             else if (mEnt is AttributeReference)
             {
-                ang = (mEnt as AttributeReference).Height;
+                height = (mEnt as AttributeReference).Height;
             }
-            return ang;
+            return height;
         }
         /// <summary>
         /// 获取多行文本或单行文本的旋转角度

@@ -211,7 +211,7 @@ namespace AcEdPublicDll
                 // 启动事物
                 using (Transaction trans = db.TransactionManager.StartTransaction())
                 {
-                    ent = trans.GetObject(id, opMode) as DBObject;
+                    ent = trans.GetObject(id, opMode);
                     trans.Commit();
                 } // 关闭事物
             } // 解锁文档
@@ -372,8 +372,7 @@ namespace AcEdPublicDll
         {
             try
             {
-                ObjectId id = CAcadDb.CurrentDB.GetObjectId(false, handle, 0);
-                return id;
+                return CAcadDb.CurrentDB.GetObjectId(false, handle, 0);
             }
             catch (System.Exception)
             {
@@ -452,8 +451,7 @@ namespace AcEdPublicDll
         public static Arc CreatArc(Point3d cenPt, double fR, double sAngle, double eAngle)
         {
             Vector3d normal = new Vector3d(0.0, 0.0, 1.0);
-            Arc arc = new Arc(cenPt, fR, sAngle, eAngle);
-            return arc;
+            return new Arc(cenPt, fR, sAngle, eAngle);
         }
         /// <summary>
         /// 生成起止角的Arc
@@ -472,8 +470,7 @@ namespace AcEdPublicDll
             }
             double startAngle = line1.Angle;
             double endAngle = line2.Angle;
-            Arc arc = new Arc(cenPt,r,startAngle,endAngle);
-            return arc;
+            return new Arc(cenPt,r,startAngle,endAngle);
         }
         /// <summary>
         /// 生成Polyline
@@ -695,15 +692,15 @@ namespace AcEdPublicDll
                     Layout layout = trans.GetObject(layoutManager.GetLayoutId(layoutManager.CurrentLayout), OpenMode.ForWrite) as Layout;
                     //打开块表中块空间记录层,写权限
                     BlockTableRecord paperSpace = trans.GetObject(layout.BlockTableRecordId, OpenMode.ForWrite, false) as BlockTableRecord;
-                    foreach (ObjectId ents in paperSpace)
+                    foreach (ObjectId entId in paperSpace)
                     {
-                        Entity entity = trans.GetObject(ents, OpenMode.ForRead) as Entity;
+                        Entity entity = trans.GetObject(entId, OpenMode.ForRead) as Entity;
                         if (entity != null)
                         {
                             //添加对删除操作的容错处理：锁定图层上的实体不能以写方式打开，跳过它
                             try
                             {
-                                trans.GetObject(ents, OpenMode.ForWrite);
+                                trans.GetObject(entId, OpenMode.ForWrite);
                                 entity.Erase();
                             }
                             catch (System.Exception )
